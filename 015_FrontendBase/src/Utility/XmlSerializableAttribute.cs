@@ -1,0 +1,11 @@
+using System;
+
+namespace Frontend.Base.Utility
+{
+    /// <summary>
+    /// 序列化
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class XmlSerializableAttribute : Attribute
+    { }
+}

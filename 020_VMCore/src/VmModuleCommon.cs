@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Forms;
+
+using VMControls.Interface;
+using VM.PlatformSDKCS;
+using VM.Base;
+using Apps.Localization;
+using Apps.Data.UserControls;
+using VM.Util;
+using VM.Core;
+using VM.DynamicObjectConfigControl;
+using static VM.PlatformSDKCS.ImvsSdkDefine;
+using VM.Core.Parameter;
+using Apps.UIHelper;
+
+namespace VM.Core
+{
+    /// <summary>
+    /// CH: 用户自定义模块
+    /// EN: User defined module
+    /// </summary>
+    public class VmModuleCommon : VmModule
+    {
+        /// <summary>
+        /// CH: 构造函数
+        /// EN: Constructor of the VmModuleCommon class
+        /// </summary>
+        public VmModuleCommon(IMVS_MODULE_INFO moduleInfo) : base(moduleInfo)
+        {
+
+        }
+
+    }
+}

@@ -1,0 +1,71 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Windows;
+using System.Windows.Controls;
+
+
+namespace LanvoTo.Controls
+{
+    /// <summary>
+    /// 监视箭头线数据的变化
+    /// </summary>
+    public class PathsItemControl : Control
+    {
+        public static readonly DependencyProperty ItemInfoProperty =
+            DependencyProperty.Register("ItemInfo", typeof(object), typeof(PathsItemControl), new PropertyMetadata(null));
+
+        public object ItemInfo
+        {
+            get { return GetValue(ItemInfoProperty); }
+            set { SetValue(ItemInfoProperty, value); }
+        }
+
+        public static readonly DependencyProperty PathsProperty =
+            DependencyProperty.Register("Paths", typeof(IList), typeof(PathsItemControl), new PropertyMetadata(null, OnPathsChanged));
+
+        public IList Paths
+        {
+            get { return (IList)GetValue(PathsProperty); }
+            set { SetValue(PathsProperty, value); }
+        }
+
+        private INotifyCollectionChanged obsPaths;
+
+        public event PathCountChange OnPathCountChange;
+
+        /// <summary>
+        /// The cast is not checked. The callback is registered only on PathsItemControl.
+        /// </summary>
+        private static void OnPathsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = d as PathsItemControl;
+            control.DoPathsChange();
+        }
+
+        /// <summary>
+        /// A new list is reported as all-added, with no removed items. The subscription goes
+        /// through the weak CollectionChangedEventManager, so the list does not keep this control
+        /// alive. The handler on a previous list is not removed.
+        /// </summary>
+        private void DoPathsChange()
+        {
+            obsPaths = Paths as INotifyCollectionChanged;
+            if (OnPathCountChange != null) OnPathCountChange.Invoke(ItemInfo, Paths, null);
+            if (obsPaths != null)
+            {
+                CollectionChangedEventManager.AddHandler(obsPaths, obsPaths_CollectionChanged);
+            }
+        }
+
+        private void obsPaths_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            // A Reset carries neither NewItems nor OldItems, so both arguments are null then.
+            if (OnPathCountChange != null) OnPathCountChange.Invoke(ItemInfo, e.NewItems, e.OldItems);
+        }
+
+
+        public delegate void PathCountChange(object itemInfo, IList newItem, IList oldItem);
+
+    }
+}
