@@ -1189,9 +1189,10 @@ namespace Dorderix.Xml
                 {
                     // 清除只读时间
                     FileInfo fi = new FileInfo(fileName);
-                    // The read-only flag is cleared before reading. FileInfo on a path that does
-                    // not exist may throw here, and that case is reached when only the zip exists.
-                    fi.Attributes = FileAttributes.Normal;
+                    // The read-only flag of the xml file is cleared before reading. A zip-only
+                    // file has no xml file to clear.
+                    if (!bZipFile)
+                        fi.Attributes = FileAttributes.Normal;
 
                     XmlDocument doc = new XmlDocument();
                     if (!bZipFile)
@@ -1210,6 +1211,7 @@ namespace Dorderix.Xml
                     }
                     else
                     {
+                        doc = CreateXmlDoc(fileName);
                     }
                     //初始化
                     this.Init(doc.LastChild);
