@@ -1,0 +1,10 @@
+namespace VMControls.Interface.Attributes
+{
+    /// <summary>
+    /// How a property is shown in the property grid.
+    /// </summary>
+    public enum DesignType
+    {
+        Display,
+    }
+}

@@ -1,0 +1,8 @@
+namespace VMControls.Interface
+{
+    /// <summary>Named binary values of a module.</summary>
+    public interface IUserBytesData
+    {
+        byte[] this[string key] { get; set; }
+    }
+}
