@@ -1,0 +1,25 @@
+using System.Collections.ObjectModel;
+
+namespace Apps.Interface
+{
+    /// <summary>
+    /// A polygon region.
+    /// </summary>
+    public class DorderixPolygonRoiParameter : RoiParameter
+    {
+        private ObservableCollection<PolygonPoint> _PolygonPoints = new ObservableCollection<PolygonPoint>();
+        public ObservableCollection<PolygonPoint> PolygonPoints { get => _PolygonPoints; set => SetProperty(ref _PolygonPoints, value); }
+
+        /// <summary>
+        /// The copy gets its own points, so moving them leaves the original in place.
+        /// </summary>
+        public override object Clone()
+        {
+            var copy = (DorderixPolygonRoiParameter)base.Clone();
+            copy._PolygonPoints = new ObservableCollection<PolygonPoint>();
+            foreach (var p in PolygonPoints)
+                copy._PolygonPoints.Add(new PolygonPoint { X = p.X, Y = p.Y, Index = p.Index });
+            return copy;
+        }
+    }
+}
