@@ -1,3 +1,4 @@
+using DirectoryBrowser.Model;
 using FTPClientSdkServer;
 using System;
 using System.Collections.Generic;
@@ -326,13 +327,13 @@ namespace DirectoryBrowser
             {
                 string res = obj as string;
                 ModifyName modifyName = new ModifyName(CurrentLocalItem);
-                // obj is the command parameter. "0" selects CreatDir; any other value, null
+                // obj is the command parameter. "0" selects CreatDirectory; any other value, null
                 // included, selects CreatFile.
-                modifyName.OpeType = res == "0"? ModifyName.OperationType.CreatDir : ModifyName.OperationType.CreatFile;
+                modifyName.OpeType = res == "0"? ModifyName.OperationType.CreatDirectory : ModifyName.OperationType.CreatFile;
                 modifyName.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 modifyName.Topmost = true;
-                modifyName.modifyContent.Content = res == "0" ? "输入文件名：" : "输入文件夹名：" ;
-                modifyName.Title = res == "0" ? "新建文件：" : "新建文件夹";
+                modifyName.modifyContent.Content = res == "0" ? "输入文件夹名：" : "输入文件名：" ;
+                modifyName.Title = res == "0" ? "新建文件夹" : "新建文件：";
                 modifyName.ShowDialog();
                 // Refreshed after the dialog closes whatever the user chose, and the selection is
                 // cleared.
@@ -343,11 +344,11 @@ namespace DirectoryBrowser
             {
                 string res = obj as string;
                 ModifyName modifyName = new ModifyName(CurrentRemoteItem);
-                modifyName.OpeType = res == "0" ? ModifyName.OperationType.CreatDir : ModifyName.OperationType.CreatFile;
+                modifyName.OpeType = res == "0" ? ModifyName.OperationType.CreatDirectory : ModifyName.OperationType.CreatFile;
                 modifyName.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 modifyName.Topmost = true;
-                modifyName.modifyContent.Content = res == "0" ? "输入文件名：" : "输入文件夹名：";
-                modifyName.Title = res == "0" ? "新建文件：" : "新建文件夹";
+                modifyName.modifyContent.Content = res == "0" ? "输入文件夹名：" : "输入文件名：";
+                modifyName.Title = res == "0" ? "新建文件夹" : "新建文件：";
                 modifyName.ShowDialog();
                 CurrentRemoteItem.RefreshChildren();
                 CurrentRemoteItem.IsSelected = false;

@@ -107,9 +107,9 @@ namespace DirectoryBrowser
         public override DirectoryItemBase SearchRelativePath(string path)
         {
             DirectoryItemBase searchItem = this;
-            // Splitting on backslash yields empty segments for leading, trailing or doubled
+            // Splitting on slash yields empty segments for leading, trailing or doubled
             // separators; they are skipped.
-            foreach (string dirName in path.Split('\\'))
+            foreach (string dirName in path.Split('/'))
             {
                 if (string.IsNullOrEmpty(dirName))
                     continue;

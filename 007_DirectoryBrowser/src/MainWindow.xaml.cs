@@ -107,6 +107,7 @@ namespace DirectoryBrowser
             ViewModel.RemoteHomeDirectory.IsExpanded = true;
 
             DeviceResultCallBack = new delegateProgressCallBack(Instance_TransformProgressCallBack);
+            NativeMethods.FTP_SetProgressCallback(FTPClientSdkManager.Instance.mDevHandle, DeviceResultCallBack);
             return true;
         }
         /// <summary>

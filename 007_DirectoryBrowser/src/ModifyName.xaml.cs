@@ -30,7 +30,7 @@ namespace DirectoryBrowser
         }
 
         /// <summary>
-        /// The OK button binds to this item's ModifyNameCmd and passes this window as the
+        /// The OK button binds to this item's ModifyCommand and passes this window as the
         /// parameter.
         /// </summary>
         public ModifyName(DirectoryItemBase item)

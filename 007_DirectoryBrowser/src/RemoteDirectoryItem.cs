@@ -5,7 +5,7 @@ using System.Text;
 using FTPClientSdkServer;
 using System.Windows;
 
-namespace DirectoryBrowser
+namespace DirectoryBrowser.Model
 {
     /// <summary>
     /// FTP-backed node. Device paths are formed by cutting HOME_NAME off the front of GetFullPath.
@@ -132,7 +132,7 @@ namespace DirectoryBrowser
             }
             //只用RemoteDirectory，因为Directory已经添加了返回上级文件夹的目录
             var type = (parameter as ModifyName).OpeType;
-            var newPath = type == ModifyName.OperationType.NewDir ? (Parent as RemoteDirectoryItem).GetFtpPath() + name : GetFtpPath() + name;
+            var newPath = type == ModifyName.OperationType.Rename ? (Parent as RemoteDirectoryItem).GetFtpPath() + name : GetFtpPath() + name;
             bool pisExit = false;
             // If the target already exists, neither the rename nor the folder creation is
             // attempted.
