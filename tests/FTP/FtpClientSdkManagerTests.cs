@@ -26,8 +26,14 @@ namespace Tests.FTP
             string root = FtpDevice.Connect();
             string local = LocalFile("hello");
 
+            double sent = 0, total = 0;
+            delegateProgressCallBack progress = (totalDown, nowDown, totalUp, nowUp) => { sent = nowUp; total = totalUp; };
+            Assert.Equal(0, NativeMethods.FTP_SetProgressCallback(Ftp.mDevHandle, progress));
+
             Assert.Equal(0, Ftp.FtpCreatDir("/pics"));
             Assert.Equal(0, Ftp.FtpUploadFile(local, "/pics/a.txt"));
+            Assert.Equal(5.0, total);
+            Assert.Equal(5.0, sent);
 
             Assert.Equal(0, Ftp.FtpRemoteFileList("/", out List<FileStruct> top));
             Assert.Equal('d', top.Single(f => f.FileName == "pics").FilePermission[0]);
@@ -45,6 +51,7 @@ namespace Tests.FTP
             string back = local + ".back";
             Assert.Equal(0, Ftp.FtpDownloadFile(back, "/pics/b.txt"));
             Assert.Equal("hello", File.ReadAllText(back));
+            GC.KeepAlive(progress);
 
             Assert.Equal(0, Ftp.FtpRemoveFile("/pics/b.txt"));
             Assert.Equal(0, Ftp.FtpRemoveDir("/pics"));
