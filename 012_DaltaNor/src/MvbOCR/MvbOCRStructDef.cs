@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace DaltaNor.MvbOCR
+namespace DaltaNor.MvbOCR.StructDef
 {
     ///<summary>
     /// 状态码定义
