@@ -66,7 +66,11 @@ namespace Apps.Data
             {
                 throw new Exception("没有注册此键！");
             }
-            (_RegisterFunction[key] as Action).Invoke();
+            // A key registered through Register<T> runs with the default value of T.
+            if (_RegisterFunction[key] is Action act)
+                act.Invoke();
+            else
+                (_RegisterFunction[key] as Delegate).DynamicInvoke(new object[] { null });
         }
     }
 }

@@ -5,6 +5,8 @@ namespace Apps.Data
     /// </summary>
     public enum MPixelFormat
     {
-        Unknow, Gray8, Rgb24
+        Unknow, Gray8, Rgb24,
+        Mono = Gray8, RGB24 = Rgb24,
+        PixelFormatMono8 = Gray8, PixelFormatMono24 = Rgb24
     }
 }

@@ -65,7 +65,7 @@ namespace Apps.Data.Common
                 // still reordered to BGR.
                 Mat mat = bytesToMat(imageData, false);
 
-                var bytes = mat.ImEncode(Path.GetExtension(saveName));
+                var bytes = mat.ImEncode(Path.GetExtension(saveName), GetImageEncoding(saveName));
                 WriteByteToFile(bytes, saveName);
                 mat.Dispose();
             }
@@ -89,7 +89,8 @@ namespace Apps.Data.Common
                         saveName,
                         imageData,
                         shapesSource,
-                        controlImage
+                        // The worker reads the control snapshot as encoded bytes.
+                        controlImage = controlImage == null ? null : (byte[])new ImageConverter().ConvertTo(controlImage, typeof(byte[]))
                     },
                     TaskCreationOptions.PreferFairness);
         }
@@ -299,12 +300,12 @@ namespace Apps.Data.Common
                     Cv2.VConcat(sourceImg, modelImg, renderImg);
 
 
-                    var bytes = renderImg.ImEncode(Path.GetExtension(saveName));
+                    var bytes = renderImg.ImEncode(Path.GetExtension(saveName), GetImageEncoding(saveName));
                     WriteByteToFile(bytes, saveName);
                 }
                 else
                 {
-                    var bytes = sourceImg.ImEncode(Path.GetExtension(saveName));
+                    var bytes = sourceImg.ImEncode(Path.GetExtension(saveName), GetImageEncoding(saveName));
                     WriteByteToFile(bytes, saveName);
                 }
             }
@@ -741,7 +742,7 @@ namespace Apps.Data.Common
                 // treated as one byte per pixel.
                 if (imageData.PixelFormat == PixelFormats.Rgb24.ToString())
                 {
-                    temp = new Mat(imageData.Height, imageData.Width, MatType.CV_8UC3, imageData.Buffer);
+                    temp = Mat.FromPixelData(imageData.Height, imageData.Width, MatType.CV_8UC3, imageData.Buffer);
                     // OpenCV orders colour as BGR, so RGB buffers are reordered before drawing or
                     // encoding.
                     temp = temp.CvtColor(ColorConversionCodes.RGB2BGR);
@@ -750,12 +751,12 @@ namespace Apps.Data.Common
                 {
                     if (isRender)
                     {
-                        temp = new Mat(imageData.Height, imageData.Width, MatType.CV_8UC1, imageData.Buffer);
+                        temp = Mat.FromPixelData(imageData.Height, imageData.Width, MatType.CV_8UC1, imageData.Buffer);
                         temp = temp.CvtColor(ColorConversionCodes.GRAY2BGR);
                     }
                     else
                     {
-                        temp = new Mat(imageData.Height, imageData.Width, MatType.CV_8UC1, imageData.Buffer);
+                        temp = Mat.FromPixelData(imageData.Height, imageData.Width, MatType.CV_8UC1, imageData.Buffer);
                     }
                 }
 
@@ -774,13 +775,13 @@ namespace Apps.Data.Common
 
             if (PixelFormat == PixelFormats.Gray8.ToString())
             {
-                Mat temp = new Mat(height, width, MatType.CV_8UC1, bytes);
+                Mat temp = Mat.FromPixelData(height, width, MatType.CV_8UC1, bytes);
                 temp = temp.CvtColor(ColorConversionCodes.GRAY2BGR);
                 return temp;
             }
             else if (PixelFormat == PixelFormats.Rgb24.ToString())
             {
-                Mat temp = new Mat(height, width, MatType.CV_8UC3, bytes);
+                Mat temp = Mat.FromPixelData(height, width, MatType.CV_8UC3, bytes);
                 temp = temp.CvtColor(ColorConversionCodes.RGB2BGR);
                 return temp;
             }
@@ -831,7 +832,7 @@ namespace Apps.Data.Common
             {
                 // Always decoded as grayscale, so the result is width*height bytes even for colour
                 // files.
-                var mat = Mat.ImDecode(bytes, ImreadModes.GrayScale);
+                var mat = Mat.ImDecode(bytes, ImreadModes.Grayscale);
                 var ASD = MatToBytes(mat);
                 mat.Dispose();
                 return ASD;
@@ -1410,7 +1411,7 @@ namespace Apps.Data.Common
                 return;
             }
 
-            Cv2.PutTextZh(img, str, pt, size, scalar, "Microsoft YaHei");
+            img.PutTextZh(str, pt, size, scalar, "Microsoft YaHei");
         }
 
         /// <summary>
@@ -1441,7 +1442,7 @@ namespace Apps.Data.Common
 
             if (width == 0 && height == 0)
             {
-                Cv2.PutTextZh(img, str, pt, size, scalar, "微软雅黑");
+                img.PutTextZh(str, pt, size, scalar, "微软雅黑");
             }
             else
             {
@@ -1456,12 +1457,12 @@ namespace Apps.Data.Common
                 {
                     if (i == (b - 1))
                     {
-                        Cv2.PutTextZh(img, str.Substring(startLength), pt, size, scalar, "微软雅黑");
+                        img.PutTextZh(str.Substring(startLength), pt, size, scalar, "微软雅黑");
                         startLength = startLength + a1;
                     }
                     else
                     {
-                        Cv2.PutTextZh(img, str.Substring(startLength, a1), pt, size, scalar, "微软雅黑");
+                        img.PutTextZh(str.Substring(startLength, a1), pt, size, scalar, "微软雅黑");
                         startLength = startLength + a1;
                     }
                     pt.Y = pt.Y + textSize.Height;
@@ -1555,8 +1556,9 @@ namespace Apps.Data.Common
                 {
                     flag[3] = 0;
                 }
-                // The first two in-range border hits become the endpoints. If fewer than two are
-                // in range, the unfilled output stays at (0,0).
+                // The first two distinct in-range border hits become the endpoints (a line through
+                // a corner hits two borders there). If fewer than two are in range, the unfilled
+                // output stays at (0,0).
                 int index = 0;
                 //保存相交界内的点到pBorderPt[0]和pBorderPt[1]
                 for (int i = 0; i < 4; i++)
@@ -1569,10 +1571,11 @@ namespace Apps.Data.Common
                             borderPoint1.Y = boderPoint[i].Y;
                             index++;
                         }
-                        else if (index == 1)
+                        else if (index == 1 && boderPoint[i] != borderPoint1)
                         {
                             borderPoint2.X = boderPoint[i].X;
                             borderPoint2.Y = boderPoint[i].Y;
+                            index++;
                         }
                     }
                 }

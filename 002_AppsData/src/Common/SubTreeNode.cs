@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using VM.ExternalCall;
 
 namespace Apps.Data.Common
 {
@@ -60,7 +59,7 @@ namespace Apps.Data.Common
                 if (_HolderTarget != value)
                 {
                     _HolderTarget = value;
-                    OnPropertyChanged("_HolderTarget");
+                    OnPropertyChanged("HolderTarget");
                 }
             }
         }

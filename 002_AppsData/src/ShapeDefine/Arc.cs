@@ -63,7 +63,7 @@ namespace Apps.Data.ShapeDefine
             set
             {
                 StartAngle = value;
-                OnPropertyChanged("StartAngle");
+                OnPropertyChanged("StartAngleA");
             }
         }
 

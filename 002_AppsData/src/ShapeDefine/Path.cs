@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 using Dorderix.Xml;
 using System;
 using System.Collections.Generic;

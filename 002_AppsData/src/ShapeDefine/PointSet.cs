@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Windows;
 using Apps.Data.Common;

@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 using System.Collections.Generic;
 using Apps.Data.Common;
 using Dorderix.Xml;
