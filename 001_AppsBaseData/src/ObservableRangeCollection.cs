@@ -54,7 +54,7 @@ namespace Apps.BaseData
                 Add(item);
             }
             this._suppressNotification = false;
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items ,i));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, this.Skip(i).ToList(), i));
         }
 
         public void InsertRange(int index, IEnumerable<T> items)
@@ -67,7 +67,7 @@ namespace Apps.BaseData
                 insertIndex++;
             }
             this._suppressNotification = false;
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items, index));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, this.Skip(index).Take(insertIndex - index).ToList(), index));
         }
 
         public void RemoveRange(int start, int count)
