@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Threading;
-using VM.Base;
 
 namespace VMBaseControls.Base.ImageView
 {

@@ -55,8 +55,8 @@ namespace VMBaseControls.Base.ImageView
                 }
             }
 
-            // No single interface found, so the data type itself is matched, which works when the
-            // attribute names that type.
+            // No single interface found, so the first control whose interface the data type
+            // implements is taken.
             if (interfaceType != null)
             {
                 var t = ControlTypeAndInterfaceDic.FirstOrDefault(p => p.Item2.Equals(interfaceType))?.Item1;
@@ -67,7 +67,7 @@ namespace VMBaseControls.Base.ImageView
             }
             else
             {
-                var t = ControlTypeAndInterfaceDic.FirstOrDefault(p => p.Item2.Equals(dataType))?.Item1;
+                var t = ControlTypeAndInterfaceDic.FirstOrDefault(p => p.Item2.IsAssignableFrom(dataType))?.Item1;
                 if (t != null)
                     return t;
                 else

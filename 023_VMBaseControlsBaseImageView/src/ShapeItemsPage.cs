@@ -57,8 +57,8 @@ DependencyProperty.Register("ImageSourceHeight", typeof(int), typeof(ShapeItemsP
         private void OnItemsSourceChanged(DependencyPropertyChangedEventArgs e)
         {
             ClearShapes();
-            // Only ObservableCollection<object> sources are tracked; other collections clear the
-            // canvas but never draw.
+            // Only ObservableCollection<object> sources are tracked and drawn; other collections
+            // clear the canvas but never draw.
             if (e.OldValue is ObservableCollection<object> old)
             {
                 old.CollectionChanged -= ShapeListCollectionChanged;
@@ -68,6 +68,20 @@ DependencyProperty.Register("ImageSourceHeight", typeof(int), typeof(ShapeItemsP
                 // Removing first keeps one subscription if the same collection is set again.
                 nv.CollectionChanged -= ShapeListCollectionChanged;
                 nv.CollectionChanged += ShapeListCollectionChanged;
+                AddShapes(nv);
+            }
+        }
+
+        /// <summary>
+        /// Draws the shapes already in a source; nothing is drawn before the template is applied.
+        /// </summary>
+        private void AddShapes(ObservableCollection<object> shapes)
+        {
+            if (maincanvas == null)
+                return;
+            foreach (var item in shapes)
+            {
+                AddShape(item);
             }
         }
 
@@ -77,7 +91,7 @@ DependencyProperty.Register("ImageSourceHeight", typeof(int), typeof(ShapeItemsP
             // until a Reset.
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
-                // Items added before the template is applied are dropped and not drawn later.
+                // Items added before the template is applied are drawn by OnApplyTemplate.
                 if (maincanvas != null)
                 {
                     foreach (var item in e.NewItems)
@@ -180,6 +194,9 @@ DependencyProperty.Register("ImageSourceHeight", typeof(int), typeof(ShapeItemsP
             base.OnApplyTemplate();
             // The template canvas must be named "maincanvas".
             maincanvas = Template.FindName(nameof(maincanvas), this) as Canvas;
+            ClearShapes();
+            if (ItemsSource is ObservableCollection<object> shapes)
+                AddShapes(shapes);
         }
 
         #endregion

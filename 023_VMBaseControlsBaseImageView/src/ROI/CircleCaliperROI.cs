@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using VMControls.RenderInterface;
 using Drawing = System.Drawing;
-using VMBaseControls.Foundation.Media;
 
 namespace VMBaseControls.Base.ImageView.ROI
 {

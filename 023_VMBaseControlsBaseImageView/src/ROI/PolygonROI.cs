@@ -207,14 +207,13 @@ namespace VMBaseControls.Base.ImageView.ROI
 
                 //接口类型,绘制形状
                 var roi = Activator.CreateInstance(drawRoiType) as IPolygonROI;
-                // When the created ROI has no collection, points are copied as they are, without
-                // ratio conversion.
+                // When the created ROI has no collection, a new one gets the converted points.
                 if (roi.PolygonPoints == null)
                 {
                     ObservableCollection<Point> newPoints = new ObservableCollection<Point>();
                     foreach (var item in points)
                     {
-                        newPoints.Add(new Point(item.X, item.Y));
+                        newPoints.Add(new Point(item.X / radio - 0.5, item.Y / radio - 0.5));
                     }
                     roi.PolygonPoints = newPoints;
 

@@ -6,8 +6,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using VMControls.RenderInterface;
 using Apps.UIHelper.Extern;
-using VMControls.WPF.Base;
-using VMControls.WPF;
 
 namespace VMBaseControls.Base.ImageView.ROI
 {
