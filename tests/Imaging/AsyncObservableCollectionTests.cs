@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading;
-using System.Threading.Tasks;
 using Apps.BaseData;
 using Xunit;
 
@@ -37,7 +36,9 @@ namespace Tests.Imaging
                 collection.CollectionChanged += (s, e) => seen.Add((string)e.NewItems[0] + "@" + (SynchronizationContext.Current == context));
 
                 collection.Add("here");
-                Task.Run(() => collection.Add("there")).Wait();
+                var other = new Thread(() => collection.Add("there"));
+                other.Start();
+                other.Join();
 
                 Assert.Equal(new[] { "here@True" }, seen);
                 Assert.Equal(new[] { "here", "there" }, collection);
