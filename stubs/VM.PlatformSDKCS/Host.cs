@@ -419,7 +419,7 @@ namespace VM.PlatformSDKCS
                     if (m.History.Count > HistoryLength) m.History.RemoveAt(m.History.Count - 1);
                 }
             }
-            ServerSDKManager.serverSDKManager.mModuleManager.RaiseModuleResult(ServerSDKManager.ModuleManager.ToData(record));
+            ServerSDKManager.serverSDKManager.mModuleManager.RaiseModuleResult(ModuleManager.ToData(record));
         }
 
         /// <summary>The status a finished module reports.</summary>

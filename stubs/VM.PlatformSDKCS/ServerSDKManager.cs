@@ -37,271 +37,6 @@ namespace VM.PlatformSDKCS
         public VmInterfaceManager mVmInterfaceManager = new VmInterfaceManager();
         public ModuleResultManager mModuleResultManager = new ModuleResultManager();
 
-        public class ModuleManager
-        {
-            public event ModuleResultCallBack OnModuleResultCallBack;
-            public event ServerStatusCallBack OnReportModuleStatusCallBack;
-            public event ServerStatusCallBack OnImportGroupBeginCallBack;
-            public event ServerStatusCallBack OnImportGroupProcessCallBack;
-            public event ServerDataCallBack OnImportGroupUiDataCallBack;
-            public event ServerStatusCallBack OnImportGroupEndCallBack;
-            public event ServerStatusCallBack OnExportGroupBeginCallBack;
-            public event ServerStatusCallBack OnExportGroupProcessCallBack;
-            public event ServerStatusCallBack OnExportGroupEndCallBack;
-
-            internal void RaiseModuleResult(IMVS_MODULE_RESULT_INFO_LIST_EX_Data data)
-            {
-                OnModuleResultCallBack?.Invoke(data, true);
-                OnReportModuleStatusCallBack?.Invoke(data.nModuleID, (int)data.nStatus);
-            }
-
-            internal static IMVS_MODULE_RESULT_INFO_LIST_EX_Data ToData(IMVS_MODULE_RESULT_INFO_LIST_EX record)
-            {
-                var results = record.results ?? new List<IMVS_MODULE_RESULT_INFO_EX_Data>();
-                return new IMVS_MODULE_RESULT_INFO_LIST_EX_Data
-                {
-                    nModuleID = record.nModuleID,
-                    nCycleID = record.nCycleID,
-                    nExecuteCount = record.nExecuteCount,
-                    nStatus = record.nStatus,
-                    nErrorCode = record.nErrorCode,
-                    nResultNum = results.Count,
-                    pInfo = results.ToList(),
-                };
-            }
-
-            /// <summary>The newest result of a module, or null when it has none yet.</summary>
-            public IMVS_MODULE_RESULT_INFO_LIST_EX? QueryModuleOneResult(uint nModuleId, bool bNewest = true)
-            {
-                var module = Host.Get(nModuleId);
-                lock (Host.Sync)
-                {
-                    var own = module.History.Where(p => p.nModuleID == nModuleId);
-                    return own.Any() ? own.First() : (IMVS_MODULE_RESULT_INFO_LIST_EX?)null;
-                }
-            }
-
-            /// <summary>The result parameters of a result record.</summary>
-            public IMVS_MODULE_RESULT_INFO_LIST_EX_Data PreProData(IMVS_MODULE_RESULT_INFO_LIST_EX stResult)
-            {
-                return ToData(stResult);
-            }
-
-            /// <summary>Results of a module and of the modules inside it, newest first, from nStartIndex on.</summary>
-            public IMVS_QUERY_MODULE_RES_INFO_LIST? QueryModuleHistoryResult(uint nModuleId, int nStartIndex, uint nSize, bool bWithChildren = true, bool bNewestFirst = true)
-            {
-                var module = Host.Get(nModuleId);
-                lock (Host.Sync)
-                {
-                    var list = module.History.Skip(Math.Max(nStartIndex, 0)).Take((int)nSize).ToArray();
-                    if (!bNewestFirst) Array.Reverse(list);
-                    return new IMVS_QUERY_MODULE_RES_INFO_LIST { nNum = list.Length, pastModuResultList = list };
-                }
-            }
-
-            /// <summary>Runs one module on its own.</summary>
-            public void SyncSelfRun(uint nModuleId)
-            {
-                Host.Run(nModuleId, true);
-            }
-
-            public IMVS_NODE_TREE_INFO? GetFirstLayerModuleTree(uint nObjectId, uint nObjectType)
-            {
-                return ServerSDKManager.serverSDKManager.mProcessManager.GetFirstLayerModuleTree(nObjectId, nObjectType);
-            }
-
-            public void EnableModule(uint nModuleId, uint nEnable)
-            {
-                var module = Host.Get(nModuleId);
-                lock (Host.Sync)
-                {
-                    module.Enabled = nEnable != 0;
-                }
-            }
-
-            public IMVS_MODULE_ENABLE_STATE_LIST? GetMultiModuEnableState(IMVS_MODULE_ID_LIST stModuleList)
-            {
-                var states = new List<IMVS_MODULE_ENABLE_STATE>();
-                for (int i = 0; i < stModuleList.nNum; i++)
-                {
-                    var module = Host.Get(stModuleList.anModuleId[i]);
-                    states.Add(new IMVS_MODULE_ENABLE_STATE { nModuleId = module.Id, nEnable = module.Enabled ? 1u : 0u });
-                }
-                return new IMVS_MODULE_ENABLE_STATE_LIST { nNum = states.Count, astModuState = states.ToArray() };
-            }
-
-            public void SyncExportGroupModule(uint nGroupId, int nLevel, string strPath, string strPassword)
-            {
-                OnExportGroupBeginCallBack?.Invoke(nGroupId, 0);
-                Host.Export(nGroupId, strPath, strPassword);
-                OnExportGroupProcessCallBack?.Invoke(nGroupId, 100);
-                OnExportGroupEndCallBack?.Invoke(nGroupId, 0);
-            }
-
-            public void DeleteGroupModule(uint nGroupId)
-            {
-                Host.Get(nGroupId);
-                Host.Remove(nGroupId);
-            }
-
-            /// <summary>The IO list of a group (inputs and outputs given by name and value type).</summary>
-            public void SetGroupIO(IMVS_GROUP_IO_INFO_LIST stGroupIo)
-            {
-                var group = Host.Get(stGroupIo.nGroupId);
-                lock (Host.Sync)
-                {
-                    group.GroupInputs = stGroupIo.stGroupInput.Take((int)stGroupIo.nInputNum)
-                        .Select(p => Host.ValueIo(StringUtil.UTF8GetString(p.strParamName), Host.IoTypeName(p.nValueType))).ToList();
-                    group.GroupOutputs = stGroupIo.stGroupOutput.Take((int)stGroupIo.nOutputNum)
-                        .Select(p => Host.ValueIo(StringUtil.UTF8GetString(p.strParamName), Host.IoTypeName(p.nValueType))).ToList();
-                }
-            }
-
-            public void SetModuInputIOInfo(uint nModuleId, IMVS_MODULE_IO_INFO_LIST stIoList)
-            {
-                var module = Host.Get(nModuleId);
-                var list = Host.ReadIoList(stIoList.pstModuIoInfo, stIoList.nNum);
-                lock (Host.Sync)
-                {
-                    module.InputIo = list;
-                }
-            }
-
-            public void SetModuOutputIOInfo(uint nModuleId, IMVS_MODULE_IO_INFO_LIST stIoList)
-            {
-                var module = Host.Get(nModuleId);
-                var list = Host.ReadIoList(stIoList.pstModuIoInfo, stIoList.nNum);
-                lock (Host.Sync)
-                {
-                    module.OutputIo = list;
-                }
-            }
-
-            public void SetModuleParamBinding(IMVS_BIND_MODULE_PARAM_INFO_LIST stBindList)
-            {
-                for (int i = 0; i < stBindList.nNum; i++)
-                {
-                    var bind = stBindList.astBindModuVarList[i];
-                    var module = Host.Get(bind.nModuleId);
-                    string name = StringUtil.UTF8GetString(bind.strParamName);
-                    lock (Host.Sync)
-                    {
-                        module.Bindings.RemoveAll(p => StringUtil.UTF8GetString(p.strParamName) == name);
-                        module.Bindings.Add(bind);
-                    }
-                }
-            }
-
-            public IMVS_GET_BIND_MODULE_PARAM_INFO_LIST? GetModuleParamBindingList(uint nModuleId, int nStartIndex, int nCount)
-            {
-                var module = Host.Get(nModuleId);
-                lock (Host.Sync)
-                {
-                    var list = module.Bindings.Skip(Math.Max(nStartIndex, 0)).Take(nCount).ToArray();
-                    return new IMVS_GET_BIND_MODULE_PARAM_INFO_LIST { nTotalNum = module.Bindings.Count, nNum = list.Length, astBindModuVarList = list };
-                }
-            }
-
-            public void DelModuleParamBinding(IMVS_UNBIND_MODULE_PARAM_INFO_LIST stUnBindList)
-            {
-                for (int i = 0; i < stUnBindList.nNum; i++)
-                {
-                    var unbind = stUnBindList.astBindModuVarList[i];
-                    var module = Host.Get(unbind.nModuleId);
-                    string name = StringUtil.UTF8GetString(unbind.strParamName);
-                    lock (Host.Sync)
-                    {
-                        module.Bindings.RemoveAll(p => StringUtil.UTF8GetString(p.strParamName) == name);
-                    }
-                }
-            }
-
-            public int SetBinaryData(uint nModuleId, string strParamName, byte[] data, uint nTimeout)
-            {
-                Host.SetParam(nModuleId, strParamName, data);
-                return 0;
-            }
-
-            /// <summary>
-            /// Copies a binary parameter into memory that the caller frees with FreeHGlobal and
-            /// returns its length; 0 and no memory when the module has no such parameter.
-            /// </summary>
-            public int GetBinaryData(uint nModuleId, string strParamName, out IntPtr pData, uint nTimeout)
-            {
-                pData = IntPtr.Zero;
-                byte[] data = Host.GetParam(nModuleId, strParamName);
-                if (data == null || data.Length == 0) return 0;
-                pData = Marshal.AllocHGlobal(data.Length);
-                Marshal.Copy(data, 0, pData, data.Length);
-                return data.Length;
-            }
-
-            public void GetParamValue(uint nModuleId, string strParamName, ref string strValue, bool bWait)
-            {
-                byte[] data = Host.GetParam(nModuleId, strParamName);
-                if (data == null) throw new VmException(ErrorCodes.NoData, "No parameter " + strParamName);
-                strValue = Host.Text(data);
-            }
-
-            /// <summary>
-            /// The parameters of the listed modules whose name contains strKey (bFuzzy) or equals
-            /// it. The values stay valid until the next query.
-            /// </summary>
-            public IMVS_UIPARAM_INFO_LIST FuzzyQueryUIParamValue(IMVS_MODULE_ID_LIST stModuleList, string strKey, bool bFuzzy)
-            {
-                Host.FreeQueryBlocks();
-                var infos = new List<IMVS_UIPARAM_INFO>();
-                for (int i = 0; i < stModuleList.nNum; i++)
-                {
-                    HostModule module;
-                    lock (Host.Sync)
-                    {
-                        if (!Host.Modules.TryGetValue(stModuleList.anModuleId[i], out module)) continue;
-                    }
-                    List<KeyValuePair<string, byte[]>> found;
-                    lock (Host.Sync)
-                    {
-                        found = module.Params.Where(p => bFuzzy ? p.Key.Contains(strKey) : p.Key == strKey).ToList();
-                    }
-                    if (found.Count == 0) continue;
-                    infos.Add(new IMVS_UIPARAM_INFO
-                    {
-                        nObjectId = module.Id,
-                        nValNum = found.Count,
-                        astParamVal = found.Select(p => new IMVS_UIPARAM_VALUE
-                        {
-                            strParamName = StringUtil.UTF8GetFixLenBytes(p.Key, 256),
-                            nLen = (uint)p.Value.Length,
-                            pData = Host.KeepForQuery(p.Value),
-                        }).ToArray(),
-                    });
-                }
-                return new IMVS_UIPARAM_INFO_LIST { nNum = infos.Count, astUiParamInfo = infos.ToArray() };
-            }
-
-            /// <summary>Drops the parameters set on a module, so that it has its defaults again.</summary>
-            public void ResetModuleParam(uint nModuleId)
-            {
-                var module = Host.Get(nModuleId);
-                lock (Host.Sync)
-                {
-                    module.Params.Clear();
-                }
-            }
-
-            /// <summary>Copies the parameters and user data of one module to another.</summary>
-            public void CopyModuleParam(uint nSourceId, uint nTargetId)
-            {
-                var source = Host.Get(nSourceId);
-                var target = Host.Get(nTargetId);
-                lock (Host.Sync)
-                {
-                    target.Params = new Dictionary<string, byte[]>(source.Params);
-                    target.UserData = new Dictionary<string, byte[]>(source.UserData);
-                }
-            }
-        }
-
         public class ProcessManager
         {
             public event WorkStatusCallBack OnWorkStatusCallBack;
@@ -745,6 +480,295 @@ namespace VM.PlatformSDKCS
                     return bytes == null ? null : new ImageBaseData(bytes, (uint)bytes.Length, 0, 0, 0);
                 }
                 return null;
+            }
+        }
+    }
+
+    /// <summary>The server's module calls (ServerSDKManager.serverSDKManager.mModuleManager).</summary>
+    public class ModuleManager
+    {
+        private static Host Host
+        {
+            get { return ServerSDKManager.Host; }
+        }
+
+        public event ModuleResultCallBack OnModuleResultCallBack;
+        public event ServerStatusCallBack OnReportModuleStatusCallBack;
+        public event ServerStatusCallBack OnImportGroupBeginCallBack;
+        public event ServerStatusCallBack OnImportGroupProcessCallBack;
+        public event ServerDataCallBack OnImportGroupUiDataCallBack;
+        public event ServerStatusCallBack OnImportGroupEndCallBack;
+        public event ServerStatusCallBack OnExportGroupBeginCallBack;
+        public event ServerStatusCallBack OnExportGroupProcessCallBack;
+        public event ServerStatusCallBack OnExportGroupEndCallBack;
+
+        internal void RaiseModuleResult(IMVS_MODULE_RESULT_INFO_LIST_EX_Data data)
+        {
+            OnModuleResultCallBack?.Invoke(data, true);
+            OnReportModuleStatusCallBack?.Invoke(data.nModuleID, (int)data.nStatus);
+        }
+
+        internal static IMVS_MODULE_RESULT_INFO_LIST_EX_Data ToData(IMVS_MODULE_RESULT_INFO_LIST_EX record)
+        {
+            var results = record.results ?? new List<IMVS_MODULE_RESULT_INFO_EX_Data>();
+            return new IMVS_MODULE_RESULT_INFO_LIST_EX_Data
+            {
+                nModuleID = record.nModuleID,
+                nCycleID = record.nCycleID,
+                nExecuteCount = record.nExecuteCount,
+                nStatus = record.nStatus,
+                nErrorCode = record.nErrorCode,
+                nResultNum = results.Count,
+                pInfo = results.ToList(),
+            };
+        }
+
+        /// <summary>The newest result of a module, or null when it has none yet.</summary>
+        public IMVS_MODULE_RESULT_INFO_LIST_EX? QueryModuleOneResult(uint nModuleId, bool bNewest = true)
+        {
+            var module = Host.Get(nModuleId);
+            lock (Host.Sync)
+            {
+                var own = module.History.Where(p => p.nModuleID == nModuleId);
+                return own.Any() ? own.First() : (IMVS_MODULE_RESULT_INFO_LIST_EX?)null;
+            }
+        }
+
+        /// <summary>
+        /// The values of one result parameter, as the result record holds them: int[], float[],
+        /// IMVS_MODULE_STRING_VALUE_EX[] (strings and byte arrays) or IMVS_MODULE_CHUNK_VALUE_EX_Data[]
+        /// (images and point sets).
+        /// </summary>
+        public static object GetValueFromServer(IMVS_MODULE_RESULT_INFO_EX_Data info)
+        {
+            switch ((IMVS_MODULE_BASE_DATA_TYPE)info.nParamType)
+            {
+                case IMVS_MODULE_BASE_DATA_TYPE.IMVS_MODULE_BASE_DATA_TYPE_INT: return info.pIntValue;
+                case IMVS_MODULE_BASE_DATA_TYPE.IMVS_MODULE_BASE_DATA_TYPE_FLOAT: return info.pFloatValue;
+                case IMVS_MODULE_BASE_DATA_TYPE.IMVS_MODULE_BASE_DATA_TYPE_STRING: return info.pStringValue;
+                case IMVS_MODULE_BASE_DATA_TYPE.IMVS_MODULE_BASE_DATA_TYPE_BYTEARRAY: return info.pByteValue;
+                case IMVS_MODULE_BASE_DATA_TYPE.IMVS_MODULE_BASE_DATA_TYPE_IMAGE: return info.pImageValue;
+                default: return info.pChunkValue;
+            }
+        }
+
+        /// <summary>The result parameters of a result record.</summary>
+        public IMVS_MODULE_RESULT_INFO_LIST_EX_Data PreProData(IMVS_MODULE_RESULT_INFO_LIST_EX stResult)
+        {
+            return ToData(stResult);
+        }
+
+        /// <summary>Results of a module and of the modules inside it, newest first, from nStartIndex on.</summary>
+        public IMVS_QUERY_MODULE_RES_INFO_LIST? QueryModuleHistoryResult(uint nModuleId, int nStartIndex, uint nSize, bool bWithChildren = true, bool bNewestFirst = true)
+        {
+            var module = Host.Get(nModuleId);
+            lock (Host.Sync)
+            {
+                var list = module.History.Skip(Math.Max(nStartIndex, 0)).Take((int)nSize).ToArray();
+                if (!bNewestFirst) Array.Reverse(list);
+                return new IMVS_QUERY_MODULE_RES_INFO_LIST { nNum = list.Length, pastModuResultList = list };
+            }
+        }
+
+        /// <summary>Runs one module on its own.</summary>
+        public void SyncSelfRun(uint nModuleId)
+        {
+            Host.Run(nModuleId, true);
+        }
+
+        public IMVS_NODE_TREE_INFO? GetFirstLayerModuleTree(uint nObjectId, uint nObjectType)
+        {
+            return ServerSDKManager.serverSDKManager.mProcessManager.GetFirstLayerModuleTree(nObjectId, nObjectType);
+        }
+
+        public void EnableModule(uint nModuleId, uint nEnable)
+        {
+            var module = Host.Get(nModuleId);
+            lock (Host.Sync)
+            {
+                module.Enabled = nEnable != 0;
+            }
+        }
+
+        public IMVS_MODULE_ENABLE_STATE_LIST? GetMultiModuEnableState(IMVS_MODULE_ID_LIST stModuleList)
+        {
+            var states = new List<IMVS_MODULE_ENABLE_STATE>();
+            for (int i = 0; i < stModuleList.nNum; i++)
+            {
+                var module = Host.Get(stModuleList.anModuleId[i]);
+                states.Add(new IMVS_MODULE_ENABLE_STATE { nModuleId = module.Id, nEnable = module.Enabled ? 1u : 0u });
+            }
+            return new IMVS_MODULE_ENABLE_STATE_LIST { nNum = states.Count, astModuState = states.ToArray() };
+        }
+
+        public void SyncExportGroupModule(uint nGroupId, int nLevel, string strPath, string strPassword)
+        {
+            OnExportGroupBeginCallBack?.Invoke(nGroupId, 0);
+            Host.Export(nGroupId, strPath, strPassword);
+            OnExportGroupProcessCallBack?.Invoke(nGroupId, 100);
+            OnExportGroupEndCallBack?.Invoke(nGroupId, 0);
+        }
+
+        public void DeleteGroupModule(uint nGroupId)
+        {
+            Host.Get(nGroupId);
+            Host.Remove(nGroupId);
+        }
+
+        /// <summary>The IO list of a group (inputs and outputs given by name and value type).</summary>
+        public void SetGroupIO(IMVS_GROUP_IO_INFO_LIST stGroupIo)
+        {
+            var group = Host.Get(stGroupIo.nGroupId);
+            lock (Host.Sync)
+            {
+                group.GroupInputs = stGroupIo.stGroupInput.Take((int)stGroupIo.nInputNum)
+                    .Select(p => Host.ValueIo(StringUtil.UTF8GetString(p.strParamName), Host.IoTypeName(p.nValueType))).ToList();
+                group.GroupOutputs = stGroupIo.stGroupOutput.Take((int)stGroupIo.nOutputNum)
+                    .Select(p => Host.ValueIo(StringUtil.UTF8GetString(p.strParamName), Host.IoTypeName(p.nValueType))).ToList();
+            }
+        }
+
+        public void SetModuInputIOInfo(uint nModuleId, IMVS_MODULE_IO_INFO_LIST stIoList)
+        {
+            var module = Host.Get(nModuleId);
+            var list = Host.ReadIoList(stIoList.pstModuIoInfo, stIoList.nNum);
+            lock (Host.Sync)
+            {
+                module.InputIo = list;
+            }
+        }
+
+        public void SetModuOutputIOInfo(uint nModuleId, IMVS_MODULE_IO_INFO_LIST stIoList)
+        {
+            var module = Host.Get(nModuleId);
+            var list = Host.ReadIoList(stIoList.pstModuIoInfo, stIoList.nNum);
+            lock (Host.Sync)
+            {
+                module.OutputIo = list;
+            }
+        }
+
+        public void SetModuleParamBinding(IMVS_BIND_MODULE_PARAM_INFO_LIST stBindList)
+        {
+            for (int i = 0; i < stBindList.nNum; i++)
+            {
+                var bind = stBindList.astBindModuVarList[i];
+                var module = Host.Get(bind.nModuleId);
+                string name = StringUtil.UTF8GetString(bind.strParamName);
+                lock (Host.Sync)
+                {
+                    module.Bindings.RemoveAll(p => StringUtil.UTF8GetString(p.strParamName) == name);
+                    module.Bindings.Add(bind);
+                }
+            }
+        }
+
+        public IMVS_GET_BIND_MODULE_PARAM_INFO_LIST? GetModuleParamBindingList(uint nModuleId, int nStartIndex, int nCount)
+        {
+            var module = Host.Get(nModuleId);
+            lock (Host.Sync)
+            {
+                var list = module.Bindings.Skip(Math.Max(nStartIndex, 0)).Take(nCount).ToArray();
+                return new IMVS_GET_BIND_MODULE_PARAM_INFO_LIST { nTotalNum = module.Bindings.Count, nNum = list.Length, astBindModuVarList = list };
+            }
+        }
+
+        public void DelModuleParamBinding(IMVS_UNBIND_MODULE_PARAM_INFO_LIST stUnBindList)
+        {
+            for (int i = 0; i < stUnBindList.nNum; i++)
+            {
+                var unbind = stUnBindList.astBindModuVarList[i];
+                var module = Host.Get(unbind.nModuleId);
+                string name = StringUtil.UTF8GetString(unbind.strParamName);
+                lock (Host.Sync)
+                {
+                    module.Bindings.RemoveAll(p => StringUtil.UTF8GetString(p.strParamName) == name);
+                }
+            }
+        }
+
+        public int SetBinaryData(uint nModuleId, string strParamName, byte[] data, uint nTimeout)
+        {
+            Host.SetParam(nModuleId, strParamName, data);
+            return 0;
+        }
+
+        /// <summary>
+        /// Copies a binary parameter into memory that the caller frees with FreeHGlobal and
+        /// returns its length; 0 and no memory when the module has no such parameter.
+        /// </summary>
+        public int GetBinaryData(uint nModuleId, string strParamName, out IntPtr pData, uint nTimeout)
+        {
+            pData = IntPtr.Zero;
+            byte[] data = Host.GetParam(nModuleId, strParamName);
+            if (data == null || data.Length == 0) return 0;
+            pData = Marshal.AllocHGlobal(data.Length);
+            Marshal.Copy(data, 0, pData, data.Length);
+            return data.Length;
+        }
+
+        public void GetParamValue(uint nModuleId, string strParamName, ref string strValue, bool bWait)
+        {
+            byte[] data = Host.GetParam(nModuleId, strParamName);
+            if (data == null) throw new VmException(ErrorCodes.NoData, "No parameter " + strParamName);
+            strValue = Host.Text(data);
+        }
+
+        /// <summary>
+        /// The parameters of the listed modules whose name contains strKey (bFuzzy) or equals
+        /// it. The values stay valid until the next query.
+        /// </summary>
+        public IMVS_UIPARAM_INFO_LIST FuzzyQueryUIParamValue(IMVS_MODULE_ID_LIST stModuleList, string strKey, bool bFuzzy)
+        {
+            Host.FreeQueryBlocks();
+            var infos = new List<IMVS_UIPARAM_INFO>();
+            for (int i = 0; i < stModuleList.nNum; i++)
+            {
+                HostModule module;
+                lock (Host.Sync)
+                {
+                    if (!Host.Modules.TryGetValue(stModuleList.anModuleId[i], out module)) continue;
+                }
+                List<KeyValuePair<string, byte[]>> found;
+                lock (Host.Sync)
+                {
+                    found = module.Params.Where(p => bFuzzy ? p.Key.Contains(strKey) : p.Key == strKey).ToList();
+                }
+                if (found.Count == 0) continue;
+                infos.Add(new IMVS_UIPARAM_INFO
+                {
+                    nObjectId = module.Id,
+                    nValNum = found.Count,
+                    astParamVal = found.Select(p => new IMVS_UIPARAM_VALUE
+                    {
+                        strParamName = StringUtil.UTF8GetFixLenBytes(p.Key, 256),
+                        nLen = (uint)p.Value.Length,
+                        pData = Host.KeepForQuery(p.Value),
+                    }).ToArray(),
+                });
+            }
+            return new IMVS_UIPARAM_INFO_LIST { nNum = infos.Count, astUiParamInfo = infos.ToArray() };
+        }
+
+        /// <summary>Drops the parameters set on a module, so that it has its defaults again.</summary>
+        public void ResetModuleParam(uint nModuleId)
+        {
+            var module = Host.Get(nModuleId);
+            lock (Host.Sync)
+            {
+                module.Params.Clear();
+            }
+        }
+
+        /// <summary>Copies the parameters and user data of one module to another.</summary>
+        public void CopyModuleParam(uint nSourceId, uint nTargetId)
+        {
+            var source = Host.Get(nSourceId);
+            var target = Host.Get(nTargetId);
+            lock (Host.Sync)
+            {
+                target.Params = new Dictionary<string, byte[]>(source.Params);
+                target.UserData = new Dictionary<string, byte[]>(source.UserData);
             }
         }
     }
