@@ -132,15 +132,15 @@ namespace Apps.Log
         }
 
         /// <summary>
-        /// The deviceName parameter hides the static field of the same name, so the field is never
-        /// set here. All five named loggers must already be configured with a FileAppender as their
+        /// The device name is also kept in the static deviceName field, which the log viewer
+        /// reads. All five named loggers must already be configured with a FileAppender as their
         /// first appender.
         /// </summary>
         public static void ReinitializeLoggers(string deviceName)
         {
             // BaseDirectory normally ends with a separator. For device "A" this gives <base>log\A,
             // and every file goes under it.
-            string path = AppDomain.CurrentDomain.BaseDirectory + "log\\" + deviceName;
+            string path = AppDomain.CurrentDomain.BaseDirectory + "log\\" + (LogHelper.deviceName = deviceName);
             var pmPath = path + @"\UI";
             var uiPath = path + @"\FrontendUI";
             var modulePath = path + @"\ModuleUI";

@@ -1,8 +1,10 @@
 using Apps.XmlUI.ParamTabControl;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using VM.Controls;
 
 namespace Apps.XmlUI.ParamTabControl
@@ -51,5 +53,54 @@ namespace Apps.XmlUI.ParamTabControl
         }
         #endregion
 
+        /// <summary>
+        /// Builds the item template from the field views: one row per item, one element per
+        /// field, of the same kinds DataGridControl makes columns of ("text", "textbox",
+        /// "checkbox", "combox"), bound to BindNameA and as wide as a numeric WidthA. Fields of any
+        /// other kind get no element.
+        /// </summary>
+        private void SetTemple(ObservableCollection<object> views)
+        {
+            FrameworkElementFactory row = new FrameworkElementFactory(typeof(StackPanel));
+            row.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            foreach (dynamic item in views)
+            {
+                FrameworkElementFactory element;
+                DependencyProperty property;
+                switch (((string)item.ElementTypeA).ToLower())
+                {
+                    case "text":
+                        element = new FrameworkElementFactory(typeof(TextBlock));
+                        property = TextBlock.TextProperty;
+                        break;
+                    case "textbox":
+                        element = new FrameworkElementFactory(typeof(TextBox));
+                        property = TextBox.TextProperty;
+                        break;
+                    case "checkbox":
+                        element = new FrameworkElementFactory(typeof(CheckBox));
+                        property = CheckBox.IsCheckedProperty;
+                        break;
+                    case "combox":
+                        element = new FrameworkElementFactory(typeof(ComboBox));
+                        List<string> enumList = new List<string>();
+                        foreach (var entry in item.EnumEntrysA)
+                        {
+                            enumList.Add(entry.Name);
+                        }
+                        element.SetValue(ComboBox.ItemsSourceProperty, enumList);
+                        property = ComboBox.SelectedValueProperty;
+                        break;
+                    default:
+                        continue;
+                }
+                double width;
+                if (double.TryParse((string)item.WidthA, out width))
+                    element.SetValue(FrameworkElement.WidthProperty, width);
+                element.SetBinding(property, new Binding((string)item.BindNameA));
+                row.AppendChild(element);
+            }
+            ItemTemplate = new DataTemplate { VisualTree = row };
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Controls;
+using LanvoTo.ListView;
 
 namespace Apps.XmlUI.ParamTabControl
 {

@@ -8,6 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using LanvoTo.ListView;
 
 namespace Apps.XmlUI.ParamTabControl
 {

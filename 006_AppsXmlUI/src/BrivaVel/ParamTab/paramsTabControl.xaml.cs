@@ -7,7 +7,6 @@ using VM.Core;
 using VM.PlatformSDKCS;
 using System.ComponentModel;
 
-using VM.PlatformSDKCS.UIPlatformSDK;
 
 namespace BrivaVel.ParamTab
 {

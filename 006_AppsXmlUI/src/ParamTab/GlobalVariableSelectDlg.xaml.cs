@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Apps.Localization;
 using Apps.XmlParser.ParamTab;
-using Dorderix.Util;
 using VM.Controls;
 using VM.Core;
 using VM.PlatformSDKCS;
@@ -409,6 +408,8 @@ namespace Apps.XmlUI.ParamTab
                             }
                             iIndex++;
                         }
+                        if (stGlobalVarInfo.nNum <= 0)
+                            break;
                         if (iIndex < stGlobalVarInfo.nTotalNum)
                         {
                             try
@@ -423,6 +424,7 @@ namespace Apps.XmlUI.ParamTab
                                 DorderixMessageBox.Show(AppLocalizationService.GetLang("Lang_GlobalVariableGetModuleListERR"),
                                     MessageIcons.Warning);
                                 this.Close();
+                                return;
                             }
                         }
                     }
