@@ -30,6 +30,17 @@ namespace Dorderix.Util
             return result;
         }
 
+        /// <summary>
+        /// 字符串转定长 UTF-8 字节数组，不足补 0，超长截断
+        /// </summary>
+        public static byte[] UTF8GetFixLenBytes(string str, int len)
+        {
+            byte[] data = Encoding.UTF8.GetBytes(str ?? string.Empty);
+            byte[] result = new byte[len];
+            Array.Copy(data, result, Math.Min(data.Length, len));
+            return result;
+        }
+
         public static int ParseInt(string str)
         {
             return IsHex(str) ? Convert.ToInt32(Hex(str), 16) : int.Parse(str);
