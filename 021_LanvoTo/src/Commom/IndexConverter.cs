@@ -5,6 +5,8 @@ using System.Windows.Data;
 
 namespace LanvoTo.Commom
 {
+    using ListView = System.Windows.Controls.ListView;
+
     /// <summary>
     /// Shows a ListView row's position plus an offset given in the converter parameter. For
     /// example, parameter "1" makes the rows 1-based.

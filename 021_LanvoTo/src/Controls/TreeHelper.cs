@@ -28,6 +28,14 @@ namespace LanvoTo.Controls
             // 递归向上寻找
             return (TryFindParent<T>(parentObject));
         }
+        /// <summary>
+        /// The nearest ancestor of type T, or null.
+        /// </summary>
+        public static T GetParentObject<T>(this DependencyObject child) where T : DependencyObject
+        {
+            return child.TryFindParent<T>();
+        }
+
 
         /// <summary>
         /// Checks the content element's parent first, then the logical Parent, then the visual

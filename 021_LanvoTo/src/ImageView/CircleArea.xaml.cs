@@ -1,4 +1,3 @@
-using LanvoTo.Controls.ImageView;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,9 +1,9 @@
+using Apps.Interface;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using LanvoTo.DorderixRoiFilter;
 
 namespace LanvoTo.ImageView
 {

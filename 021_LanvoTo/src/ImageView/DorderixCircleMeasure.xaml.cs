@@ -1,3 +1,4 @@
+using Apps.Interface;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

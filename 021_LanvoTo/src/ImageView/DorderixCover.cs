@@ -1,5 +1,6 @@
 namespace LanvoTo.ImageView
 {
+    using Apps.Interface;
     using Apps.Localization;
     using System;
     using System.Collections.Generic;
@@ -13,7 +14,6 @@ namespace LanvoTo.ImageView
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Shapes;
-    using VM.PlatformSDKCS;
 
     public partial class DorderixCover : DorderixROIBase, RectangleRoi, IDisposable
     {

@@ -1,5 +1,6 @@
 namespace LanvoTo.ImageView
 {
+    using Apps.Interface;
     using System;
     using System.Collections.Generic;
     using System.Windows;
@@ -8,7 +9,6 @@ namespace LanvoTo.ImageView
     using System.Windows.Media;
     using System.Windows.Shapes;
     using System.Windows.Threading;
-    using VMControls.ImageViewNSpace.ImageView.Controls;
     public partial class DorderixCoverCircle : DorderixROIBase, RectangleRoi, IDisposable
     {
         public delegate void SizeChange(object Param);

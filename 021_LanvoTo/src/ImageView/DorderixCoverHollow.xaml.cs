@@ -1,3 +1,4 @@
+using Apps.Interface;
 using LanvoTo.ImageView;
 using System;
 using System.Collections.Generic;

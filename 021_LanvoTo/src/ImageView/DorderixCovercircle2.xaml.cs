@@ -1,3 +1,4 @@
+using Apps.Interface;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -7,12 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using WPFImageViewer.Utility;
-using VM.Core;
-using VM.ROI;
-using ImageViewROI;
-using Parameters;
-using DebugWindow;
 
 namespace LanvoTo.ImageView
 {

@@ -16,21 +16,13 @@ using Apps.Interface;
 using Apps.Log;
 using Apps.Localization;
 using LanvoTo.Controls;
+using VMBaseControls.Base.ImageView.Shape;
 using Line = System.Windows.Shapes.Line;
-using VM.ExternalCall;
-using LanvoTo.Helper;
-using LanvoTo.Helper.Domain;
-using VM.PlatformSDKCS.RenderSDK;
-using VM.Util.DORDERIXRobot;
-using VMControls.Interface;
-using VMPlatform.RunControl;
+using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Thickness = System.Windows.Thickness;
 using Apps.Data;
 using System.Windows.Markup;
-using VM.PlatformSDKCS.RenderSDK.RenderBasic;
-using VM.PlatformSDKCS.RenderSDK.GraphicBase;
-using Apps.Data.ImageFormat;
 
 namespace LanvoTo.ImageView
 {

@@ -1,10 +1,8 @@
 namespace LanvoTo.ImageView
 {
-    using DorderixImageView;
-    using Apps.Blls.RenderDataManager;
+    using Apps.Interface;
     using Apps.Data;
     using Apps.Data.Common;
-    using Apps.Interface.Config;
     using Apps.Localization;
     using Microsoft.Win32;
     using System;
@@ -24,12 +22,11 @@ namespace LanvoTo.ImageView
     using System.IO;
     using VM.Controls;
     using Mvvm.Commands;
-    using Apps.Data.ROIShapes;
+    using DelegateCommand = Mvvm.Commands.DelegateCommand;
     using VM.Utility;
     using VMControls.RenderInterface;
 	using System.Windows.Automation.Peers;
 	using System.ComponentModel;
-    using VM.Controls.ToolWindow;
     
     
 	public delegate void SubstituteDrawRoi(IRoi r);
@@ -82,7 +79,7 @@ namespace LanvoTo.ImageView
         /// </summary>
         private void sImage_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (PrepareRoiType != RoiUIType.None)
+            if (PrepareRoiType != RoiUIType.Default)
             {
                 if (OnDrawRoi_RightMouseUpChange != null)
                     OnDrawRoi_RightMouseUpChange(sender, e);
@@ -96,7 +93,7 @@ namespace LanvoTo.ImageView
 			{
 				item.mouseLBUp(sender,e);
 			}
-			if (PrepareRoiType != RoiUIType.None)
+			if (PrepareRoiType != RoiUIType.Default)
             {
                 if (OnDrawRoi_MouseUpChange != null)
                     OnDrawRoi_MouseUpChange(sender, e);
@@ -134,7 +131,7 @@ namespace LanvoTo.ImageView
             {
                 item.mouseLBDown(sender, e);
             }
-            if (PrepareRoiType != RoiUIType.None)
+            if (PrepareRoiType != RoiUIType.Default)
             {
                 // While a region type is armed, the left button draws instead of panning.
                 isDragging = false;
@@ -295,7 +292,7 @@ namespace LanvoTo.ImageView
 				item.viewbox_MouseMove(sender, e);
 			}
 			
-            if (PrepareRoiType != RoiUIType.None)
+            if (PrepareRoiType != RoiUIType.Default)
             {
                 if (OnDrawRoi_MouseMoveChange != null)
                     OnDrawRoi_MouseMoveChange(sender, e);
@@ -839,7 +836,7 @@ namespace LanvoTo.ImageView
                         {
                             // Saves the image together with the shape data in ShapeDataList.
                             // SaveImage below saves the raw image only.
-                            ImageSaveOpenCvHelper.SaveRoiImageSyn(bmpSaveDialog.FileName, imageData, roiDir);
+                            ImageSaveOpenCvHelper.SaveRoiImageSyn(bmpSaveDialog.FileName, imageData, roiDir, null);
                         }
                     }
             }
@@ -867,8 +864,9 @@ namespace LanvoTo.ImageView
         {
             if (!PastCopyEnable)
                 return;
-            // Pasting needs an armed region type or multi-region mode, on top of PastCopyEnable.
-            if ((ROITypeUI != RoiUIType.None)|| IsMulRolModule)
+            // Pasting is off for circular-defect regions unless in multi-region mode, on top of
+            // PastCopyEnable.
+            if ((ROITypeUI != ROITypeUIEnum.CirDefect)|| IsMulRolModule)
             {
                 if (OnPast != null)
                 {

@@ -12,18 +12,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interactivity;
 using System.Windows.Media;
-using LanvoTo.Resources;
 using Apps.Data;
 using Apps.Interface;
 using Apps.Log;
-using Apps.PcUI;
 using Apps.Localization;
 using Microsoft.Win32;
-using Apps.Data.ImageProcess;
-using ImageExtensionMethods;
-using VM.PlatformSDKCS;
-using ImageConvert = LanvoTo.ImageView.ImageConvert;
-using VmUtility;
 using Point = System.Windows.Point;
 
 namespace LanvoTo.ImageView

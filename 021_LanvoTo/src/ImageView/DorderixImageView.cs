@@ -1,5 +1,5 @@
+using Apps.Interface;
 using Apps.Localization;
-using LanvoTo.ImageView.RoiControl;
 using Mvvm;
 using System;
 using System.Collections;
@@ -8,14 +8,12 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using VM.Core;
 using VM.Utility;
 using Size = System.Windows.Size;
 using SizeConverter = System.Windows.SizeConverter;
-using static LanvoTo.ImageView.RoiControl.DorderixDoubleCover;
+using static LanvoTo.ImageView.DorderixDoubleCover;
 using LanvoTo.ImageView;
 using Window = System.Windows.Window;
-using Apps.Log.NetCore;
 
 namespace LanvoTo.ImageView
 {

@@ -17,7 +17,7 @@ namespace LanvoTo.ImageView
     using System.Windows.Interactivity;
     using Apps.Data;
     using Apps.Interface;
-    using VmBasicFunc.Controls.RoiInterface;
+    using VMControls.RenderInterface;
     using System.Drawing;
 
     /// <summary>
@@ -853,7 +853,7 @@ namespace LanvoTo.ImageView
             get { return _MaxPolygonPointNum; }
             set
             {
-                if (_MaxPolygonPointNum > 2)
+                if (value > 2)
                     _MaxPolygonPointNum = value;
                 else
                     throw new Exception("Param Error");

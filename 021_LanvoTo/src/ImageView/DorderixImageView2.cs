@@ -1,6 +1,5 @@
 using Apps.Data;
 using Apps.Interface;
-using LanvoTo.PopWindow;
 using Mvvm.Commands;
 using System;
 using System.Collections;

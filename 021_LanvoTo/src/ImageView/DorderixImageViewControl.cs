@@ -1,3 +1,4 @@
+using Apps.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,22 +12,10 @@ using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using System.Windows.Interactivity;//鼠标事件以及配置文件属性所需要的命名
 using System.Globalization;
-using VM.Xml;
 using System.Xml.Linq;
 using System.Windows.Controls.Primitives;
-using CommHelper;
 
-using VM.Mvvm.TypeConvert;
-using DorderixMvvm.View;
-using Talrenor.RenderInterface.WPF.ImageView;
 using Apps.Localization;
-using LanvoTo.ImageView.ImageView;
-using LanvoTo.PropertyUI.View;
-using LanvoTo.PropertyUI.ViewModel.CCDServicesViewModel;
-using DorderixMvvm;
-using DorderixMvvm.ViewModel;
-using DorderixMvvm.VMBase;
-using VM.Drawing;
 
 namespace LanvoTo.ImageView
 {

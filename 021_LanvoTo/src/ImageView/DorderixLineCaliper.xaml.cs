@@ -1,7 +1,6 @@
+using Apps.Interface;
 using Apps.Data;
-using Apps.Model;
 using LanvoTo.ImageView;
-using LanvoTo.Models;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,7 +1,7 @@
-using Apps.Data .ToolInterface;
+using Apps.Data;
 using Apps.Interface;
+using VMControls.RenderInterface;
 using LanvoTo.ImageView;
-using LanvoTo.ImageView.Common;
 using Mvvm.Commands;
 using System;
 using System.Collections;
@@ -19,14 +19,11 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using VM.PlatformSDKCS;
 using Color = System.Windows.Media.Color;
 using Size= System.Windows.Size;
 using System.Windows.Controls.Primitives;
-using LanvoTo.ImageView.Status;
 using VM.Utility;
 using LanvoTo.Common;
-using LanvoTo.Event;
 namespace LanvoTo.ImageView
 {
     public partial class DorderixImageView : UserControl, INotifyPropertyChanged,IRoiOwner

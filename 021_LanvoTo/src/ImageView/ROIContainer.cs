@@ -1,5 +1,6 @@
+using Apps.Interface;
+using LanvoTo.Controls;
 using Apps.Data;
-using LanvoTo.ImageView.Adorner;
 using System;
 using System.Collections;
 using System.Collections.Generic;

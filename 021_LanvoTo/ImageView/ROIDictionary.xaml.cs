@@ -1,0 +1,32 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace LanvoTo.ImageView
+{
+    /// <summary>
+    /// ROIDictionary.xaml: the vertex menu hands its commands to the polyline editor whose handle
+    /// was right-clicked.
+    /// </summary>
+    public partial class ROIDictionary : ResourceDictionary
+    {
+        public ROIDictionary()
+        {
+            InitializeComponent();
+        }
+
+        private static DorderixPath PathOf(object sender)
+        {
+            DependencyObject target = ((sender as MenuItem)?.Parent as ContextMenu)?.PlacementTarget;
+            while (target != null && !(target is SquareArea))
+                target = VisualTreeHelper.GetParent(target);
+            return (target as SquareArea)?.Container as DorderixPath;
+        }
+
+        private void DeletePoint_Click(object sender, RoutedEventArgs e) => PathOf(sender)?.DeletePoint();
+
+        private void InsertPoint_Click(object sender, RoutedEventArgs e) => PathOf(sender)?.InsertPoint();
+
+        private void CloseTraj_Click(object sender, RoutedEventArgs e) => PathOf(sender)?.CloseTraj();
+    }
+}

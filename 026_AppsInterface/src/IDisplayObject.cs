@@ -1,0 +1,7 @@
+namespace Apps.Interface
+{
+    /// <summary>A result-display object.</summary>
+    public interface IDisplayObject
+    {
+    }
+}
