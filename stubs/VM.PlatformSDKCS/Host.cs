@@ -336,7 +336,7 @@ namespace VM.PlatformSDKCS
         // ---- running ----
 
         /// <summary>
-        /// Runs a process (or group) once: each enabled module takes its bound parameters, then
+        /// Runs a process, group or module once: each enabled module inside takes its bound parameters, then
         /// turns the inputs it holds into a result; the process result carries its own inputs and
         /// the outputs subscribed to it. Every result goes into the history of the module and of
         /// the sets above it, and is reported through the module result callback.
@@ -352,15 +352,8 @@ namespace VM.PlatformSDKCS
             }
             ServerSDKManager.serverSDKManager.mProcessManager.RaiseWorkStatus(id, 1, count);
             ServerSDKManager.serverSDKManager.mProcessManager.RaiseExecuteStatus(id, 1);
-            if (selfExecute || !IsProcess(id) && Children(id).Count() == 0)
-            {
-                Produce(root, id, count, selfExecute);
-            }
-            else
-            {
-                RunChildren(root, id, count);
-                Produce(root, id, count, false);
-            }
+            RunChildren(root, id, count);
+            Produce(root, id, count, selfExecute);
             ApplyGlobalBindings();
             ServerSDKManager.serverSDKManager.mProcessManager.RaiseExecuteStatus(id, 0);
             ServerSDKManager.serverSDKManager.mProcessManager.RaiseWorkStatus(id, 0, count);

@@ -125,10 +125,10 @@ namespace VM.PlatformSDKCS
                 Host.Stop(nProcessId);
             }
 
-            public void SetContinousRunInterval(uint nProcessId, int nInterval)
+            public void SetContinousRunInterval(uint nProcessId, uint nInterval)
             {
                 var process = Host.Get(nProcessId);
-                process.RunInterval = nInterval;
+                process.RunInterval = (int)Math.Min(nInterval, int.MaxValue);
             }
 
             public void GetProcedureShieldGlobalCtrl(uint nProcessId, ref uint bShield)
@@ -191,11 +191,11 @@ namespace VM.PlatformSDKCS
             }
 
             /// <summary>Runs the process once and waits for it, at most nTimeout ms.</summary>
-            public void SyncExecuteOnceP2P(uint nProcessId, int nTimeout)
+            public void SyncExecuteOnceP2P(uint nProcessId, uint nTimeout)
             {
                 Host.Get(nProcessId);
                 var run = Task.Run(() => Host.Run(nProcessId, false));
-                if (!run.Wait(nTimeout < 0 ? -1 : nTimeout)) throw new VmException(ErrorCodes.Unknown, "Timeout");
+                if (!run.Wait(nTimeout > int.MaxValue ? -1 : (int)nTimeout)) throw new VmException(ErrorCodes.Unknown, "Timeout");
             }
 
             public void SyncExecuteOnceGetEx(uint nProcessId)
@@ -331,12 +331,12 @@ namespace VM.PlatformSDKCS
                 }
             }
 
-            public void SyncExportGroupModule(uint nGroupId, int nLevel, string strPath, string strPassword)
+            public void SyncExportGroupModule(uint nGroupId, uint nLevel, string strPath, string strPassword)
             {
                 ServerSDKManager.serverSDKManager.mModuleManager.SyncExportGroupModule(nGroupId, nLevel, strPath, strPassword);
             }
 
-            public void ExportGroup(uint nGroupId, int nLevel, string strPath, string strPassword)
+            public void ExportGroup(uint nGroupId, uint nLevel, string strPath, string strPassword)
             {
                 ServerSDKManager.serverSDKManager.mModuleManager.SyncExportGroupModule(nGroupId, nLevel, strPath, strPassword);
             }
@@ -601,7 +601,7 @@ namespace VM.PlatformSDKCS
             return new IMVS_MODULE_ENABLE_STATE_LIST { nNum = states.Count, astModuState = states.ToArray() };
         }
 
-        public void SyncExportGroupModule(uint nGroupId, int nLevel, string strPath, string strPassword)
+        public void SyncExportGroupModule(uint nGroupId, uint nLevel, string strPath, string strPassword)
         {
             OnExportGroupBeginCallBack?.Invoke(nGroupId, 0);
             Host.Export(nGroupId, strPath, strPassword);
