@@ -68,7 +68,6 @@ namespace VM.PlatformSDKCS
         public IoNode[] OutputIo;
         public List<IoNode> GroupInputs = new List<IoNode>();
         public List<IoNode> GroupOutputs = new List<IoNode>();
-        public IntPtr InputIoBlock = IntPtr.Zero;
         public List<IntPtr> InputIoBlocks = new List<IntPtr>();
         public List<IMVS_BIND_MODULE_PARAM_INFO> Bindings = new List<IMVS_BIND_MODULE_PARAM_INFO>();
         public IMVS_PROCEDURE_POLICY_INFO Policy;
@@ -273,7 +272,6 @@ namespace VM.PlatformSDKCS
                 Marshal.FreeHGlobal(block);
             }
             module.InputIoBlocks.Clear();
-            module.InputIoBlock = IntPtr.Zero;
         }
 
         /// <summary>Memory handed out by a query; freed at the next query of the same kind.</summary>

@@ -158,7 +158,6 @@ namespace VM.PlatformSDKCS
                     result = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IMVS_MODULE_IO_INFO_LIST)));
                     module.InputIoBlocks.Add(result);
                     Marshal.StructureToPtr(header, result, false);
-                    module.InputIoBlock = result;
                 }
             });
             pModuleIoInfo = result;
