@@ -23,7 +23,7 @@ namespace VM.PlatformSDKCS
     /// <summary>Begin (nWorkStatus 1) or end (0) of a run of a process, with its execute count.</summary>
     public delegate void WorkStatusCallBack(uint nProcessId, int nWorkStatus, uint nExecuteCount);
 
-    public partial class ServerSDKManager
+    public class ServerSDKManager
     {
         internal static readonly Host Host = new Host();
 
