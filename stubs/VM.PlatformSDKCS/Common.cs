@@ -125,14 +125,15 @@ namespace VM.PlatformSDKCS
         CONSTANT_OUTPUT_PARAM = 1,
     }
 
+    /// <summary>Value types of process and group IO; the numbers of VM.Core.DataType, which groups send.</summary>
     public enum MVALG_IO_TYPE
     {
         MVALG_IO_EX_VALUE_INT = 1,
         MVALG_IO_EX_VALUE_FLOAT = 2,
         MVALG_IO_EX_VALUE_STRING = 3,
-        MVALG_IO_EX_VALUE_IMAGE = 4,
+        MVALG_IO_EX_VALUE_BYTE = 4,
         MVALG_IO_EX_VALUE_POINTSET = 5,
-        MVALG_IO_EX_VALUE_BYTE = 6,
+        MVALG_IO_EX_VALUE_IMAGE = 7,
     }
 
     public enum MVALG_DATA_TYPE

@@ -559,7 +559,8 @@ namespace VM.PlatformSDKCS
         public struct IMVS_PROCEDURE_POLICY_INFO
         {
             public uint nProcessID;
-            public uint nThreadNum;
+            public int nThreadNum;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
             public byte[] chCpuCore;
         }
 
