@@ -238,7 +238,7 @@ namespace SaveImageCs
                                         // "moduleID-outputID:0", for example "12-3:0" for module
                                         // 12 and output 3.
                                         string status = module.ID.ToString() + "-" + outputId + ":0";
-                                        ((IUserBytesData)Params)["SetSaveStatus"] = Dorderix.Util.ByteUtil.GetBytes(status);
+                                        ((IUserBytesData)Params)["SetSaveStatus"] = VM.PlatformSDKCS.StringUtil.UTF8GetBytesPadZero(status);
                                     }
                                 }
                             }

@@ -199,7 +199,7 @@ namespace SaveImageCs
                 // The whole command string, "Add;" or "Remove;" followed by name:name,type;
                 // entries, is written in a single parameter set. A failure is only logged, so
                 // inputs already added or removed stay as they are.
-                node.Params["InputListInfo"] = StringUtil.UTF8GetBytesPadZero(sb.ToString());
+                ((IUserBytesData)node.Params)["InputListInfo"] = StringUtil.UTF8GetBytesPadZero(sb.ToString());
                 LogHelper.objLog.Info("InputListInfo:" + sb);
             }
             catch (Exception e)
@@ -233,7 +233,7 @@ namespace SaveImageCs
             // The format is "<targetId>-<objectName>:1" to save an object, or ":0" to stop saving
             // it.
             sb.Append(target.ID).Append("-").Append(item.Name).Append(":").Append(isVis ? 1 : 0);
-            node.Params["SetSaveStatus"] = StringUtil.UTF8GetBytesPadZero(sb.ToString());
+            ((IUserBytesData)node.Params)["SetSaveStatus"] = StringUtil.UTF8GetBytesPadZero(sb.ToString());
             LogHelper.objLog.Info("SetSaveStatus:" + sb);
         }
 
@@ -250,7 +250,7 @@ namespace SaveImageCs
             try
             {
                 LogHelper.objLog.Info("DisplayInfo:" + sb);
-                node.Params["DisplayInfo"] = StringUtil.UTF8GetBytesPadZero(sb.ToString());
+                ((IUserBytesData)node.Params)["DisplayInfo"] = StringUtil.UTF8GetBytesPadZero(sb.ToString());
                 r = 0;
             }
             catch (Exception)
@@ -446,7 +446,7 @@ namespace SaveImageCs
                     {
                         try
                         {
-                            target.Params["DisplayInfo"] = StringUtil.UTF8GetBytesPadZero(sb.ToString());
+                            ((IUserBytesData)target.Params)["DisplayInfo"] = StringUtil.UTF8GetBytesPadZero(sb.ToString());
                             LogHelper.objLog.Info("DisplayInfo:" + sb);
                             r = 0;
                         }
@@ -514,7 +514,7 @@ namespace SaveImageCs
             {
                 // When no flag is stored, the shape counts as shown. Stored text that is not a
                 // valid boolean makes Convert throw, and the method then returns false.
-                byte[] bytes = module.UserData[objectName + "IsDisplay"];
+                byte[] bytes = module.UserData["[ParamRoot]_" + objectName + "IsDisplay"];
                 if (bytes != null)
                 {
                     string str = Encoding.UTF8.GetString(bytes);

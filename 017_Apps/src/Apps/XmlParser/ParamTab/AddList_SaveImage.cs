@@ -8,14 +8,11 @@ using Apps.Interface;
 using Apps.Log;
 using Apps.XmlParser;
 using Apps.XmlParser.ParamTab;
-using Apps.XmlParser.ParamView.TabViews;
 using Dorderix.Xml;
 using VM.Controls;
 using VM.Core;
 using VMControls.BaseInterface;
-using VMControls.Commands;
 using VMControls.Interface;
-using VM.Xml;
 using SaveImageCs;
 namespace Apps.XmlParser.ParamTab
 {

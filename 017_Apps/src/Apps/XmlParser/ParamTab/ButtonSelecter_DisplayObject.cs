@@ -2,12 +2,9 @@ using Apps.Interface;
 using Apps.UIHelper.Extern;
 using Apps.XmlParser;
 using VMControls.Interface;
-using VMControls.Commands;
-using Apps.XmlParser.ParamView.TabViews;
 using Apps.XmlParser.ParamTab;
 using VM.Core;
 using Dorderix.Xml;
-using VM.VException;
 using System.Windows.Controls;
 using VMControls.BaseInterface;
 

@@ -3,18 +3,13 @@ using Apps.Interface;
 using Apps.UIHelper.Extern;
 using Apps.XmlParser;
 using VMControls.Interface;
-using VMControls.Commands;
-using Apps.XmlParser.ParamView.TabViews;
 using Apps.XmlParser.ParamTab;
 using VM.Core;
 using Dorderix.Xml;
-using VM.VException;
 using System.Windows.Controls;
 using VMControls.BaseInterface;
 using SaveImageCs;
 using VM.Controls;
-using VM.Halcon;
-using VM.Xml;
 using Apps.Localization;
 
 namespace Apps.XmlParser.ParamTab

@@ -4,11 +4,8 @@ using System.Linq;
 using System.Windows.Controls;
 using Apps.Log;
 using Apps.XmlParser;
-using Apps.XmlParser.ParamView.TabViews;
 using Dorderix.Xml;
 using VM.Core;
-using VM.VException;
-using VM.Xml;
 
 namespace Apps.XmlParser.ParamTab
 {

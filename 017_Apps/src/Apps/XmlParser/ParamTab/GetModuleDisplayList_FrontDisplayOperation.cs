@@ -1,14 +1,11 @@
 using Apps.Log;
 using Apps.XmlParser;
-using Apps.XmlParser.ParamView.TabViews;
 using Dorderix.Xml;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using VM.Core;
-using VM.VException;
-using VM.Xml;
 using VMControls.Interface;
 
 namespace Apps.XmlParser.ParamTab
@@ -120,7 +117,7 @@ namespace Apps.XmlParser.ParamTab
                                         if (!SaveImageCs.SaveImageHelper.CheckObjectIsDisplay(tmp, itm.NameA))
                                             continue;
                                         // 默认全显示
-                                        Boolean displayType = true;
+                                        bool displayType = true;
                                         // Only a flag of "0" turns an item off. A missing name or
                                         // any other flag keeps it on.
                                         if (displayDictionary.Keys.Contains(itm.Name))

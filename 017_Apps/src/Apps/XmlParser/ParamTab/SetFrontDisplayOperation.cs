@@ -3,8 +3,8 @@ using System.Linq;
 using System.Windows.Controls;
 using Apps.Interface;
 using Dorderix.Xml;
+using SaveImageCs;
 using VM.Core;
-using VM.VException;
 
 namespace Apps.XmlParser.ParamTab
 {
@@ -56,11 +56,26 @@ namespace Apps.XmlParser.ParamTab
             if (module_node == null || (module_node as IOwner).Owner == null)
                 return;
             var module = (module_node as IOwner).Owner as VmModule;
+            var moduleSet = module?.Root as VmModuleSet;
+            if (moduleSet == null)
+                return;
+            // The ids the save module links already: a module that the selector itself has just
+            // unlinked or linked is not handled a second time.
+            var ids = SaveImageHelper.GetRelateModuleId(module);
             if (!string.IsNullOrEmpty(ButtonSelecter.OldCurValue))
             {
+                // The module chosen before is unlinked, so its display items are no longer saved.
+                var oldModule = moduleSet.GetModuleByPath(ButtonSelecter.OldCurValue);
+                if (oldModule != null && ids.Contains(oldModule.ID))
+                    SaveImageHelper.Remove(module, oldModule);
             }
             if (!string.IsNullOrEmpty(ButtonSelecter.CurValueA))
             {
+                // The module now chosen is linked, so its shown display items are saved with the
+                // image.
+                var newModule = moduleSet.GetModuleByPath(ButtonSelecter.CurValueA);
+                if (newModule != null && !ids.Contains(newModule.ID))
+                    SaveImageHelper.Add(module, newModule);
             }
         }
         /// <summary>
