@@ -10,7 +10,7 @@ namespace Apps.Interface
         private Point _CenterPoint;
         public Point CenterPoint { get => _CenterPoint; set => SetProperty(ref _CenterPoint, value); }
 
-        private uint _Index;
-        public uint Index { get => _Index; set => SetProperty(ref _Index, value); }
+        private int _Index;
+        public int Index { get => _Index; set => SetProperty(ref _Index, value); }
     }
 }

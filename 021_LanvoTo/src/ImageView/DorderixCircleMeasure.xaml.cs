@@ -410,7 +410,7 @@ namespace LanvoTo.ImageView
         {
             if (Owner == null) return;
             Owner.IsDrawRoi = false;
-            Owner.RemoveChild(substitute);
+            Owner.RemoveROIChild(substitute);
             Owner.SourceImage.ReleaseMouseCapture();
             Owner.OnScaleChange -= OnScaleChangeSubstitute;
             Owner.OnDrawRoi_MouseMoveChange -= OnDrawROISubstitute_MouseMove;

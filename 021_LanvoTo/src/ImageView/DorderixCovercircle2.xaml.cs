@@ -980,7 +980,7 @@ namespace LanvoTo.ImageView
                 return;
             }
             Owner.IsDrawRoi = false;
-            Owner.RemoveChild(substitute);
+            Owner.RemoveROIChild(substitute);
             Owner.SourceImage.ReleaseMouseCapture();
             Owner.OnScaleChange -= OnScaleChangeSubstitute;
             Owner.OnDrawRoi_MouseMoveChange -= OnDrawROISubstitute_MouseMove;

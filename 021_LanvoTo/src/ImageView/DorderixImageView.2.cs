@@ -441,6 +441,7 @@ namespace LanvoTo.ImageView
                         {
                             borderPoint2.X = bp[i].X;
                             borderPoint2.Y = bp[i].Y;
+                            addNum++;
                         }
                     }
                 }

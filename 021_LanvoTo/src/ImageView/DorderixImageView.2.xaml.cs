@@ -214,7 +214,7 @@ namespace LanvoTo.ImageView
         }
 
         /// <summary>
-        /// Clears IsDrawRoi so the next left press starts a new shape. Only the listed types get
+        /// Clears IsDrawRoi so the next left press starts a new shape, after the armed type's
         /// DoFinishSubstitute.
         /// </summary>
         public void CancelRoiDraw()
@@ -243,6 +243,12 @@ namespace LanvoTo.ImageView
                         DorderixLine.DoFinishSubstitute(); break;
                     case RoiUIType.DorderixCircleMesRoi:
                         DorderixCircleMeasure.DoFinishSubstitute(); break;
+                    case RoiUIType.DorderixCoverCircleRoi2:
+                        DorderixCoverCircle2.DoFinishSubstitute(); break;
+                    case RoiUIType.DorderixLineCaliperRoi:
+                        DorderixLineCaliper.DoFinishSubstitute(); break;
+                    case RoiUIType.DorderixCircleCaliperRoi:
+                        DorderixCircleCaliper.DoFinishSubstitute(); break;
                 }
                 IsDrawRoi = false;
             }

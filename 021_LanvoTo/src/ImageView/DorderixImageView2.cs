@@ -814,7 +814,7 @@ namespace LanvoTo.ImageView
             get { return _MaxPolygonPointNum; }
             set
             {
-                if (_MaxPolygonPointNum > 2)
+                if (value > 2)
                 {
                     _MaxPolygonPointNum = value;
                 }
@@ -1766,7 +1766,7 @@ namespace LanvoTo.ImageView
             // angles turn downward on screen.
             Point point;
             point = new Point();
-            dAngle = dAngle % 360;
+            dAngle = (dAngle % 360 + 360) % 360;
             double angleD = Math.PI * dAngle / 180;
             if ((angleD >= 0 && angleD < Math.PI / 2) || (angleD > Math.PI * 3 / 2 && angleD < Math.PI * 2))
             {
@@ -2289,6 +2289,7 @@ namespace LanvoTo.ImageView
                         {
                             borderPoint2.X = points[i].X;
                             borderPoint2.Y = points[i].Y;
+                            count++;
                         }
                     }
                 }
@@ -2818,7 +2819,7 @@ namespace LanvoTo.ImageView
             Point offset = sImage.TranslatePoint(new Point(0, 0), mapcanvas);
             Point pt = sImage.TranslatePoint(new Point(0, 0), viewbox);
             double actWidth = (viewbox.ActualWidth - pt.X * 2) * sfr.ScaleX;
-            double actHeight = (viewbox.ActualHeight - pt.X * 2) * sfr.ScaleY;
+            double actHeight = (viewbox.ActualHeight - pt.Y * 2) * sfr.ScaleY;
             double w = actWidth / ImageSourceWidth;
             if (w > 50)
             {

@@ -454,7 +454,7 @@ namespace LanvoTo.ImageView
             // angle, so the arc ends land at the true angles. With rWidth = rHeight = r this is
             // r·(cos, sin); angle 0 gives (rWidth, 0).
             Point point = new Point();
-            dAngle = dAngle % 360;
+            dAngle = (dAngle % 360 + 360) % 360;
             double u = Math.PI * dAngle / 180.0;
             // Tan is infinite at 90° and 270°, so those two angles are handled by the exact
             // branches below; the sign of X follows the quadrant.

@@ -81,7 +81,7 @@ namespace LanvoTo.ImageView
             // static, so only one point draw can be pending at a time.
             Owner.OnDrawRoi_MouseUpChange -= OnDrawROISubstitute_MouseUp;
              
-            var roiParam= new DorderixPointRoiParameter();
+            var roiParam= new DorderixIndexPointRoiParameter();
             Point originPoint = e.GetPosition(Owner.SourceImage);
             // Converts the view position to image pixels: divide by the zoom ratio, then subtract
             // 0.5 for the pixel centre. With Radio 2, a position of 21 gives pixel 10.

@@ -80,7 +80,7 @@ typeof(DorderixLine), new PropertyMetadata(new Point(-1, -1), new PropertyChange
             if (Owner == null)
                 return;
             Owner.IsDrawRoi = false;
-            Owner.RemoveChild(substitute);
+            Owner.RemoveROIChild(substitute);
             Owner.SourceImage.ReleaseMouseCapture();
             // Removing with a new delegate works because delegates compare equal by target and
             // method. Here the methods are static.

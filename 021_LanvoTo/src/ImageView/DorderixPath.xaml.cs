@@ -1221,7 +1221,7 @@ namespace LanvoTo.ImageView
                             Point gap = new System.Windows.Point(t.X - curControl.CurPoint.X + this.angleWidth / 2, t.Y - curControl.CurPoint.Y + this.angleHeight / 2);
                             gap = hu.Transform(gap);
                             double alpha = Math.Atan2(gap.Y - CPoint.Y, gap.X - CPoint.X);
-                            tempAlfa = alpha * (180 / Math.PI);
+                            tempAlfa = alpha * (180 / Math.PI) + 90;
                             double defHMax2 = 0;
                             double defWMax2 = 0;
 
@@ -1741,7 +1741,7 @@ namespace LanvoTo.ImageView
                     owner.RoiList[oldIndex] = dup;
                     if (roiParamer.PathPoints.Count > 0)
                     {
-                        owner.ChangeSelectedBaseROI(roiParamer);
+                        owner.ChangeSelectedBaseROI(dup);
                     }
                 }
                 else
@@ -1794,7 +1794,7 @@ namespace LanvoTo.ImageView
                 dup.PathPoints.Insert(index, RightMouseUpPoint);
                 var oldIndex = owner.RoiList.IndexOf(roiParamer);
                 owner.RoiList[oldIndex] = dup;
-                owner.ChangeSelectedBaseROI(roiParamer);
+                owner.ChangeSelectedBaseROI(dup);
             }
         }
 

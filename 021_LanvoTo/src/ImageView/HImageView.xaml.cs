@@ -303,7 +303,7 @@ namespace LanvoTo.ImageView
             Point point = sImage.TranslatePoint(new Point(0, 0), mapcanvas);
             Point point2 = sImage.TranslatePoint(new Point(0, 0), viewbox);
             double curImageWidth = (viewbox.ActualWidth - point2.X * 2) * sfr.ScaleX;
-            double curImageHeight = (viewbox.ActualHeight - point2.X * 2) * sfr.ScaleY;
+            double curImageHeight = (viewbox.ActualHeight - point2.Y * 2) * sfr.ScaleY;
             double oneWidth = curImageWidth / ImageSourceWidth;//计算放大后一个像素的宽度
             // The grid is drawn only when one image pixel covers more than 50 screen pixels.
             // Otherwise the grid layer is hidden through its opacity, not removed.
