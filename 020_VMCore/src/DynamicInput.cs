@@ -1332,7 +1332,7 @@ namespace VM.Core
             // The data length is the byte count of the serialised points, not the number of
             // points.
             stKInputDataInfo.nDataLen = (uint)bytess.Count;
-            stKInputDataInfo.pData = Marshal.AllocHGlobal(bytess.Count * Marshal.SizeOf(typeof(MatchPoint)));
+            stKInputDataInfo.pData = Marshal.AllocHGlobal(bytess.Count);
             Marshal.Copy(bytess.ToArray(), 0, stKInputDataInfo.pData, bytess.Count);
 
 
@@ -1797,7 +1797,7 @@ namespace VM.Core
                         // sorted by type tag into the image, string and int name slots.
                         if (2 == ComIoInfo.nDataType)
                         {
-                            if ("IMAGE" != Encoding.Default.GetString(ComIoInfo.szParamType).TrimEnd('\0') || "CLASSINFO" != Encoding.Default.GetString(ComIoInfo.szParamType).TrimEnd('\0'))
+                            if ("IMAGE" == Encoding.Default.GetString(ComIoInfo.szParamType).TrimEnd('\0') || "CLASSINFO" == Encoding.Default.GetString(ComIoInfo.szParamType).TrimEnd('\0'))
                             {
                                 ImvsSdkDefine.IMVS_MODULE_IO_INFO stImageInfo;
                                 for (int m = 0; m < ComIoInfo.nNum; m++)

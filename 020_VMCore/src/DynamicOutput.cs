@@ -5,9 +5,9 @@ using Apps.ErrorCode;
 using VM.PlatformSDKCS;
 using Apps.Log;
 using System.Runtime.InteropServices;
-using VM.ExternalCall;
 using System.Windows;
 using System.Text.RegularExpressions;
+using static VM.PlatformSDKCS.ImvsSdkDefine;
 
 namespace VM.Core
 {

@@ -316,6 +316,7 @@ namespace VM.Core
                     // Nothing is sent while the root module is being disposed.
                     if(!Root.IsOnDispose)
                         ServerSDKManager.serverSDKManager.mModuleManager.SetModuInputIOInfo(module.ID, moduleInfoList);
+                    FreeIOInfoList(moduleInfoList);
                 }
                 else
                 {
@@ -330,6 +331,7 @@ namespace VM.Core
                     moduleInfoList.nIoClass = 2;
                     if (!Root.IsOnDispose)
                         ServerSDKManager.serverSDKManager.mModuleManager.SetModuOutputIOInfo(module.ID, moduleInfoList);
+                    FreeIOInfoList(moduleInfoList);
                 }
             }
 
@@ -390,10 +392,22 @@ namespace VM.Core
 
         private static void FreeIOInfoList(ImvsSdkDefine.IMVS_MODULE_IO_INFO_LIST ioInfoList)
         {
+            if (ioInfoList.pstModuIoInfo == IntPtr.Zero)
+                return;
+            int size = Marshal.SizeOf(typeof(ImvsSdkDefine.IMVS_MODULE_IO_INFO));
+            for (int i = 0; i < ioInfoList.nNum; i++)
+                FrreIOInfo((ImvsSdkDefine.IMVS_MODULE_IO_INFO)Marshal.PtrToStructure(ioInfoList.pstModuIoInfo + i * size, typeof(ImvsSdkDefine.IMVS_MODULE_IO_INFO)));
+            Marshal.FreeHGlobal(ioInfoList.pstModuIoInfo);
         }
 
         private static void FrreIOInfo(ImvsSdkDefine.IMVS_MODULE_IO_INFO ioInfo)
         {
+            if (ioInfo.pstCombInfo == IntPtr.Zero)
+                return;
+            int size = Marshal.SizeOf(typeof(ImvsSdkDefine.IMVS_MODULE_IO_INFO));
+            for (int i = 0; i < ioInfo.nNum; i++)
+                FrreIOInfo((ImvsSdkDefine.IMVS_MODULE_IO_INFO)Marshal.PtrToStructure(ioInfo.pstCombInfo + i * size, typeof(ImvsSdkDefine.IMVS_MODULE_IO_INFO)));
+            Marshal.FreeHGlobal(ioInfo.pstCombInfo);
         }
         /// <summary>
         /// Builds one native port record. Name and type are written as fixed 128-byte UTF-8 fields,

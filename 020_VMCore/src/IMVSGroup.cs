@@ -16,17 +16,13 @@ using Apps.Log;
 using Apps.Localization;
 using VMControls;
 using VM.PlatformSDKCS;
-using VM.Base;
-using VM.DynamicObjectConfigControl;
 using VM.Core;
-using VM.Core.View.ToolBoxs;
-using VM.Util;
 using VM.Utility.SingleInstance;
 using VMControls.Interface;
-using VMControls.Interface.VMAttribute;
 using static VM.PlatformSDKCS.ImvsSdkDefine;
 using static VM.PlatformSDKCS.ServerSDKManager;
 using System.Runtime.CompilerServices;
+using StringUtil = VM.PlatformSDKCS.StringUtil;
 
 namespace VM.Core
 {
@@ -306,10 +302,10 @@ namespace VM.Core
                     iMVS_GROUP_IO_INFO.nValueType = (uint)(DataType.DATA_TYPE_IMAGE);
                     break;
                 case "pointset":
-                    iMVS_GROUP_IO_INFO.nValueType = (uint)(DataType.DATA_TYPE_POINT_VECTOR);
+                    iMVS_GROUP_IO_INFO.nValueType = (uint)(DataType.DATA_TYPE_POINTSET);
                     break;
                 case "byte":
-                    iMVS_GROUP_IO_INFO.nValueType = (uint)(DataType.DATA_TYPE_BIN_DATA);
+                    iMVS_GROUP_IO_INFO.nValueType = (uint)(DataType.DATA_TYPE_BYTE);
                     break;
                 default:
                     throw new Exception();

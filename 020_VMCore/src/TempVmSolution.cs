@@ -1,8 +1,6 @@
-using Apps.UIHelper;
 using VM.Utility;
 using System.Collections.Concurrent;
 using System.Windows;
-using VM.Controls;
 
 namespace VM.Core
 {

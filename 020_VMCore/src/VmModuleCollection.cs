@@ -6,13 +6,7 @@ using System.Collections.Specialized;
 using System.ComponentModel.DataAnnotations;
 using VM.PlatformSDKCS;
 using VMControls.Interface;
-using VM.DynamicDisplayConfigControl;
 using VM.Core;
-using VMControls.BaseInterface;
-using VM.Util;
-using VMControls.Interface.VMAttribute;
-using VM.Core.Nvt;
-using System.ExternalCall;
 using static VM.PlatformSDKCS.ImvsSdkDefine;
 
 namespace VM.Core

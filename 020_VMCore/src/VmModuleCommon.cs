@@ -3,15 +3,9 @@ using System.Windows.Forms;
 
 using VMControls.Interface;
 using VM.PlatformSDKCS;
-using VM.Base;
 using Apps.Localization;
-using Apps.Data.UserControls;
-using VM.Util;
 using VM.Core;
-using VM.DynamicObjectConfigControl;
 using static VM.PlatformSDKCS.ImvsSdkDefine;
-using VM.Core.Parameter;
-using Apps.UIHelper;
 
 namespace VM.Core
 {

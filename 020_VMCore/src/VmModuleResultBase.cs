@@ -1,7 +1,4 @@
 using VM.PlatformSDKCS;
-using VM.Base;
-using VMControls.Interface.ExportCommon;
-using VM.Util;
 
 namespace VM.Core
 {

@@ -1263,7 +1263,8 @@ namespace VM.Core
 
         internal void AllParamData_Undo(AllModuleParamData data, IUnRedoParams unRedoParams)
         {
-
+            // The target is the copy made by the paste, so before the copy it had the defaults.
+            ServerSDKManager.serverSDKManager.mModuleManager.ResetModuleParam(data.TargetMoudleID);
         }
         internal void AllParamData_Redo(AllModuleParamData data, IUnRedoParams unRedoParams)
         {

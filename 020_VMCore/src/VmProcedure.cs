@@ -1203,6 +1203,7 @@ namespace VM.Core
                         {
                             stPolicy.nThreadNum = stPrcRunPolicy.nThreadNum;
                             stPolicy.chCpuCore = stPrcRunPolicy.chCpuCore;
+                            stIMVS_PROC_RUN_POLICY.stCustomRunPolicy.stPolicyList[i] = stPolicy;
                         }
                     }
                     ServerSDKManager.serverSDKManager.mVmInterfaceManager.SetProcedureRunPolicy(stIMVS_PROC_RUN_POLICY);

@@ -15,7 +15,8 @@ namespace VMControls.Interface
 
         /// <summary>
         /// Records an operation as a new step described by description. A filter, when given,
-        /// sees the latest step and the operation and can refuse the registration.
+        /// sees the latest step and the operation: true adds the operation to that step (a new
+        /// step when there is none), false drops it.
         /// </summary>
         void Register(IUnRedoOperation operation, string description, Func<IBuilder, IUnRedoOperation, bool> filter = null);
 

@@ -55,9 +55,20 @@ namespace VMControls.Interface
         {
             if (operation == null || !IsRecording)
                 return;
-            if (filter != null && !filter(undoSteps.Count > 0 ? undoSteps.Peek() : null, operation))
+            var latest = undoSteps.Count > 0 ? undoSteps.Peek() : null;
+            if (filter != null && !filter(latest, operation))
                 return;
-            var step = new UnRedoBuilder(description);
+            IBuilder step;
+            if (filter != null && latest != null)
+            {
+                // A filtered operation completes the latest step.
+                step = latest;
+                step.Actions.Add(operation);
+                if (operation is IUnRedoActionOperation part)
+                    part.ParentNode = step;
+                return;
+            }
+            step = new UnRedoBuilder(description);
             step.Actions.Add(operation);
             if (operation is IUnRedoActionOperation action)
                 action.ParentNode = step;
@@ -75,6 +86,12 @@ namespace VMControls.Interface
             var step = undoSteps.Pop();
             Execute(() =>
             {
+                // Records whose data is not complete take the state after the change first.
+                foreach (var action in step.Actions.OfType<IUnRedoActionOperation>().Where(p => !p.IsDataComplete))
+                {
+                    action.Update();
+                    action.IsDataComplete = true;
+                }
                 foreach (var operation in step.Actions.Reverse())
                     operation.Undo();
             });

@@ -69,6 +69,7 @@ namespace VM.PlatformSDKCS
         public List<IoNode> GroupInputs = new List<IoNode>();
         public List<IoNode> GroupOutputs = new List<IoNode>();
         public List<IntPtr> InputIoBlocks = new List<IntPtr>();
+        public List<IntPtr> OutputIoBlocks = new List<IntPtr>();
         public List<IMVS_BIND_MODULE_PARAM_INFO> Bindings = new List<IMVS_BIND_MODULE_PARAM_INFO>();
         public IMVS_PROCEDURE_POLICY_INFO Policy;
         /// <summary>Results, newest first.</summary>

@@ -163,5 +163,36 @@ namespace VM.PlatformSDKCS
             pModuleIoInfo = result;
             return ret;
         }
+
+        /// <summary>
+        /// Hands out the module's output descriptors, as IMVS_GetModuInputIOInfo does the inputs:
+        /// those set by SetModuOutputIOInfo, else the process or group outputs set by SetGroupIO.
+        /// </summary>
+        public static int IMVS_GetModuOutputIOInfo(IntPtr handle, uint nModuleId, ref IntPtr pModuleIoInfo)
+        {
+            IntPtr result = IntPtr.Zero;
+            int ret = Call(handle, () =>
+            {
+                var module = Host.Get(nModuleId);
+                lock (Host.Sync)
+                {
+                    foreach (var block in module.OutputIoBlocks) Marshal.FreeHGlobal(block);
+                    module.OutputIoBlocks.Clear();
+                    var list = module.OutputIo ?? module.GroupOutputs.ToArray();
+                    var header = new IMVS_MODULE_IO_INFO_LIST
+                    {
+                        nIoClass = 2,
+                        nNum = list.Length,
+                        pstModuIoInfo = Host.WriteIoList(list, module.OutputIoBlocks),
+                        nReserved = new uint[4],
+                    };
+                    result = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IMVS_MODULE_IO_INFO_LIST)));
+                    module.OutputIoBlocks.Add(result);
+                    Marshal.StructureToPtr(header, result, false);
+                }
+            });
+            pModuleIoInfo = result;
+            return ret;
+        }
     }
 }

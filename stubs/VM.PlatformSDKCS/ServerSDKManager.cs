@@ -609,6 +609,17 @@ namespace VM.PlatformSDKCS
             OnExportGroupEndCallBack?.Invoke(nGroupId, 0);
         }
 
+        /// <summary>Reads a group file (written by SyncExportGroupModule) into the set nParentId as a new group.</summary>
+        public IMVS_MODULE_INFO? SyncImportGroupModule(uint nParentId, string strPath, string strPassword)
+        {
+            Host.Get(nParentId);
+            OnImportGroupBeginCallBack?.Invoke(nParentId, 0);
+            var group = Host.Import(strPath, strPassword, nParentId, Host.GroupIdBase, Host.ModuleIdBase);
+            OnImportGroupProcessCallBack?.Invoke(group.Id, 100);
+            OnImportGroupEndCallBack?.Invoke(group.Id, 0);
+            return ServerSDKManager.ProcessManager.Info(group);
+        }
+
         public void DeleteGroupModule(uint nGroupId)
         {
             Host.Get(nGroupId);
