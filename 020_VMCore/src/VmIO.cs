@@ -21,7 +21,7 @@ namespace VM.Core
 
         public VmIO()
         {
-            Children = new VmIOCollection(this);
+            children = new VmIOCollection(this);
         }
 
         public virtual string TypeName
@@ -50,9 +50,20 @@ namespace VM.Core
         /// <summary>The collection this IO is in (a module's Inputs/Outputs, or a parent IO's Children).</summary>
         public VmIOCollection CollectionParent { get; private set; }
 
-        public VmIOCollection Children { get; }
+        private VmIOCollection children;
 
-        public IList<VmIO> Childs => Children;
+        public VmIOCollection Children => children;
+
+        /// <summary>The parts of a composite IO; a new collection set here becomes this IO's.</summary>
+        public VmIOCollection Childs
+        {
+            get => children;
+            set
+            {
+                children = value ?? new VmIOCollection();
+                children.Parent = this;
+            }
+        }
 
         public bool IsLeafNode => Children.Count == 0;
 

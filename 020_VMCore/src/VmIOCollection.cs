@@ -58,14 +58,15 @@ namespace VM.Core
             return GetAllLeafIO().FirstOrDefault(p => p.Name == name) ?? GetAllLeafIO().FirstOrDefault(p => p.Name == $"%{name}%");
         }
 
-        public IEnumerable<VmIO> GetAllIO()
+        public List<VmIO> GetAllIO()
         {
+            var list = new List<VmIO>();
             foreach (var io in this)
             {
-                yield return io;
-                foreach (var child in io.Children.GetAllIO())
-                    yield return child;
+                list.Add(io);
+                list.AddRange(io.Children.GetAllIO());
             }
+            return list;
         }
 
         /// <summary>All leaf IOs in depth-first order, those matching the predicate when one is given.</summary>

@@ -16,7 +16,7 @@ namespace VM.Core
     /// server), its links to the modules before and after it, and its latest results. Plug-in
     /// modules derive from it; a module without a plug-in is a plain VmModule.
     /// </summary>
-    public class VmModule : VmFrameTreeBase, IVmModule, IDisposable
+    public class VmModule : VmFrameTreeBase, IVmModule, IVmExternPath, IDisposable
     {
         #region 变量
         protected ImvsSdkDefine.IMVS_MODULE_INFO moduleInfo;
@@ -218,7 +218,15 @@ namespace VM.Core
         public bool IsOnDispose { get; private set; }
 
         /// <summary>Set on a module loaded from an import: its import finishes once its links are loaded.</summary>
-        public bool IsImportProcess { get; set; }
+        public virtual bool IsImportProcess { get; set; }
+
+        /// <summary>True for modules that keep a model (GetModel/ImportModel) besides their parameters.</summary>
+        public virtual bool IsContainsModel => false;
+
+        /// <summary>The module's display page root, set by the front end that builds it; reached by the path "[Display]".</summary>
+        public object DisplayRoot { get; set; }
+
+        public string FullPath => FullName;
 
         public bool NeedConfirm { get; set; }
 
@@ -253,11 +261,11 @@ namespace VM.Core
         public List<VmModule> NextModules { get; } = new List<VmModule>();
 
         /// <summary>The modules that run before this one in its set: earlier siblings and the set itself.</summary>
-        public IList<object> FrontModules
+        public IList<VmModule> FrontModules
         {
             get
             {
-                var list = new List<object>();
+                var list = new List<VmModule>();
                 if (Parent is VmModuleSet set)
                 {
                     list.Add(set);
@@ -301,9 +309,17 @@ namespace VM.Core
             return Inputs.GetLeafIO(ioName) ?? Outputs.GetLeafIO(ioName);
         }
 
-        public void RemoveIo(VmIO io)
+        /// <summary>Removes the IO from the inputs ("Input") or the outputs (any other type).</summary>
+        public void RemoveIo(string ioType, VmIO io)
         {
-            if (!Inputs.Remove(io)) Outputs.Remove(io);
+            (ioType == "Input" ? Inputs : Outputs).Remove(io);
+        }
+
+        public void RemoveIo(string ioType, string ioName)
+        {
+            var collection = ioType == "Input" ? Inputs : Outputs;
+            var io = collection.GetIO(ioName);
+            if (io != null) collection.Remove(io);
         }
 
         /// <summary>Builds the inputs and outputs from the server's IO lists.</summary>
@@ -732,12 +748,18 @@ namespace VM.Core
         #endregion
 
         #region 复制、导入导出
-        /// <summary>Links the copy's inputs like the source's, mapping sources that were copied too.</summary>
+        /// <summary>Finishes a copy: copyInfo maps every copied module to its copy (this one).</summary>
         internal void ModulePaste(Dictionary<object, object> copyInfo)
         {
             var source = copyInfo.FirstOrDefault(p => p.Value == this).Key as VmModule;
             if (source == null) return;
-            PasteIO(source.Inputs, Inputs, copyInfo);
+            Paste(source, copyInfo);
+        }
+
+        /// <summary>Links the copy's inputs like the source's, mapping sources that were copied too.</summary>
+        protected virtual void Paste(VmModule oldMode, object moduMap)
+        {
+            PasteIO(oldMode.Inputs, Inputs, moduMap as Dictionary<object, object>);
         }
 
         internal void ModulePasteFinish(Dictionary<object, object> copyInfo)
@@ -779,6 +801,16 @@ namespace VM.Core
             return null;
         }
 
+        /// <summary>The module's model, for modules that keep one.</summary>
+        public virtual byte[] GetModel()
+        {
+            return null;
+        }
+
+        public virtual void ImportModel(object model)
+        {
+        }
+
         /// <summary>Finishes the import of a module loaded from a file.</summary>
         public virtual void ImportProcess()
         {
@@ -811,6 +843,16 @@ namespace VM.Core
                 return io;
             }
             return GetIO(key);
+        }
+
+        /// <summary>"[Display]" is the module's display page root; further segments are looked up in it.</summary>
+        public object GetExternNode(string path)
+        {
+            if (!path.StartsWith("[Display]")) return null;
+            object node = DisplayRoot;
+            foreach (var key in path.Split('.').Skip(1))
+                node = (node as IGetNode)?.GetNode(key);
+            return node;
         }
         #endregion
 
