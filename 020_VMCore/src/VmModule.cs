@@ -250,6 +250,13 @@ namespace VM.Core
 
         public VmIOCollection Outputs => outputs;
 
+        public VmIOCollection GetIntputs() => Inputs;
+
+        public VmIOCollection GetOutputs() => Outputs;
+
+        /// <summary>Whether the module's configuration may be opened (the access list of the modules).</summary>
+        public bool ConfigAvailable { get; set; } = true;
+
         public List<IndexData> SourceIndexList { get; } = new List<IndexData>();
 
         public List<IndexData> TargetIndexList { get; } = new List<IndexData>();
