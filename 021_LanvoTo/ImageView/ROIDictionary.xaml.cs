@@ -10,9 +10,12 @@ namespace LanvoTo.ImageView
     /// </summary>
     public partial class ROIDictionary : ResourceDictionary
     {
+        /// <summary>
+        /// Left empty: the dictionary is read with Application.LoadComponent on its pack URI,
+        /// which creates it through this constructor and fills it once.
+        /// </summary>
         public ROIDictionary()
         {
-            InitializeComponent();
         }
 
         private static DorderixPath PathOf(object sender)

@@ -23,16 +23,15 @@ namespace LanvoTo.ImageView
         private double initWidth = double.NaN;
         private double initHeight = double.NaN;
 
-        protected AreaBase()
+        /// <param name="defaultSize">Size of the handle's body (view units at zoom 1) when its
+        /// editor gives none; NaN for a body that stretches with its cell.</param>
+        protected AreaBase(double defaultSize)
         {
+            view.Width = defaultSize;
+            view.Height = defaultSize;
             view.RenderTransform = tlt;
             view.MouseDown += view_MouseDown;
             Content = view;
-            Loaded += (s, e) =>
-            {
-                if (double.IsNaN(initWidth)) initWidth = Width;
-                if (double.IsNaN(initHeight)) initHeight = Height;
-            };
         }
 
         public bool IsPressed { get; set; }
@@ -77,11 +76,16 @@ namespace LanvoTo.ImageView
         {
             if (Scale <= 0)
                 return;
-            if (!double.IsNaN(initWidth) && !double.IsNaN(initHeight))
-            {
+            // The size at zoom 1 is taken once: the handle's own size if its editor set one, else
+            // its body's.
+            if (double.IsNaN(initWidth))
+                initWidth = double.IsNaN(Width) ? view.Width : Width;
+            if (double.IsNaN(initHeight))
+                initHeight = double.IsNaN(Height) ? view.Height : Height;
+            if (!double.IsNaN(initWidth))
                 view.Width = initWidth / Scale;
+            if (!double.IsNaN(initHeight))
                 view.Height = initHeight / Scale;
-            }
             ChangeSize();
         }
 

@@ -24,7 +24,7 @@ namespace LanvoTo.ImageView
             get
             {
                 if (roiDictionary == null)
-                    roiDictionary = new ROIDictionary();
+                    roiDictionary = (ResourceDictionary)Application.LoadComponent(new Uri("/VM.PcUI;component/ImageView/ROIDictionary.xaml", UriKind.Relative));
                 return roiDictionary;
             }
         }

@@ -7,7 +7,7 @@ namespace LanvoTo.ImageView
     /// </summary>
     public class MoveArea : AreaBase
     {
-        public MoveArea()
+        public MoveArea() : base(double.NaN)
         {
             // Transparent, not null, so the whole body takes the mouse.
             view.Background = Brushes.Transparent;

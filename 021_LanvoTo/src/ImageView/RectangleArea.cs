@@ -7,7 +7,7 @@ namespace LanvoTo.ImageView
     /// </summary>
     public class RectangleArea : AreaBase
     {
-        public RectangleArea()
+        public RectangleArea() : base(double.NaN)
         {
             view.Background = Brushes.Lime;
         }

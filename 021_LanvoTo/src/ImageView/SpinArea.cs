@@ -7,7 +7,7 @@ namespace LanvoTo.ImageView
     /// </summary>
     public class SpinArea : AreaBase
     {
-        public SpinArea()
+        public SpinArea() : base(12)
         {
             view.Background = Brushes.Lime;
         }

@@ -15,7 +15,7 @@ namespace LanvoTo.ImageView
         private readonly Rectangle body = new Rectangle { Stretch = Stretch.Fill };
         private readonly Path arrow = new Path { Stretch = Stretch.Fill, Data = Geometry.Parse("M 0,0 L 1,0.5 L 0,1 Z"), Visibility = Visibility.Collapsed };
 
-        public SquareArea()
+        public SquareArea() : base(8)
         {
             view.Children.Add(body);
             view.Children.Add(arrow);
