@@ -1,5 +1,5 @@
 using VM.PlatformSDKCS;
-using VM.PlatformSDKCS.ImvsSdkDefine;
+using static VM.PlatformSDKCS.ImvsSdkDefine;
 
 namespace Frontend.Base
 {

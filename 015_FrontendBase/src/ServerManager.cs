@@ -60,9 +60,8 @@ namespace Frontend.Base
 
         public IDataSourceHost[] GetDataSources()
         {
-            // Every lookup in DataSourceHelper returns null, and caches nothing, while this yields
-            // null.
-            return null;
+            // The hosts are the tool function sources gathered by InitServer's factory.
+            return GetToolFunctionSources();
         }
 
         public ToolFunctionSourceModle[] GetToolFunctionSources()

@@ -282,7 +282,7 @@ namespace Frontend.Base.UpgradeCore
         private readonly XNamespace _controls = "clr-namespace:FrontendUI.WPF.Controls;assembly=FrontendUI.WPF";
         private readonly XNamespace _x = "http://schemas.microsoft.com/winfx/2006/xaml";
         private readonly XNamespace _d = "http://schemas.microsoft.com/expression/blend/2008";
-        private readonly XNamespace _mc = "http://schemas.microsoft.com/expression/blend/2008";
+        private readonly XNamespace _mc = "http://schemas.openxmlformats.org/markup-compatibility/2006";
 
         private ColorConverter _colorConverter = new ColorConverter();
 

@@ -80,9 +80,8 @@ namespace Frontend.Base.Utility
             }
 
             var matchF = Regex.Match(format, FPattern); //对于浮点数据统一使用%5.2f形式并过滤%d
-            // Any pattern that matches neither form drops the leading zero of the default, leaving
-            // "#.###############". That rounds to 15 decimals, and a value below one prints
-            // without a leading zero.
+            // Any pattern that matches neither form uses the default "0.###############", which
+            // rounds to 15 decimals and keeps the leading zero of a value below one.
             if (matchF.Length == 0)
                 return value.ToString($"{integer}{floating.Substring(1)}");
 
@@ -93,9 +92,8 @@ namespace Frontend.Base.Utility
             if (signs.Length != 2)
                 return value.ToString($"{integer}{floating}".Substring(1));
 
-            // "%5.2f" builds "00000" + "0.00". Substring(1) then drops one leading zero to give
-            // "0000.00", so N counts one fewer integer place than written, and 3.14159 prints as
-            // "0003.14".
+            // "%5.2f" builds "00000" + "0.00". Substring(1) then drops the zero of "0.00" to give
+            // "00000.00", so 3.14159 prints as "00003.14".
             integer = new string(Enumerable.Repeat('0', signs[0] < MaxLen ? signs[0] : MaxLen).ToArray());
             floating = "0." + new string(Enumerable.Repeat('0', signs[1] < MaxLen ? signs[1] : MaxLen).ToArray());
             return value.ToString($"{integer}{floating}".Substring(1));

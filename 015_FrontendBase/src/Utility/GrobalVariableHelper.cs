@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using VM.PlatformSDKCS;
-using VM.PlatformSDKCS.ImvsSdkDefine;
+using static VM.PlatformSDKCS.ImvsSdkDefine;
 using VM.Utility;
 
 namespace Frontend.Base.Utility
