@@ -7,8 +7,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Xml.Serialization;
 using System.Collections;
-using VMControls.Winform.PackOptions;
-using VMControls.Winform.WizardXControl;
 using Apps.UIHelper.Extern;
 using Apps.XmlParser.ParamTab;
 using Apps.Interface;
@@ -49,6 +47,10 @@ namespace Apps.XmlParser
         public int MaxInputFilterCount { get { return 32; } }
 
         public bool CustomVisible = true;
+
+        [XmlMarkAttribute(true)] public bool IsDeleteSubscribe = true;
+
+        public bool IsDeleteSubscribeA { get { return IsDeleteSubscribe; } set { IsDeleteSubscribe = value; } }
 
         public override BaseNode Init(XmlNode node)
         {

@@ -11,9 +11,11 @@ using Apps.Data.ShapeDefine;
 using Apps.Log;
 using Dorderix.Util;
 using Rect = Apps.Data.ShapeDefine.Rect;
+using Circle = Apps.Data.ShapeDefine.Circle;
+using Line = Apps.Data.ShapeDefine.Line;
+using Polygon = Apps.Data.ShapeDefine.Polygon;
 using VM.PlatformSDKCS;
 using System.Threading;
-using VM.Util;
 
 namespace Apps.XmlParser
 {

@@ -6,6 +6,7 @@ using Dorderix.Xml;
 using Dorderix.Util;
 using Apps.Interface;
 using VM.PlatformSDKCS;
+using StringUtil = Dorderix.Util.StringUtil;
 using System.Collections.ObjectModel;
 using System.Reflection;
 using Apps.Data.ShapeDefine;

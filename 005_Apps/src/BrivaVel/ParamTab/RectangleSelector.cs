@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Xml.Serialization;
 using Apps.Interface;
-using Apps.Interface.Collections;
 using Apps.XmlParser.ParamTab;
 using System.ComponentModel;
 using Apps.Localization;

@@ -1,11 +1,9 @@
-using Apps.Business;
+using Apps.Data;
 using Apps.ErrorCode;
 using Apps.Localization;
 using Apps.UIHelper;
-using Apps.XmlParser.ViewModels;
 using Dorderix.Xml;
 using Mvvm.Commands;
-using Mvvm.View;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,23 +14,10 @@ using System.Windows.Input;
 using System.Xml;
 using VM.Controls;
 using VM.Core;
-using Apps.XmlParser.LoadUI;
 using VM.PlatformSDKCS;
-using VM.Core.TreeOperator;
 using VMControls.Interface;
-using VMControls.BaseInterface;
 using VMControls.RenderInterface;
-using VMControls.WPF.Media.Shapes;
-using VMControls.WPF.Labels;
-using VMControls.WPF.Zoom;
-using VMControls.WPF.ToolObject;
-using VMControls.WPF.HRoiTools;
-using VM.ExternalCall;
-using VMControls.WPF.HSplitBar;
-using VMControls.WPF.ToolPanel;
-using VM.Controls.PopBox;
 using Apps.XmlParser;
-using VMControls.WPF;
 
 namespace Apps.XmlParser.ParamTab
 {
@@ -248,7 +233,7 @@ namespace Apps.XmlParser.ParamTab
                                 if (instance.AlgorithmRoot != null)
                                 {
                                     instance.AlgorithmRoot.Owner = vmModule;
-                                    instance.AlgorithmRoot.UserStringData = vmModule.Params;
+                                    instance.AlgorithmRoot.UserStringData = vmModule.Params as Apps.Interface.IParamsConfig;
                                     instance.AlgorithmRoot.ImageViewObject = root.ImageViewObject;
                                     instance.AlgorithmRoot.HashCode = instance.HashCode;
                                     instance.AlgorithmRoot.Root = root;
@@ -594,6 +579,11 @@ namespace Apps.XmlParser.ParamTab
                     });
                 return childList;
             }
+        }
+
+        public NameValueItem GetChildByName(string name)
+        {
+            return SubChildren.OfType<NameValueItem>().FirstOrDefault(p => p.Name == name);
         }
 
         public string CurrentParamName => "";

@@ -3,10 +3,9 @@ using Apps.Interface;
 using Apps.Log;
 using Apps.Localization;
 using Apps.XmlParser;
-using DirectoryBrowser.NET;
-using DirectoryBrowser.NET.Utility;
 using Dorderix.Xml;
 using Mvvm.Commands;
+using DelegateCommand = Mvvm.Commands.DelegateCommand;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,15 +17,8 @@ using System.Windows.Input;
 using System.Xml;
 using VM.Controls;
 using VM.Core;
-using VM.Core.Events;
-using VM.Core.Trigger;
-using VM.Executor;
-using VM.PcUI;
 using VM.Utility;
-using VMControls.BaseInterface;
 using VMControls.Interface;
-using VMControls.Interface.RenderInterface;
-using VMControls.Interface.Vm;
 using Microsoft.Win32;
 using VM.PlatformSDKCS;
 
@@ -194,7 +186,7 @@ namespace Apps.XmlParser.ParamTab
                                 if (NewNodeA.AlgorithmRoot != null)
                                 {
                                     NewNodeA.AlgorithmRoot.Owner = usetVmModule;
-                                    NewNodeA.AlgorithmRoot.UserStringData = usetVmModule.Params;
+                                    NewNodeA.AlgorithmRoot.UserStringData = usetVmModule.Params as IParamsConfig;
                                     NewNodeA.AlgorithmRoot.ImageViewObject = root.ImageViewObject;
                                     NewNodeA.AlgorithmRoot.HashCode = NewNodeA.HashCode;
                                     NewNodeA.AlgorithmRoot.Root = root;

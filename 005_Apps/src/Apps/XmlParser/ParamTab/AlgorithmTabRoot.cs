@@ -9,10 +9,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using VM.Controls;
 using VM.Core;
-using VM.ExternalCall;
 using VM.PlatformSDKCS;
 using VM.Utility;
-using VMControls.BaseInterface;
 using VMControls.Interface;
 
 namespace Apps.XmlParser.ParamTab

@@ -15,7 +15,6 @@ using VM.Controls;
 using VM.Core;
 using VM.PlatformSDKCS;
 using VM.Utility;
-using VMControls.BaseInterface;
 using VMControls.Interface;
 
 namespace Apps.XmlParser.ParamTab
@@ -122,7 +121,7 @@ namespace Apps.XmlParser.ParamTab
                     }
 
                     // Silently ignored during a solution load, with no message shown.
-                    if (VM.Core.VmSolution.Instance.IsLoading)
+                    if (VM.Core.VmSolution.IsLoading)
                     {
                         return;
                     }
@@ -178,7 +177,7 @@ namespace Apps.XmlParser.ParamTab
                             isModuleCallBackArrived = false;
                         }
 
-                        if (sol.IsLoading)
+                        if (VmSolution.IsLoading)
                         {
                             // A solution load during looping turns the mode off; the next pass
                             // then takes the else branch and stops the task.
@@ -541,7 +540,7 @@ namespace Apps.XmlParser.ParamTab
             var context = this.GetTopBaseNode() as AlgorithmTabRoot;
             if (context != null)
             {
-                foreach (var tab in context.Tabs)
+                foreach (Tab tab in context.Tabs)
                 {
                     var control = tab.FindBaseNodeByName("SaveCalibPath");
                     if (control != null && control is SaveFileDialog)
@@ -561,7 +560,7 @@ namespace Apps.XmlParser.ParamTab
             var context = this.GetTopBaseNode() as AlgorithmTabRoot;
             if (context != null)
             {
-                foreach (var tab in context.Tabs)
+                foreach (Tab tab in context.Tabs)
                 {
                     var control = tab.FindBaseNodeByName("RealTimeImgAcq");
                     
@@ -680,7 +679,7 @@ namespace Apps.XmlParser.ParamTab
                     {
                         // Remote mode uses its own browser dialog and its own remembered folder,
                         // kept apart from the local last-used path.
-                        if (SingleInstance.RemoteOperate.IsRemoteMode)
+                        if (VM.Utility.SingleInstance.RemoteOperate.IsRemoteMode)
                         {
                             var path = ConfigurationHelper.INIGetDefaultOpenRemotePath(module?.ModuleDir);
                             DirectoryBrowser.SaveFileDialog saveFileDialog = new DirectoryBrowser.SaveFileDialog()
@@ -770,7 +769,7 @@ namespace Apps.XmlParser.ParamTab
             var context = this.GetTopBaseNode() as AlgorithmTabRoot;
             if (context != null)
             {
-                foreach (var tab in context.Tabs)
+                foreach (Tab tab in context.Tabs)
                 {
                     var control = tab.FindBaseNodeByName("ShellContent");
                     if (control != null)
@@ -793,7 +792,7 @@ namespace Apps.XmlParser.ParamTab
             if (context != null)
             {
                 bool bIsCompileSucceed = false;
-                foreach (var tab in context.Tabs)
+                foreach (Tab tab in context.Tabs)
                 {
                     var control = tab.FindBaseNodeByName("ShellContent") as IBottomCommand;
                     if (control != null)

@@ -1,7 +1,6 @@
 using GateWayServer;
 using Dorderix.Util;
 using VM.PlatformSDKCS;
-using VM.Util;
 
 namespace Apps.XmlParser.ParamTab
 {

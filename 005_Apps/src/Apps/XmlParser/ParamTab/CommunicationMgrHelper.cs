@@ -13,7 +13,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using VM.Controls;
 using VM.PlatformSDKCS;
-using VM.Util;
+using StringUtil = Dorderix.Util.StringUtil;
 using static GateWayServer.GatewaySdkDefine;
 using static VM.PlatformSDKCS.ImvsSdkDefine;
 

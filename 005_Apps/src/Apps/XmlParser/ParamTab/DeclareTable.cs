@@ -1,6 +1,5 @@
 using System;
 using Dorderix.Xml;
-using Dorderix.Attributes;
 
 namespace Apps.XmlParser.ParamTab
 {

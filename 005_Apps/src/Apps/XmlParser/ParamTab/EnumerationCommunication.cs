@@ -1,10 +1,8 @@
-using Apps.ColorFun.Attribute;
 using Apps.Data;
 using Apps.Data.Common;
 using Apps.Localization;
 using Apps.Log;
 using Apps.UIHelper;
-using DirectoryBrowser;
 using GateWayServer;
 using Dorderix.Util;
 using log4net;
@@ -17,9 +15,6 @@ using System.Linq;
 using System.Windows.Input;
 using VM.Controls;
 using VM.Core;
-using VM.Core.VmAlgorithm;
-using VM.PcUI.PropertyEditor;
-using VM.Platform;
 using VM.PlatformSDKCS;
 using static GateWayServer.GatewaySdkDefine;
 

@@ -17,7 +17,6 @@ using VM.Core;
 using VM.PcUI.Checker;
 using Dorderix.Util;
 using Apps.ErrorCode;
-using VM.Util;
 
 namespace Apps.XmlParser.ParamTab
 {

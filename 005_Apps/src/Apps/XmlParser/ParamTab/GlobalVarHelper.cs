@@ -8,10 +8,8 @@ using Apps.Localization;
 using VM.PlatformSDKCS;
 using VM.Controls;
 using Apps.Log;
-using VM.ExternalCall;
-using VMControls.BaseInterface;
-using VM.PcUI.ParamUI;
 using Dorderix.Util;
+using VMControls.Interface;
 
 namespace Apps.XmlParser.ParamTab
 {

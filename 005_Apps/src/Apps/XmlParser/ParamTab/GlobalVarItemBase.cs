@@ -3,6 +3,7 @@ using Apps.Localization;
 using GateWayServer;
 using Dorderix.Util;
 using Mvvm.Commands;
+using DelegateCommand = Mvvm.Commands.DelegateCommand;
 using System.ComponentModel;
 using System.Linq;
 
@@ -11,12 +12,9 @@ using VM.Core;
 using VM.PcUI.Checker;
 using VM.Utility;
 using VM.PlatformSDKCS;
-using VM.PcUI.ParamUI;
-using VM.Util;
 using Apps.Log;
 using VMControls.Interface;
 using Apps.ErrorCode;
-using VM.ExternalCall;
 
 namespace Apps.XmlParser.ParamTab
 {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using la = VM.Core.LogAssistant;
 
 namespace Apps.XmlParser.ParamTab
 {

@@ -1,5 +1,4 @@
 using System;
-using Dt = VM.Xml;
 using System.Windows;
 
 namespace Apps.XmlParser.ParamTab

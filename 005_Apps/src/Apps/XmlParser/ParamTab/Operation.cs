@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Dorderix.Xml;
-using Dorderix.Attributes;
 using System.Windows;
 using Apps.Localization;
 
@@ -72,7 +71,7 @@ namespace Apps.XmlParser.ParamTab
         /// 执行该操作
         /// </summary>
         /// <param name="Params">传入操作方法的参数</param>
-        public void Operate(object[] Params,bool needThrowException=false)
+        public void Operate(object[] Params = null, bool needThrowException=false)
         {
            
             try

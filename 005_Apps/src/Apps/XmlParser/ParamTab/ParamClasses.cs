@@ -116,7 +116,7 @@ namespace Apps.XmlParser.ParamTab
         }
 
         public event SelectedChangedHandler OnSelectedChanged;//ITEM切换 就 执行
-        public delegate void SelectedChangedHandler(Object sender, EventArgs e);
+        public delegate void SelectedChangedHandler(object sender, EventArgs e);
 
         Dictionary<int, string> dictNodeID4ModuleName = new Dictionary<int, string>();
         Dictionary<int, string> dictNodeID4DisplayName = new Dictionary<int, string>();
@@ -858,7 +858,7 @@ namespace Apps.XmlParser.ParamTab
         ///事件 被 选择就 执行
         /// </summary>
         public event SelectedChangedHandler OnSelectedChanged;//ITEM切换 就 执行
-        public delegate void SelectedChangedHandler(Object sender, EventArgs e);
+        public delegate void SelectedChangedHandler(object sender, EventArgs e);
 
         /// <summary>
         /// CommandBinding SelectedChangedCommand
@@ -944,7 +944,7 @@ namespace Apps.XmlParser.ParamTab
         }
 
         private object CurValue;
-        public Object CurValueA
+        public object CurValueA
         {
             get
             {
@@ -1000,7 +1000,7 @@ namespace Apps.XmlParser.ParamTab
             }
         }
 
-        public Object CurValueA
+        public object CurValueA
         {
             get
             {

@@ -13,11 +13,8 @@ using System.Windows.Input;
 using VM.Controls;
 using VM.Core;
 using VM.PlatformSDKCS;
-using VM.PlatformSDKCS.ParamDefine;
-using VMControls.BaseInterface;
 using VMControls.Interface;
 using VMControls.RenderInterface;
-using static VM.ExternalCall.DaltaNorInterface;
 
 
 namespace Apps.XmlParser.ParamTab

@@ -1,8 +1,4 @@
 using System;
-using Apps.XmlParser.BaseProperty;
-using NameValuePair;
-using NameValuePair.Num;
-using NameValuePair.Custom;
 using Apps.Localization;
 using VM.Utility;
 using System.Collections.ObjectModel;

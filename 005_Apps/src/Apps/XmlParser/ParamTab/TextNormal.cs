@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using NameValuePair;
-using Apps.XmlParser.BaseProperty;
-using Apps.ColorFun;
 
 namespace Apps.XmlParser.ParamTab
 {

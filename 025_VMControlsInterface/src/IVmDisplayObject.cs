@@ -1,0 +1,7 @@
+namespace VMControls.Interface
+{
+    /// <summary>A result-display object of a module.</summary>
+    public interface IVmDisplayObject
+    {
+    }
+}
