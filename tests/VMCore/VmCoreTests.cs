@@ -105,17 +105,28 @@ namespace Tests.VMCore
             }
         }
 
-        /// <summary>A POINT input of the procedure, with its two float fields.</summary>
-        private static DynamicVmIO AddPointInput(VmProcedure procedure, string name)
+        /// <summary>A dynamic IO of the procedure; its name and its fields' names are wrapped in percent signs.</summary>
+        private static DynamicVmIO Io(VmProcedure procedure, string name, string typeName, params DynamicVmIO[] fields)
         {
-            var point = new DynamicVmIO { Name = "%" + name + "%", TypeName = "POINT", Root = procedure };
+            var io = new DynamicVmIO { Name = "%" + name + "%", TypeName = typeName, Root = procedure };
             WithoutUndoRecording(() =>
             {
-                point.Children.Add(new DynamicVmIO { Name = "%X%", TypeName = "float", Root = procedure });
-                point.Children.Add(new DynamicVmIO { Name = "%Y%", TypeName = "float", Root = procedure });
-                procedure.Inputs.Add(point);
+                foreach (var field in fields) io.Children.Add(field);
             });
-            return point;
+            return io;
+        }
+
+        private static DynamicVmIO Add(VmIOCollection collection, DynamicVmIO io)
+        {
+            WithoutUndoRecording(() => collection.Add(io));
+            return io;
+        }
+
+        /// <summary>A POINT input (or output) of the procedure, with its two float fields.</summary>
+        private static DynamicVmIO AddPointInput(VmProcedure procedure, string name, bool isOutput = false)
+        {
+            return Add(isOutput ? procedure.Outputs : procedure.Inputs,
+                Io(procedure, name, "POINT", Io(procedure, "X", "float"), Io(procedure, "Y", "float")));
         }
 
         [Fact]
@@ -159,11 +170,52 @@ namespace Tests.VMCore
             // The procedure's result carries its inputs: the point's fields, by their names.
             Assert.Equal(new[] { 1.5f, 3f }, procedure.ModuResult.GetOutputFloat("X").pFloatVal);
             Assert.Equal(new[] { 2.5f, 4f }, procedure.ModuResult.GetOutputFloat("Y").pFloatVal);
+            // A POINT output whose fields have those names reads them back as points.
+            AddPointInput(procedure, "Pt", isOutput: true);
+            procedure.Run();
+            var points = procedure.ModuResult.GetOutputPointArray("Pt");
+            Assert.Equal(new[] { 1.5f, 3f }, points.Select(p => p.X));
+            Assert.Equal(new[] { 2.5f, 4f }, points.Select(p => p.Y));
             // A POINT input is no circle, and an unknown name matches nothing.
             var wrongType = Assert.Throws<VmException>(() => input.SetInputCircle("Pt", new List<Circle> { new Circle(new PointF(0, 0), 1) }));
             Assert.Equal(-536870129, wrongType.errorCode);
             var noName = Assert.Throws<VmException>(() => input.SetInputPoint("Nothing", new List<PointF> { new PointF(0, 0) }));
             Assert.Equal(-536870130, noName.errorCode);
+        }
+
+        [Fact]
+        public void PixelImageInputTakesImageAndClassInfoFieldsOnly()
+        {
+            string flow = NewName("Flow");
+            var procedure = LoadProcedure(Module(10000, flow, flow));
+            Add(procedure.Inputs, Io(procedure, "Pix", "PIXELIMAGE",
+                Io(procedure, "Img", "IMAGE", Io(procedure, "Data", "image"), Io(procedure, "W", "int"), Io(procedure, "H", "int"), Io(procedure, "F", "int")),
+                Io(procedure, "Cls", "CLASSINFO", Io(procedure, "Name", "string"), Io(procedure, "Gray", "int"))));
+            Add(procedure.Inputs, Io(procedure, "Bad", "PIXELIMAGE",
+                Io(procedure, "Fx", "FIXTURE", Io(procedure, "A", "int"), Io(procedure, "B", "int"), Io(procedure, "C", "int"), Io(procedure, "D", "int"))));
+            IntPtr data = Marshal.AllocHGlobal(4);
+            try
+            {
+                var image = new PixelImage
+                {
+                    Image = new ImageBaseData_V2(data, 4, 2, 2, VMPixelFormat.IMAGE_PIXEL_FORMAT_MONO8),
+                    Info = new List<ClassInfo> { new ClassInfo { Name = "bg", GrayValue = 0 }, new ClassInfo { Name = "fg", GrayValue = 255 } },
+                };
+                var input = new DynamicInput(procedure.ID);
+
+                input.SetInputPixelImage("Pix", image);
+                procedure.Run();
+                Assert.Equal(new[] { 2 }, procedure.ModuResult.GetOutputInt("W").pIntVal);
+                Assert.Equal(new[] { 0, 255 }, procedure.ModuResult.GetOutputInt("Gray").pIntVal);
+
+                // A field that is neither an IMAGE nor a CLASSINFO is a wrong layout.
+                var wrong = Assert.Throws<VmException>(() => input.SetInputPixelImage("Bad", image));
+                Assert.Equal(-536870129, wrong.errorCode);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(data);
+            }
         }
 
         [Fact]
@@ -233,6 +285,21 @@ namespace Tests.VMCore
             Assert.Equal(flow + ".Blob2", byId.FullName);
             Assert.Same(procedure, VmSolution.Instance[flow]);
             Assert.Null(VmSolution.Instance[flow + ".Blob3"]);
+        }
+
+        [Fact]
+        public void RunPolicyOfTheProcedureReachesTheServer()
+        {
+            string flow = NewName("Flow");
+            var procedure = LoadProcedure(Module(10000, flow, flow));
+            var cores = new byte[64];
+            cores[1] = 1;
+
+            procedure.SetProcedureRunPolicy(new ProcedureRunPolicy { nThreadNum = 3, chCpuCore = cores });
+
+            var policy = ServerSDKManager.serverSDKManager.mVmInterfaceManager.GetProcedureRunPolicy().Value.stCustomRunPolicy.stPolicyList.Single(p => p.nProcessID == procedure.ID);
+            Assert.Equal(3, policy.nThreadNum);
+            Assert.Equal(cores, policy.chCpuCore);
         }
 
         [Fact]
