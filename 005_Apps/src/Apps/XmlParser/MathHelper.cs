@@ -50,7 +50,7 @@ namespace Apps.XmlParser
 
         public static bool IsInt(string strValue)
         {
-            Regex rInt = new Regex(@"^[-|+]?[0-9]+$");
+            Regex rInt = new Regex(@"^[-+]?[0-9]+$");
             return rInt.IsMatch(strValue);
         }
 
@@ -58,7 +58,7 @@ namespace Apps.XmlParser
         {
             // The fraction part may be empty, so "5." counts as a float, and every integer also
             // passes.
-            Regex rFloat = new Regex(@"^([-|+]?[0-9]+)([.]?[0-9]*)$");
+            Regex rFloat = new Regex(@"^([-+]?[0-9]+)([.]?[0-9]*)$");
             return rFloat.IsMatch(strValue);
         }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Input;
 using Apps.UIHelper.Extern;
 using Mvvm.Commands;
+using VM.Core;
 
 namespace Apps.XmlParser.ParamTab
 {
@@ -146,12 +147,32 @@ namespace Apps.XmlParser.ParamTab
             DropOpenSetter.Operate(new object[] { this });
         }
 
-        /// <summary>An entry of the drop-down was picked: its text becomes the value.</summary>
+        /// <summary>
+        /// An entry of the drop-down was picked. An IO gives its subscription text "ID Module.IO"
+        /// (an IO of no module, such as the external IO, its name); a module node gives "ID
+        /// Module"; the empty entry clears the value.
+        /// </summary>
         protected virtual void ClickCommandExecute(ObjectEventArgs e)
         {
             if (e?.Param == null)
                 return;
-            CurValueA = (e.Param as Holder)?.HolderTarget?.ToString() ?? e.Param.ToString();
+            if (e.Param is VmIO io)
+            {
+                CurValueA = io.Root == null ? io.Name : io.Root.GetIdName() + "." + io.Name;
+            }
+            else if (e.Param is Holder holder)
+            {
+                if (holder.HolderTarget is VmModule module)
+                    CurValueA = module.GetIdName();
+                else if (holder.HolderTarget?.ToString() == "null")
+                    CurValueA = null;
+                else
+                    return;
+            }
+            else
+            {
+                CurValueA = e.Param.ToString();
+            }
             IsDropDownOpen = false;
         }
 

@@ -50,8 +50,8 @@ namespace Apps.XmlParser.ParamTab
             { MODULE_DEVICE_TYPE.gw_mdt_tcpclient,"tcpclient" },
             { MODULE_DEVICE_TYPE.gw_mdt_tcpserver,"tcpserver" },
             { MODULE_DEVICE_TYPE.gw_mdt_udp,"udp" },
-            { MODULE_DEVICE_TYPE.gw_mdt_plc,"modbus" },
-            { MODULE_DEVICE_TYPE.gw_mdt_modbus,"plc" },
+            { MODULE_DEVICE_TYPE.gw_mdt_plc,"plc" },
+            { MODULE_DEVICE_TYPE.gw_mdt_modbus,"modbus" },
             { MODULE_DEVICE_TYPE.gw_mdt_serial,"serial" },
             { MODULE_DEVICE_TYPE.gw_mdt_eip,"eip" }
         };

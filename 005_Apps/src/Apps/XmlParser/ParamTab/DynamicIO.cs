@@ -645,11 +645,13 @@ namespace Apps.XmlParser.ParamTab
                     case "string":
                         return 3;
                     case "image":
+                    case "IMAGE":
                         return 4;
                     case "pointset":
                     case "chunk":
                         return 5;
                     case "bytes":
+                    case "byte":
                         return 6;
                     default:
                         return 0;

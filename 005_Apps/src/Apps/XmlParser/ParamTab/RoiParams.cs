@@ -198,8 +198,8 @@ namespace Apps.XmlParser.ParamTab
         public float CaliperHeight;
         public float CaliperWidth;
         /// <summary>
-        /// The field order after MaxRadius lines up with the saved record. There, the two reserved
-        /// floats sit where StartAngle and EndAngle are, followed by height then width.
+        /// The field order after MaxRadius lines up with the saved record. There, StartAngle and a
+        /// reserved float sit where StartAngle and EndAngle are, followed by height then width.
         /// </summary>
         public uint CaliperNum;
 
@@ -508,8 +508,8 @@ namespace Apps.XmlParser.ParamTab
         }
 
         /// <summary>
-        /// The two zero floats fill the slots between Radius and the caliper sizes. Height comes
-        /// before width here, and each is divided by the axis it was scaled by on load.
+        /// StartAngle and a zero float fill the slots between Radius and the caliper sizes. Height
+        /// comes before width here, and each is divided by the axis it was scaled by on load.
         /// </summary>
         public static byte[] GetParseBytes(this ICircleCaliperROI roi, double curImageWidth, double curImageHeight)
         {
@@ -521,7 +521,7 @@ namespace Apps.XmlParser.ParamTab
                 bw.Write((float)(roi.CenterPoint.X / curImageWidth));
                 bw.Write((float)(roi.CenterPoint.Y / curImageHeight));
                 bw.Write((float)(roi.Radius / curImageWidth));
-                bw.Write((float)0); //保留
+                bw.Write((float)(roi.StartAngle)); //起始角度
                 bw.Write((float)0); //保留
                 bw.Write((float)(roi.CaliperHeight / curImageWidth));
                 bw.Write((float)(roi.CaliperWidth / curImageHeight));

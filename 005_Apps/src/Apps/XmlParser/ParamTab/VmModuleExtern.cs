@@ -256,6 +256,9 @@ namespace Apps.XmlParser.ParamTab
         /// <returns></returns>
         public static IList<object> GetDisplayList(this VMControls.Interface.IVmModule module)
         {
+            // The module keeps its display page root, reached as "[Display]"; it is loaded once.
+            if ((module as VmModule)?.DisplayRoot is ParamRoot displayRoot)
+                return displayRoot.GetDisplayList();
             // Searches every first-level folder under ./Module(sp)\x64 for a subfolder named after
             // the module type. If none matches, xxfull stays null and the path starts at "\", so
             // loadXml gets a path that does not exist.
@@ -277,6 +280,8 @@ namespace Apps.XmlParser.ParamTab
             ParamRoot root = new ParamRoot();
             root.loadXml(path, false);
             root.Owner = module;
+            if (module is VmModule vmModule)
+                vmModule.DisplayRoot = root;
 
             return root.GetDisplayList();
         }

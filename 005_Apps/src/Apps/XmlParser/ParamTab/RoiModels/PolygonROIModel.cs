@@ -12,6 +12,13 @@ namespace Apps.XmlParser.ParamTab
 
         public ObservableCollection<Point> PolygonPoints { get => polygonPoints; set => SetProperty(ref polygonPoints, value); }
 
+        public override IROI Clone()
+        {
+            var clone = (PolygonROIModel)base.Clone();
+            clone.polygonPoints = new ObservableCollection<Point>(polygonPoints);
+            return clone;
+        }
+
         /// <summary>Moves every point so that the points' centre is at center.</summary>
         public override void PastROI(Point center)
         {

@@ -41,9 +41,12 @@ namespace Apps.XmlParser.ParamTab
         /// <summary>Moves the shape so that its centre is at center.</summary>
         public abstract void PastROI(Point center);
 
-        public IROI Clone()
+        /// <summary>A copy of the shape, with no listeners of its own.</summary>
+        public virtual IROI Clone()
         {
-            return (IROI)MemberwiseClone();
+            var clone = (RoiBaseParameter)MemberwiseClone();
+            clone.PropertyChanged = null;
+            return clone;
         }
 
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
