@@ -276,7 +276,7 @@ namespace SaveImageCs
                 case TypeCode.Single:
                     return (Single)obj1 == (Single)obj2;
                 case TypeCode.Boolean:
-                    return (Boolean)obj1 == (Boolean)obj2;
+                    return (bool)obj1 == (bool)obj2;
                 case TypeCode.Byte:
                     return (Byte)obj1 == (Byte)obj2;
                 case TypeCode.Int16:
