@@ -16,5 +16,8 @@ namespace VMControls.RenderInterface
         /// 通用Roi，可复制粘贴
         /// </summary>
         Other,
+        Default,
+        FullScreen,
+        Custom,
     }
 }

@@ -106,7 +106,7 @@ namespace Dorderix.Util
             lock (syncObj)
             {
                 return AssemblyTable.Values.OfType<Assembly>().FirstOrDefault(p =>
-                    !p.IsDynamic && string.Equals(p.Location, fullName, StringComparison.OrdinalIgnoreCase));
+                    !p.IsDynamic && p.Location.Length > 0 && string.Equals(Path.GetFullPath(p.Location), fullName, StringComparison.OrdinalIgnoreCase));
             }
         }
     }
