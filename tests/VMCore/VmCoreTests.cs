@@ -36,7 +36,11 @@ namespace Tests.VMCore
                 string vendor = Path.Combine(x64, "Tests");
                 Directory.CreateDirectory(Path.Combine(vendor, "ProcedureModule"));
                 string plugin = Path.Combine(Path.GetDirectoryName(typeof(VmCoreTests).Assembly.Location), "..", "..", "VMCore", "Plugin", "bin", "Debug", "ProcedureModuleCs.dll");
-                File.Copy(plugin, vendor + "\\ProcedureModule\\ProcedureModuleCs.dll", true);
+                string target = vendor + "\\ProcedureModule\\ProcedureModuleCs.dll";
+                File.Copy(plugin, target, true);
+                // With MONO_IOMAP the plug-in's Location keeps the backslashes LoadFrom is given
+                // while the lookup maps them: loaded under the mapped path, it is found again.
+                System.Reflection.Assembly.LoadFrom(Path.GetFullPath(target));
                 TempVmSolution.Init();
                 isSetUp = true;
             }
