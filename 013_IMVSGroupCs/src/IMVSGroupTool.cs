@@ -23,6 +23,16 @@ namespace IMVSGroupCs
             ModuParams = new GroupParam(ID, this);
         }
 
+        /// <summary>
+        /// A tool made without the server's record has no ID yet; its parameters follow the ID
+        /// once it is set.
+        /// </summary>
+        public override uint ID
+        {
+            get { return base.ID; }
+            set { base.ID = value; ModuParams = new GroupParam(value, this); }
+        }
+
         public IMVSGroupTool(Object param) 
             : base(param) 
         {            

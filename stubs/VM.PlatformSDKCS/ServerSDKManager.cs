@@ -612,7 +612,8 @@ namespace VM.PlatformSDKCS
         /// <summary>Reads a group file (written by SyncExportGroupModule) into the set nParentId as a new group.</summary>
         public IMVS_MODULE_INFO? SyncImportGroupModule(uint nParentId, string strPath, string strPassword)
         {
-            Host.Get(nParentId);
+            // The solution (10999 on the front end) is the host's parent 0, as of the processes.
+            if (nParentId == 10999u) nParentId = 0u; else Host.Get(nParentId);
             OnImportGroupBeginCallBack?.Invoke(nParentId, 0);
             var group = Host.Import(strPath, strPassword, nParentId, Host.GroupIdBase, Host.ModuleIdBase);
             OnImportGroupProcessCallBack?.Invoke(group.Id, 100);
