@@ -50,6 +50,7 @@ namespace Tests.Log
 
             string device = "dev" + Guid.NewGuid().ToString("N").Substring(0, 6);
             LogHelper.ReinitializeLoggers(device);
+            Assert.Equal(device, LogHelper.deviceName);
             LogHelper.Info("after ui");
             LogHelper.pageCreateLog.Info("after page");
             LogHelper.resultLog.Error("after result");
