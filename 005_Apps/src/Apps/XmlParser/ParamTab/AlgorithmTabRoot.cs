@@ -806,7 +806,7 @@ namespace Apps.XmlParser.ParamTab
             });
         }
 
-        private void SignalBindOperation(ISubInfo info, VmModule oldModule, VmModule newModule)
+        internal void SignalBindOperation(ISubInfo info, VmModule oldModule, VmModule newModule)
         {
             ButtonSelecter buttonSelecer = info.SubData;
             string comType = buttonSelecer.DropOpenSetterA.OperationParamsA; //订阅类型
