@@ -20,8 +20,8 @@ namespace Tests.VMCore
     /// Tests on the one platform server stand-in and the one solution of the process; they run
     /// apart from the other tests (plug-in loading in parallel can dead-lock Mono's loader).
     /// </summary>
-    [CollectionDefinition("VmCoreServer", DisableParallelization = true)]
-    public class VmCoreServerCollection
+    [CollectionDefinition("VmSolution", DisableParallelization = true)]
+    public class VmSolutionCollection
     {
     }
 
@@ -29,7 +29,7 @@ namespace Tests.VMCore
     /// The flow and module model (VM.Core) on the platform server stand-in: procedures are loaded
     /// from process files through the procedure plug-in, as the program loads them.
     /// </summary>
-    [Collection("VmCoreServer")]
+    [Collection("VmSolution")]
     public class VmCoreTests
     {
         private static readonly object setupLock = new object();
