@@ -8,7 +8,7 @@ namespace Apps.XmlParser.ParamTab
 {
     /// <summary>
     /// One page of a parameter page root: its categories, and Collection, the items of all of
-    /// them in order, gathered once the tab is loaded.
+    /// them in order.
     /// </summary>
     public class Tab : BaseParamNode
     {
@@ -20,7 +20,32 @@ namespace Apps.XmlParser.ParamTab
 
         public ObservableCollection<object> Categorys;
 
-        public ObservableCollection<object> Collection = new ObservableCollection<object>();
+        private ObservableCollection<object> collection;
+
+        /// <summary>
+        /// The items of all categories, in order, gathered on first use (not a field, so that a
+        /// clone or a save of the tab does not hold a second copy of the items).
+        /// </summary>
+        public ObservableCollection<object> Collection
+        {
+            get
+            {
+                if (collection == null)
+                {
+                    collection = new ObservableCollection<object>();
+                    foreach (var category in (Categorys ?? new ObservableCollection<object>()).OfType<Category>())
+                    {
+                        if (category.ItemsA == null)
+                            continue;
+                        foreach (var item in category.ItemsA)
+                        {
+                            collection.Add(item);
+                        }
+                    }
+                }
+                return collection;
+            }
+        }
 
         public ObservableCollection<object> CategorysA
         {
@@ -28,6 +53,7 @@ namespace Apps.XmlParser.ParamTab
             set
             {
                 Categorys = value;
+                collection = null;
                 OnPropertyChanged("CategorysA");
             }
         }
@@ -35,19 +61,7 @@ namespace Apps.XmlParser.ParamTab
         public override BaseNode Init(XmlNode node)
         {
             base.Init(node);
-            Collection = new ObservableCollection<object>();
-            if (Categorys != null)
-            {
-                foreach (var category in Categorys.OfType<Category>())
-                {
-                    if (category.ItemsA == null)
-                        continue;
-                    foreach (var item in category.ItemsA)
-                    {
-                        Collection.Add(item);
-                    }
-                }
-            }
+            collection = null;
             return this;
         }
 
