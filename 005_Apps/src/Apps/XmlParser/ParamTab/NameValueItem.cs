@@ -172,8 +172,17 @@ namespace Apps.XmlParser.ParamTab
                 string v = GetModuleTagInfo()[ComName];
                 if (v != null)
                 {
+                    // A value read back from the module runs no triggers, which would write it again.
                     OldValue = v;
-                    Value = v;
+                    IsNoTrigger = true;
+                    try
+                    {
+                        Value = v;
+                    }
+                    finally
+                    {
+                        IsNoTrigger = false;
+                    }
                 }
                 MyItemState = ItemState.Param_OK;
                 OnGetValueCompleted(true);
