@@ -92,13 +92,19 @@ namespace VM.Core
         }
 
         /// <summary>
-        /// Creates this module on the server inside vmModuleSet. Plain modules are made by the
-        /// server when a solution or procedure is loaded; only procedures (VmProcedure) are
-        /// created from the front end.
+        /// Creates this module on the server inside vmModuleSet (under mID when that ID is free)
+        /// and adds it to the set.
         /// </summary>
         protected virtual void CreateToModuleSet(ModelBase vmModuleSet, string typeName, uint SetNodeType, uint mID)
         {
-            throw new VmException(-536870911, "Module type " + typeName + " cannot be created here");
+            var moduleSet = (VmModuleSet)vmModuleSet;
+            // The set's modules are loaded first, so the new one is not loaded a second time.
+            var modules = moduleSet.Modules;
+            moduleInfo = ServerSDKManager.serverSDKManager.mModuleManager.SyncAddModule(moduleSet.ID, typeName, mID);
+            name = StringUtil.UTF8GetString(moduleInfo.strDisplayName);
+            _StrModuleName = typeName;
+            PreAddModuleTo(moduleSet);
+            modules.Add(this);
         }
 
         /// <summary>Puts the module under its set and into the solution's ID index.</summary>

@@ -49,6 +49,8 @@ namespace VM.Core
         {
             name = "";
             moduleInfo.nNodeID = 10999;
+            // The server's notifications reach the solution from its creation on.
+            TempVmSolution.Init();
             // The program's undo service; the jobs register their operations through Ioc.
             if (Ioc.Get<IUnRedoService>() == null)
                 Ioc.Register<IUnRedoService>(new UnRedoService());

@@ -609,6 +609,23 @@ namespace VM.PlatformSDKCS
             OnExportGroupEndCallBack?.Invoke(nGroupId, 0);
         }
 
+        /// <summary>
+        /// Adds a module of type strModuleName to the set nParentId (a group for "IMVSGroup"),
+        /// under nModuleId when that ID is free, and names it after its type and number.
+        /// </summary>
+        public IMVS_MODULE_INFO SyncAddModule(uint nParentId, string strModuleName, uint nModuleId)
+        {
+            Host.Get(nParentId);
+            bool isGroup = strModuleName == "IMVSGroup";
+            lock (Host.Sync)
+            {
+                uint id = nModuleId != 0 && !Host.Modules.ContainsKey(nModuleId) ? nModuleId
+                    : isGroup ? Host.NextId(Host.GroupIdBase, Host.ModuleIdBase) : Host.NextId(Host.ModuleIdBase, uint.MaxValue);
+                int number = Host.Children(nParentId).Count(p => p.Name == strModuleName) + 1;
+                return ServerSDKManager.ProcessManager.Info(Host.Add(id, nParentId, strModuleName, strModuleName + number, 0));
+            }
+        }
+
         /// <summary>Reads a group file (written by SyncExportGroupModule) into the set nParentId as a new group.</summary>
         public IMVS_MODULE_INFO? SyncImportGroupModule(uint nParentId, string strPath, string strPassword)
         {
