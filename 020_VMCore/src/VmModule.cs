@@ -288,13 +288,13 @@ namespace VM.Core
             }
         }
 
-        /// <summary>Leaf IOs keyed by full name, whose values carry no time stamp of their own.</summary>
+        /// <summary>The leaf IOs keyed by full name, without the time stamp outputs (fTimeStamp).</summary>
         internal Dictionary<string, VmIO> leafIOsWithoutTimeStamp
         {
             get
             {
                 var dict = new Dictionary<string, VmIO>();
-                foreach (var io in Inputs.GetAllLeafIO().Concat(Outputs.GetAllLeafIO()))
+                foreach (var io in Inputs.GetAllLeafIO().Concat(Outputs.GetAllLeafIO()).Where(p => !fTimeStamp.Contains(p.Name)))
                     dict[io.FullName ?? io.Name] = io;
                 return dict;
             }
