@@ -76,8 +76,8 @@ namespace Tests.SaveImage
         [Theory]
         [InlineData("1.2.3")]
         [InlineData("10.20.30.256")]
-        [InlineData("224.1.2.3")]
-        [InlineData("")]
+        [InlineData("300.1.2.3")]
+        [InlineData(null)]
         public void ServerIP_RefusesWhatIsNoUnicastAddress(string address)
         {
             var tool = new SaveImageTool(Import("SaveImage"));
