@@ -132,6 +132,21 @@ namespace Tests.Frontend
         }
     }
 
+    public class ResourceTests
+    {
+        [Fact]
+        public void TypeNamesConvertBothWaysAndUnknownNamesFallBack()
+        {
+            Assert.Equal("float", Resource.EnumValueTypeConvertsToString(Resource.StringToEnumValueTypeConverts("floatType")));
+            Assert.Equal(Resource.EnumValueType.intType, Resource.StringToEnumValueTypeConverts("int"));
+            Assert.Equal(Resource.EnumValueType.stringType, Resource.StringToEnumValueTypeConverts("double"));
+            Assert.Equal(Resource.CommandType.ParameterReset, Resource.StringToCommandTypeConverts(Resource.CommandTypeConvertsToString(Resource.CommandType.ParameterReset)));
+            Assert.Equal(Resource.CommandType.ParameterConfiguration, Resource.StringToCommandTypeConverts(null));
+            Assert.Equal(Resource.Pattern.floatType, Resource.StringToPatternTypeConverts("float"));
+            Assert.Equal(Resource.Pattern.intType, Resource.StringToPatternTypeConverts("double"));
+        }
+    }
+
     public class DataSourceHelperTests
     {
         private static List<ToolFunctionSourceModle> sources = new List<ToolFunctionSourceModle>();

@@ -16,6 +16,7 @@ namespace Tests.Frontend
     /// <summary>
     /// The group tool (IMVSGroupCs) as a plug-in of the solution, on the platform server stand-in.
     /// </summary>
+    [Collection("VmCoreServer")]
     public class GroupToolTests
     {
         private static readonly object setupLock = new object();
