@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml.Linq;
 using VM.AppData;
 using VM.Utility;
 using Xunit;
@@ -8,8 +9,8 @@ namespace Tests.Frontend
 {
     public class AppDataFactoryTests
     {
-        [Fact]
-        public void FirstLoadWritesDefaultsAndBackupThenSavedSettingsAreReloaded()
+        /// <summary>The settings files go to a folder of their own (the factory's path settings).</summary>
+        static AppDataFactoryTests()
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "appdata-" + Guid.NewGuid().ToString("N"))).FullName;
             Directory.CreateDirectory(Path.Combine(dir, "RevertSource"));
@@ -20,7 +21,11 @@ namespace Tests.Frontend
             AppDataFactory.AppSavedDataGifPath = Path.Combine(dir, "RevertSource", "WelcomePage.GIF");
             AppDataFactory.AppLibConfigPath = Path.Combine(dir, "Librarys.Config");
             AppDataFactory.AppDataExePath = Path.Combine(dir, "absent.exe");
+        }
 
+        [Fact]
+        public void FirstLoadWritesDefaultsAndBackupThenSavedSettingsAreReloaded()
+        {
             AppData data = AppDataFactory.Instance();
             Assert.True(File.Exists(AppDataFactory.AppDataFilePath));
             Assert.True(File.Exists(AppDataFactory.AppSavedDataGifPath));
@@ -38,6 +43,24 @@ namespace Tests.Frontend
             Assert.True(loaded.IsHideLogo);
             // The revert copy keeps the first-run defaults.
             Assert.False(SerializationHelper.DeSerialization<AppData>(AppDataFactory.AppSavedDataFilePath).IsHideLogo);
+        }
+
+        [Fact]
+        public void VersionComesFromTheVersionFileBeforeTheCustomVersion()
+        {
+            var data = new AppData { IsUseCustomVersion = true, CustomVersion = "9.9" };
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, data.VersionCfg);
+            new XElement("Root", new XElement("VersionInfo", new XAttribute("Key", "VM"), new XAttribute("Value", "4-2-0@abc"))).Save(file);
+            try
+            {
+                Assert.Equal("420", data.VersionInfo);
+                Assert.Equal("", data.GetVersionInfo("Other"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            Assert.Equal("9.9", data.VersionInfo);
         }
     }
 }
