@@ -28,7 +28,7 @@ namespace Tests.Frontend
                 if (isSetUp) return;
                 string vendor = Path.Combine(CurrentPathHelper.Instance.GetCurrentPath() + "\\Module(sp)\\x64", "Tests");
                 Directory.CreateDirectory(Path.Combine(vendor, "ProcedureModule"));
-                string plugin = Path.Combine(Path.GetDirectoryName(typeof(ServerManagerTests).Assembly.Location), "..", "..", "VMCore", "Plugin", "bin", "Debug", "ProcedureModuleCs.dll");
+                string plugin = Path.Combine(Path.GetDirectoryName(typeof(ServerManagerTests).Assembly.Location), "..", "..", "..", "stubs", "ProcedureModule", "bin", "Debug", "ProcedureModuleCs.dll");
                 File.Copy(plugin, vendor + "\\ProcedureModule\\ProcedureModuleCs.dll", true);
                 TempVmSolution.Init();
                 isSetUp = true;

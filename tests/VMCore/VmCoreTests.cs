@@ -45,7 +45,7 @@ namespace Tests.VMCore
                 string x64 = CurrentPathHelper.Instance.GetCurrentPath() + "\\Module(sp)\\x64";
                 string vendor = Path.Combine(x64, "Tests");
                 Directory.CreateDirectory(Path.Combine(vendor, "ProcedureModule"));
-                string plugin = Path.Combine(Path.GetDirectoryName(typeof(VmCoreTests).Assembly.Location), "..", "..", "VMCore", "Plugin", "bin", "Debug", "ProcedureModuleCs.dll");
+                string plugin = Path.Combine(Path.GetDirectoryName(typeof(VmCoreTests).Assembly.Location), "..", "..", "..", "stubs", "ProcedureModule", "bin", "Debug", "ProcedureModuleCs.dll");
                 string target = vendor + "\\ProcedureModule\\ProcedureModuleCs.dll";
                 File.Copy(plugin, target, true);
                 // With MONO_IOMAP the plug-in's Location keeps the backslashes LoadFrom is given
