@@ -80,7 +80,7 @@ namespace Tests.FTP
             FtpDevice.Connect();
             Assert.Equal(0, Ftp.FtpConnect("0"));
             Assert.NotEqual(0, Ftp.FtpConnect("1"));
-            Assert.NotEqual(0, Ftp.FtpConnect("192.0.2.99"));
+            Assert.NotEqual(0, Ftp.FtpConnect("127.0.0.99"));
             Assert.Equal(-1, Ftp.FtpConnect(""));
         }
 

@@ -11,7 +11,7 @@ namespace Tests.FTP
 
     public static class FtpDevice
     {
-        public const string Host = "192.0.2.10";
+        public const string Host = "127.0.0.1";
 
         /// <summary>Points the stand-in at a fresh temp folder with one network device and one board, and connects to the network device.</summary>
         public static string Connect()

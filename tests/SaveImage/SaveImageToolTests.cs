@@ -75,7 +75,7 @@ namespace Tests.SaveImage
 
         [Theory]
         [InlineData("1.2.3")]
-        [InlineData("10.20.30.256")]
+        [InlineData("127.0.0.256")]
         [InlineData("300.1.2.3")]
         [InlineData(null)]
         public void ServerIP_RefusesWhatIsNoUnicastAddress(string address)
