@@ -13,8 +13,6 @@ namespace VM.PlatformSDKCS
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string chszValueType;
         public int nCount;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
-        public byte[] chszValue;
     }
 
     [StructLayout(LayoutKind.Sequential)]

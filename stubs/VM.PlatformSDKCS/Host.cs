@@ -24,21 +24,6 @@ namespace VM.PlatformSDKCS
         public float[] Floats = new float[0];
         public string[] Strings = new string[0];
         public byte[] Bytes = new byte[0];
-
-        public string Text(int index)
-        {
-            switch (Type)
-            {
-                case IMVS_MODULE_BASE_DATA_TYPE.IMVS_MODULE_BASE_DATA_TYPE_INT:
-                    return index < Ints.Length ? Ints[index].ToString() : "";
-                case IMVS_MODULE_BASE_DATA_TYPE.IMVS_MODULE_BASE_DATA_TYPE_FLOAT:
-                    return index < Floats.Length ? Floats[index].ToString(System.Globalization.CultureInfo.InvariantCulture) : "";
-                case IMVS_MODULE_BASE_DATA_TYPE.IMVS_MODULE_BASE_DATA_TYPE_STRING:
-                    return index < Strings.Length ? Strings[index] : "";
-                default:
-                    return "";
-            }
-        }
     }
 
     /// <summary>An IO descriptor with the descriptors of its fields.</summary>
@@ -213,13 +198,11 @@ namespace VM.PlatformSDKCS
                     chszValueName = StringUtil.UTF8GetFixLenBytes(item.Key.Substring(GlobalVariablePrefix.Length), 128),
                     chszValueType = "string",
                     nCount = 1,
-                    chszValue = StringUtil.UTF8GetFixLenBytes(StringUtil.UTF8GetString(item.Value), 256),
                 };
             }
             for (int i = list.nCount; i < list.stGlobalValue.Length; i++)
             {
                 list.stGlobalValue[i].chszValueName = new byte[128];
-                list.stGlobalValue[i].chszValue = new byte[256];
                 list.stGlobalValue[i].chszValueType = "";
             }
             return DataTransf.Structure2Bytes(list);

@@ -113,7 +113,6 @@ namespace VM.PlatformSDKCS
         public struct IMVS_MODULE_BASIC_INFO
         {
             public uint nModuleID;
-            public uint nModuleType;
             public byte[] strModuleName;
             public byte[] strDisplayName;
         }

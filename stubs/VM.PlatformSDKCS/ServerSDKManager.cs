@@ -369,7 +369,6 @@ namespace VM.PlatformSDKCS
                     astModuleInfo = modules.Select(p => new IMVS_MODULE_BASIC_INFO
                     {
                         nModuleID = p.Id,
-                        nModuleType = p.Type,
                         strModuleName = StringUtil.UTF8GetFixLenBytes(p.Name, 256),
                         strDisplayName = StringUtil.UTF8GetFixLenBytes(p.DisplayName, 256),
                     }).ToArray(),
