@@ -77,16 +77,6 @@ namespace Apps.XmlParser.ParamTab
             }
         }
 
-        public ObservableCollection<object> TriggersA
-        {
-            get { return Triggers; }
-            set
-            {
-                Triggers = value;
-                OnPropertyChanged("TriggersA");
-            }
-        }
-
         public ObservableCollection<object> InitersA
         {
             get { return Initers; }

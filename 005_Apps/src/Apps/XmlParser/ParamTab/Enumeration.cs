@@ -31,12 +31,6 @@ namespace Apps.XmlParser.ParamTab
             }
         }
 
-        public int DefaultValueA
-        {
-            get { return DefaultValue; }
-            set { DefaultValue = value; }
-        }
-
         public ObservableCollection<object> EnumEntrysA
         {
             get { return EnumEntrys; }

@@ -13,8 +13,6 @@ namespace Apps.XmlParser.ParamTab
 
         public int MaxValue = int.MaxValue;
 
-        public int IncValue = 1;
-
         public int CurValueA
         {
             get { return CurValue; }
@@ -25,42 +23,6 @@ namespace Apps.XmlParser.ParamTab
                     CurValue = value;
                     OnPropertyChanged("CurValueA");
                 }
-            }
-        }
-
-        public int DefaultValueA
-        {
-            get { return DefaultValue; }
-            set { DefaultValue = value; }
-        }
-
-        public int MinValueA
-        {
-            get { return MinValue; }
-            set
-            {
-                MinValue = value;
-                OnPropertyChanged("MinValueA");
-            }
-        }
-
-        public int MaxValueA
-        {
-            get { return MaxValue; }
-            set
-            {
-                MaxValue = value;
-                OnPropertyChanged("MaxValueA");
-            }
-        }
-
-        public int IncValueA
-        {
-            get { return IncValue; }
-            set
-            {
-                IncValue = value;
-                OnPropertyChanged("IncValueA");
             }
         }
 
