@@ -475,13 +475,13 @@ namespace VM.Core
         /// </summary>
         internal override void OnRemoveCollection()
         {
+            var ioList = CollectionParent;
             base.OnRemoveCollection();
-            ClearIOInfo();
+            ClearIOInfo(ioList);
         }
 
-        private void ClearIOInfo()
+        private void ClearIOInfo(VmIOCollection ioList)
         {
-            var ioList = CollectionParent;
             UpdateDynamciIOInfo(ioList);
         }
     }

@@ -353,11 +353,10 @@ namespace VM.Core
             InitIO();
         }
 
-        /// <summary>The global variable module (13000) builds its outputs from the server on demand.</summary>
+        /// <summary>The global variable module (13000) adds the outputs of variables the server holds and it lacks yet.</summary>
         public void InitGlobalIo()
         {
-            if (Outputs.Count == 0)
-                LoadIOList(Outputs, false);
+            LoadIOList(Outputs, false);
         }
 
         private void LoadIOList(VmIOCollection collection, bool isInput)
@@ -442,10 +441,10 @@ namespace VM.Core
             }
         }
 
-        /// <summary>The modules whose outputs this module's inputs read.</summary>
+        /// <summary>The modules this module may read from: those its inputs read and those that run before it in its set.</summary>
         public IList<VmModule> GetPreModules()
         {
-            return PreModules.ToList();
+            return PreModules.Union(FrontModules.Where(p => p != Parent)).ToList();
         }
 
         /// <summary>Adds every module upstream of this one, depth first, each once.</summary>

@@ -109,6 +109,22 @@ namespace VM.Core
                     LogHelper.Error("Create procedure error: " + ex.Message);
                 }
             }
+            // The global variable module (type 5, ID 13000) sits beside the procedures.
+            try
+            {
+                var globalList = ServerSDKManager.serverSDKManager.mGlobalModuleManager.GetModuleListByType(5u).Value;
+                for (int i = 0; i < globalList.nNum; i++)
+                {
+                    var info = globalList.astModuleInfo[i];
+                    var module = CreatModuleByInfo(new ImvsSdkDefine.IMVS_MODULE_INFO { nNodeID = info.nModuleID, strModuleName = info.strModuleName, strDisplayName = info.strDisplayName });
+                    module.PreAddModuleTo(this);
+                    modules.Add(module);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("Create global variable module error: " + ex.Message);
+            }
             Modules = modules;
         }
 

@@ -132,6 +132,12 @@ namespace VM.PlatformSDKCS
         public HostModule Add(uint id, uint parentId, string name, string displayName, uint type)
         {
             var module = new HostModule { Id = id, ParentId = parentId, Name = name, DisplayName = displayName, Type = type };
+            if (id >= GroupIdBase && id < ModuleIdBase)
+            {
+                // A group starts with the parameters the group tool reads, written as the front end writes them.
+                foreach (var p in new[] { "EnableLoop=False", "LoopTimeGap=10000", "EnableBreak=False", "DataType=0", "CmpType=0" })
+                    module.Params[p.Split('=')[0]] = StringUtil.UTF8GetBytesPadZero(p.Split('=')[1]);
+            }
             lock (Sync)
             {
                 Modules[id] = module;
@@ -582,7 +588,7 @@ namespace VM.PlatformSDKCS
 
         /// <summary>
         /// Writes a process or group with its modules to a file: the stand-in's own plain XML (the
-        /// names, parameters, user data and inputs). A password is kept as a SHA-256 digest, which
+        /// names, parameters, user data, inputs, IO lists, bindings and subscriptions). A password is kept as a SHA-256 digest, which
         /// an import must match.
         /// </summary>
         public void Export(uint id, string path, string password)
@@ -614,8 +620,41 @@ namespace VM.PlatformSDKCS
                     new XAttribute("Bytes", Convert.ToBase64String(p.Value.Bytes)),
                     p.Value.Strings.Select(s => new XElement("String", s))));
             }
+            element.Add(IoXml("InputIo", module.InputIo), IoXml("OutputIo", module.OutputIo), IoXml("GroupInputs", module.GroupInputs), IoXml("GroupOutputs", module.GroupOutputs));
+            foreach (var p in module.Bindings) element.Add(new XElement("Binding", StructText(p)));
+            foreach (var p in Subscriptions.Where(p => p.nSubProcessID == module.Id)) element.Add(new XElement("Subscription", StructText(p)));
             foreach (var child in Children(module.Id)) element.Add(ToXml(child));
             return element;
+        }
+
+        /// <summary>An IO list as elements: each descriptor's bytes, with its fields inside.</summary>
+        private static XElement IoXml(string name, IEnumerable<IoNode> list, IoNode node = null)
+        {
+            if (list == null) return null;
+            return new XElement(name, node == null ? null : new XAttribute("Info", StructText(node.Info)), list.Select(p => IoXml("Io", p.Fields, p)));
+        }
+
+        private static IoNode[] IoFromXml(XElement element)
+        {
+            return element?.Elements("Io").Select(p => new IoNode { Info = StructFromText<IMVS_MODULE_IO_INFO>((string)p.Attribute("Info")), Fields = IoFromXml(p) }).ToArray();
+        }
+
+        private static string StructText(object value)
+        {
+            return Convert.ToBase64String(DataTransf.Structure2Bytes(value));
+        }
+
+        private static T StructFromText<T>(string text)
+        {
+            var handle = GCHandle.Alloc(Convert.FromBase64String(text), GCHandleType.Pinned);
+            try
+            {
+                return Marshal.PtrToStructure<T>(handle.AddrOfPinnedObject());
+            }
+            finally
+            {
+                handle.Free();
+            }
         }
 
         /// <summary>Reads a file written by Export and adds it under parentId with new IDs.</summary>
@@ -634,12 +673,36 @@ namespace VM.PlatformSDKCS
             if ((string)element.Attribute("Password") != Digest(password)) throw new VmException(ErrorCodes.Params, "Wrong password");
             lock (Sync)
             {
-                return FromXml(element, parentId, NextId(idFrom, idTo));
+                var ids = new Dictionary<uint, uint>();
+                var module = FromXml(element, parentId, NextId(idFrom, idTo), ids);
+                // Bindings and subscriptions name the modules by the IDs they had in the file.
+                foreach (var p in element.DescendantsAndSelf("Module"))
+                {
+                    var target = Modules[ids[(uint)p.Attribute("Id")]];
+                    foreach (var bind in p.Elements("Binding").Select(b => StructFromText<IMVS_BIND_MODULE_PARAM_INFO>(b.Value)))
+                    {
+                        var item = bind;
+                        item.nModuleId = target.Id;
+                        uint source;
+                        if (ids.TryGetValue((uint)item.stBindValue.stVariableValue.stModuleParam.nModuleId, out source)) item.stBindValue.stVariableValue.stModuleParam.nModuleId = (int)source;
+                        target.Bindings.Add(item);
+                    }
+                    foreach (var sub in p.Elements("Subscription").Select(b => StructFromText<IMVS_CUSTOM_SUBSCRIBE_INFO>(b.Value)))
+                    {
+                        var item = sub;
+                        item.nSubProcessID = (int)target.Id;
+                        uint source;
+                        if (ids.TryGetValue((uint)item.nPubModuleID, out source)) item.nPubModuleID = (int)source;
+                        Subscriptions.Add(item);
+                    }
+                }
+                return module;
             }
         }
 
-        private HostModule FromXml(XElement element, uint parentId, uint id)
+        private HostModule FromXml(XElement element, uint parentId, uint id, Dictionary<uint, uint> ids)
         {
+            ids[(uint)element.Attribute("Id")] = id;
             var module = Add(id, parentId, (string)element.Attribute("Name"), (string)element.Attribute("DisplayName"), (uint)element.Attribute("Type"));
             module.Enabled = (bool)element.Attribute("Enabled");
             foreach (var p in element.Elements("Param")) module.Params[(string)p.Attribute("Name")] = Convert.FromBase64String(p.Value);
@@ -655,10 +718,14 @@ namespace VM.PlatformSDKCS
                     Strings = p.Elements("String").Select(s => s.Value).ToArray(),
                 };
             }
+            module.InputIo = IoFromXml(element.Element("InputIo"));
+            module.OutputIo = IoFromXml(element.Element("OutputIo"));
+            module.GroupInputs = IoFromXml(element.Element("GroupInputs"))?.ToList() ?? module.GroupInputs;
+            module.GroupOutputs = IoFromXml(element.Element("GroupOutputs"))?.ToList() ?? module.GroupOutputs;
             foreach (var child in element.Elements("Module"))
             {
                 bool isGroup = (uint)child.Attribute("Id") >= GroupIdBase && (uint)child.Attribute("Id") < ModuleIdBase;
-                FromXml(child, id, isGroup ? NextId(GroupIdBase, ModuleIdBase) : NextId(ModuleIdBase, uint.MaxValue));
+                FromXml(child, id, isGroup ? NextId(GroupIdBase, ModuleIdBase) : NextId(ModuleIdBase, uint.MaxValue), ids);
             }
             return module;
         }

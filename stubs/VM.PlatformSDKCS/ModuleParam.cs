@@ -58,7 +58,8 @@ namespace VM.PlatformSDKCS
 
         public void SetBoolValue(bool value)
         {
-            Set(value ? "1" : "0");
+            // As the front end writes and reads them (bool.Parse).
+            Set(value.ToString());
         }
 
         public int GetIntValue()

@@ -178,7 +178,10 @@ namespace VM.PlatformSDKCS
                 {
                     foreach (var block in module.OutputIoBlocks) Marshal.FreeHGlobal(block);
                     module.OutputIoBlocks.Clear();
-                    var list = module.OutputIo ?? module.GroupOutputs.ToArray();
+                    // The global variable module's outputs are the variables it holds.
+                    var list = nModuleId == Host.GlobalVariableModuleId
+                        ? module.Params.Keys.Where(p => p.StartsWith(Host.GlobalVariablePrefix)).Select(p => Host.ValueIo(p.Substring(Host.GlobalVariablePrefix.Length), "string")).ToArray()
+                        : module.OutputIo ?? module.GroupOutputs.ToArray();
                     var header = new IMVS_MODULE_IO_INFO_LIST
                     {
                         nIoClass = 2,

@@ -124,7 +124,9 @@ namespace Tests.Frontend
 
             // The loop settings are the group's parameters on the server.
             Assert.Equal(10000, group.ModuParams.LoopTimeGap);
+            Assert.False(group.IsEnableLoop);
             group.ModuParams.EnableLoop = true;
+            Assert.True(group.IsEnableLoop);
             group.ModuParams.LoopTimeGap = 250;
             var again = new GroupParam(group.ID, group);
             Assert.True(again.EnableLoop);

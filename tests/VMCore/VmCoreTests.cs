@@ -233,7 +233,7 @@ namespace Tests.VMCore
         }
 
         [Fact]
-        public void RenamingADynamicInputResendsTheInputList()
+        public void RenamingOrRemovingADynamicInputResendsTheInputList()
         {
             string flow = NewName("Flow");
             var procedure = LoadProcedure(Module(10000, flow, flow));
@@ -248,6 +248,62 @@ namespace Tests.VMCore
             WithoutUndoRecording(() => point.Name = "%A.B%");
             Assert.Equal("%Pos%", point.Name);
             Assert.Equal(new[] { "%Pos%" }, InputNames(procedure.ID));
+            // A removed input leaves the list on the server.
+            WithoutUndoRecording(() => procedure.Inputs.Remove(point));
+            Assert.Empty(InputNames(procedure.ID));
+        }
+
+        [Fact]
+        public void SavedProcedureLoadsWithItsDynamicIOAndBindings()
+        {
+            string flow = NewName("Flow");
+            var procedure = LoadProcedure(Module(10000, flow, flow, Module(30000, "Blob", "Blob1")));
+            var blob = procedure.Modules.Single();
+            AddPointInput(procedure, "Speed");
+            Add(blob.Inputs, new DynamicVmIO { Name = "%Img%", TypeName = "int", Root = blob });
+            Assert.True(new VmParamSubManager(blob).SetModuleParamBinding("Threshold", "int", IMVS_ENUM_SUBSCRIBE_VAR_TYPE.IMVS_ENUM_SUBSCRIBE_VAR_TYPE_CONSTANT, "5"));
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prcx");
+            try
+            {
+                procedure.SaveAs(path, "");
+                var loaded = VmProcedure.Load(path);
+
+                Assert.NotEqual(procedure.ID, loaded.ID);
+                Assert.Equal(new[] { "%Speed%" }, InputNames(loaded.ID));
+                var loadedBlob = loaded.Modules.Single();
+                Assert.Equal(new[] { "%Img%" }, InputNames(loadedBlob.ID));
+                Assert.Equal("5", new VmParamSubManager(loadedBlob).GetModuleParamBinding("Threshold"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void GlobalVariableModuleIsInTheSolutionWithTheVariablesAsOutputs()
+        {
+            SetUp();
+            string first = NewName("Var"), second = NewName("Var");
+            global::Frontend.Base.Utility.GrobalVariableHelper.SetGlobalVar(first, "1");
+            global::Frontend.Base.Utility.GrobalVariableHelper.SetGlobalVar(second, "two");
+
+            var globals = VmSolution.Instance.GetModuleByID(13000);
+            globals.InitGlobalIo();
+
+            Assert.Contains(globals, VmSolution.Instance.Modules);
+            Assert.NotNull(globals.Outputs.GetIO(first));
+            Assert.NotNull(globals.Outputs.GetIO(second));
+        }
+
+        [Fact]
+        public void ModulesThatRunBeforeAModuleAreItsFrontModules()
+        {
+            string flow = NewName("Flow");
+            var procedure = LoadProcedure(Module(10000, flow, flow, Module(30000, "Blob", "Blob1"), Module(30001, "Blob", "Blob2"), Module(30002, "Blob", "Blob3")));
+            var blob2 = procedure.Modules.Single(p => p.Name == "Blob2");
+
+            Assert.Equal(new[] { "Blob1", flow }, blob2.GetFrontParamItems().Select(p => p.Name));
         }
 
         [Fact]

@@ -362,11 +362,11 @@ namespace Apps.XmlUI.ParamTab
             var globalModule = VmSolution.Instance.Modules.FirstOrDefault(x => x.ID == 13000u);
             if (globalModule != null)
             {
-                // When outputs are missing or number four or fewer, InitGlobalIo runs before they
-                // are read.
+                // When outputs are missing or number four or fewer, the global variables' outputs
+                // are added before they are read.
                 if (globalModule.Outputs == null || globalModule.Outputs.Count <= 4)
                 {
-                    globalModule.InitGlobalIo();
+                    GlobalVarHelper.InitGlobalVarOutputIO(globalModule);
                 }
                 ImvsSdkDefine.IMVS_GET_BIND_GLOBALVAR_PARAM_INFO_LIST stGlobalVarInfo = new ImvsSdkDefine.IMVS_GET_BIND_GLOBALVAR_PARAM_INFO_LIST();
                 try

@@ -38,6 +38,15 @@ namespace Apps.XmlParser.ParamTab
             if (param.Data == null)
             {
                 param.Data = new AlgorithmTabRoot(param);
+                // The module's display page ("[Display]") is loaded with its parameter page, once.
+                try
+                {
+                    ((param.Data as AlgorithmTabRoot).Owner as VmModule)?.GetDisplayList();
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Info("No display page: " + ex.Message);
+                }
             }
             return param.Data as AlgorithmTabRoot;
         }
