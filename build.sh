@@ -12,6 +12,11 @@ out=tests/bin/Debug
 for so in stubs/*/*.so; do
   [ -e "$so" ] && cp "$so" "$out/"
 done
+# ImageProcessManager imports the image library only when myLibs/ImgProcLib.dll is in the working folder.
+for dir in "$out" example/bin/Debug; do
+  mkdir -p "$dir/myLibs"
+  cp stubs/ImgProcLib/libImgProcLib.so "$dir/" && cp stubs/ImgProcLib/libImgProcLib.so "$dir/myLibs/ImgProcLib.dll"
+done
 if [ "$(uname -m)" = "x86_64" ]; then
   for so in ~/.nuget/packages/opencvsharp4.official.runtime.linux-x64/*/runtimes/linux-x64/native/*.so; do
     [ -e "$so" ] && cp "$so" "$out/"
@@ -19,7 +24,7 @@ if [ "$(uname -m)" = "x86_64" ]; then
 fi
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 export MONO_IOMAP=all
-mono "$runner" "$out/Tests.dll" -noshadow -xml "$out/results.xml" || true
+(cd "$out" && mono "$runner" Tests.dll -noshadow -xml results.xml) || true
 python3 - "$out/results.xml" <<'PY'
 import sys, xml.etree.ElementTree as ET
 a = ET.parse(sys.argv[1]).getroot().find("assembly")

@@ -144,7 +144,7 @@ namespace DirectoryBrowser
             //检测待修改名称的文件名是否为空
             //文件还要添加后缀名
             string strName = this.Type == ItemType.Directory ? (parameter as ModifyName).txtBox_name.Text : (parameter as ModifyName).txtBox_name.Text + System.IO.Path.GetExtension(this.GetFullPath());
-            if (string.IsNullOrEmpty(strName))
+            if (string.IsNullOrEmpty((parameter as ModifyName).txtBox_name.Text))
             {
                 MessageBox.Show("名称不能为空！");
                 return;

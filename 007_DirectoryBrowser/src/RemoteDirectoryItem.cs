@@ -120,7 +120,7 @@ namespace DirectoryBrowser.Model
             // For files the old extension is appended, so renaming "a.txt" to "b" gives "b.txt".
             // Folder names are used as typed.
             var name = Type == ItemType.Directory ? (parameter as ModifyName).txtBox_name.Text : (parameter as ModifyName).txtBox_name.Text + System.IO.Path.GetExtension(GetFullPath());
-            if (string.IsNullOrEmpty(name))
+            if (string.IsNullOrEmpty((parameter as ModifyName).txtBox_name.Text))
             {
                 MessageBox.Show("名称不能为空！");
                 return;

@@ -1195,23 +1195,16 @@ namespace Dorderix.Xml
                         fi.Attributes = FileAttributes.Normal;
 
                     XmlDocument doc = new XmlDocument();
-                    if (!bZipFile)
+                    doc = CreateXmlDoc(fileName);
+                    // An encrypted file, xml or zip, is a single root element named
+                    // xmlEncrypt.NodeNameplate. Its trimmed text is decrypted, and the result
+                    // is parsed as the real document.
+                    if (doc.LastChild.Name == xmlEncrypt.NodeNameplate)
                     {
-                        doc = CreateXmlDoc(fileName);
-                        // An encrypted file is a single root element named
-                        // xmlEncrypt.NodeNameplate. Its trimmed text is decrypted, and the result
-                        // is parsed as the real document.
-                        if (doc.LastChild.Name == xmlEncrypt.NodeNameplate)
-                        {
-                            var desText = xmlEncrypt.Decrypt(doc.LastChild.InnerText.Trim());
-                            doc = new XmlDocument();
-                            doc.XmlResolver = null;
-                            doc.LoadXml(desText);
-                        }
-                    }
-                    else
-                    {
-                        doc = CreateXmlDoc(fileName);
+                        var desText = xmlEncrypt.Decrypt(doc.LastChild.InnerText.Trim());
+                        doc = new XmlDocument();
+                        doc.XmlResolver = null;
+                        doc.LoadXml(desText);
                     }
                     //初始化
                     this.Init(doc.LastChild);

@@ -915,11 +915,12 @@ namespace Apps.Data.Common
         private static int[] GetImageEncoding(string path)
         {
             string type = path.Substring(path.LastIndexOf('.'));
-            var encoding = new int[4];
+            // One key and its value.
+            var encoding = new int[2];
 
 
             // .bmp and unknown extensions get no parameters. .jpg, .jpeg and .png all take
-            // SaveImageCompressionRatio.
+            // SaveImageCompressionRatio, scaled to PNG's levels 0-9 for .png.
             if (type.ToLower() == ".bmp")
             {
                 return null;
@@ -933,7 +934,7 @@ namespace Apps.Data.Common
             else if (type.ToLower() == ".png")
             {
                 encoding[0] = (int)ImwriteFlags.PngCompression;
-                encoding[1] = SaveImageCompressionRatio;
+                encoding[1] = SaveImageCompressionRatio * 9 / 100;
                 return encoding;
             }
 
