@@ -1,5 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using Apps.UIHelper.Extern;
+using Apps.XmlParser.ParamTab;
 using VMControls.Interface;
 
 namespace Apps.XmlUI
@@ -19,6 +23,33 @@ namespace Apps.XmlUI
             {
                 Ioc.Register<ILogManager>(new UILogManager(false));
             }
+        }
+
+        /// <summary>
+        /// An edit has reached the item: it goes to the module through the item's own command, held
+        /// in the element's Tag, or through SetParamUnit when the item has none.
+        /// </summary>
+        private void Item_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            FrameworkElement element = (FrameworkElement)sender;
+            ICommand command = element.Tag as ICommand;
+            if (command != null)
+                command.Execute(null);
+            else
+                (element.DataContext as NameValueItem)?.SetParamUnit();
+        }
+
+        /// <summary>An entry of a selector's drop-down was picked: the selector (Tag) takes it.</summary>
+        private void Entry_Click(object sender, RoutedEventArgs e)
+        {
+            FrameworkElement entry = (FrameworkElement)sender;
+            (entry.Tag as ButtonSelecter)?.ClickCommand.Execute(new ObjectEventArgs { Param = entry.DataContext });
+        }
+
+        /// <summary>The add button of a list: a new empty row (DoAdd).</summary>
+        private void AddList_Add(object sender, RoutedEventArgs e)
+        {
+            ((sender as FrameworkElement)?.DataContext as AddList)?.DoAdd();
         }
     }
 
