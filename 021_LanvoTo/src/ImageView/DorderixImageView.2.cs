@@ -390,9 +390,9 @@ namespace LanvoTo.ImageView
                 double b = 0;
 
                 // For any other line y = k * x + b is intersected with all four edges, and the
-                // first two hits in the order left, right, top, bottom are kept. Example: k = 1, b
-                // = 0 in a 100x100 image hits left at (0,0), right at (100,100) and top at (0,0),
-                // so the result is (0,0) to (100,100).
+                // first two distinct hits in the order left, right, top, bottom are kept (a corner
+                // lies on two edges). Example: k = 1, b = 0 in a 100x100 image hits left at (0,0),
+                // right at (100,100) and top at (0,0), so the result is (0,0) to (100,100).
                 k = (pt1.Y - pt2.Y) / (pt1.X - pt2.X);
                 b = pt2.Y - k * pt2.X;
 
@@ -437,7 +437,7 @@ namespace LanvoTo.ImageView
                             borderPoint1.Y = bp[i].Y;
                             addNum++;
                         }
-                        else if (addNum == 1)
+                        else if (addNum == 1 && bp[i] != borderPoint1)
                         {
                             borderPoint2.X = bp[i].X;
                             borderPoint2.Y = bp[i].Y;

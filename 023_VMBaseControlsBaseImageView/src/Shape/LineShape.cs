@@ -154,8 +154,8 @@ namespace VMBaseControls.Base.ImageView.Shape
                 }
 
                 // The first valid candidate becomes borderPoint1. Because count stops at 1, each
-                // later valid one overwrites borderPoint2, so the last wins; a line through a
-                // corner yields that point twice.
+                // later valid one other than borderPoint1 overwrites borderPoint2; a corner lies on
+                // two borders, and its second hit is skipped.
                 Int32 count = 0;
 
                 for (var i = 0; i < 4; i++)
@@ -172,7 +172,7 @@ namespace VMBaseControls.Base.ImageView.Shape
                                     break;
                                 }
 
-                            case 1:
+                            case 1 when ptArr[i] != borderPoint1:
                                 {
                                     borderPoint2.X = ptArr[i].X;
                                     borderPoint2.Y = ptArr[i].Y;
