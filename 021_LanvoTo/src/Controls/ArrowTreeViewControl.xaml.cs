@@ -480,6 +480,21 @@ namespace LanvoTo.Controls
         }
 
         /// <summary>
+        /// Joins the PathsItemControl of a node's template to PathsItemControl_OnPathCountChange.
+        /// The markup compiler cannot join an event of this assembly's own type in a template, so
+        /// it is done here, when the node's panel is built and before its Paths binding is
+        /// resolved.
+        /// </summary>
+        private void PathsItemPanel_Initialized(object sender, EventArgs e)
+        {
+            foreach (var child in ((Panel)sender).Children)
+            {
+                if (child is PathsItemControl pathsItem)
+                    pathsItem.OnPathCountChange += PathsItemControl_OnPathCountChange;
+            }
+        }
+
+        /// <summary>
         /// Each new path gets a line before old ones are removed. The new lines are not positioned
         /// until the next full generation pass.
         /// </summary>
