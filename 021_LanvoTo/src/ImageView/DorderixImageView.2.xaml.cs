@@ -854,6 +854,35 @@ namespace LanvoTo.ImageView
           
         }
 
+        /// <summary>
+        /// The menu's texts are looked up, and its enabled states read again, each time it opens:
+        /// SaveAs_Enable and Past_Enable raise no change of their own.
+        /// </summary>
+        private void us_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            SaveAsItem.Header = AppLocalizationService.GetLang("Lang_SaveAs");
+            SaveRenderItem.Header = AppLocalizationService.GetLang("Lang_SaveRender");
+            SaveImageItem.Header = AppLocalizationService.GetLang("Lang_SaveImage");
+            PastItem.Header = AppLocalizationService.GetLang("Lang_Paste");
+            NotifyPropertyChanged("SaveAs_Enable");
+            NotifyPropertyChanged("Past_Enable");
+        }
+
+        private void SaveAsItem_Click(object sender, RoutedEventArgs e)
+        {
+            SaveAsCommandCmdExecute();
+        }
+
+        private void SaveRenderItem_Click(object sender, RoutedEventArgs e)
+        {
+            SaveRenderCmdExecute();
+        }
+
+        private void SaveImageItem_Click(object sender, RoutedEventArgs e)
+        {
+            SaveImage();
+        }
+
         #endregion
 
         public ICommand CtrlVCommand
