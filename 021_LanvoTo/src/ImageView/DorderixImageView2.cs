@@ -2285,7 +2285,7 @@ namespace LanvoTo.ImageView
                             borderPoint1.Y = points[i].Y;
                             count++;
                         }
-                        else if (count == 1)
+                        else if (count == 1 && points[i] != borderPoint1)
                         {
                             borderPoint2.X = points[i].X;
                             borderPoint2.Y = points[i].Y;
