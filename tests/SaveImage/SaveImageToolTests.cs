@@ -20,6 +20,11 @@ namespace Tests.SaveImage
     {
         private readonly string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".prcx");
 
+        public SaveImageToolTests()
+        {
+            SaveImagePlugin.Install();
+        }
+
         public void Dispose()
         {
             File.Delete(file);

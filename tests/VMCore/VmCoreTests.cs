@@ -70,7 +70,7 @@ namespace Tests.VMCore
         }
 
         /// <summary>Writes a process file (the server's format) and loads it as the program does.</summary>
-        private static VmProcedure LoadProcedure(XElement process)
+        internal static VmProcedure LoadProcedure(XElement process)
         {
             SetUp();
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prcx");
