@@ -9,13 +9,12 @@ done
 dotnet build Vision.sln -nologo -v q -clp:ErrorsOnly
 dotnet build tests/Tests.csproj -nologo -v q -clp:ErrorsOnly
 out=tests/bin/Debug
-for so in stubs/*/*.so; do
-  [ -e "$so" ] && cp "$so" "$out/"
-done
-# ImageProcessManager imports the image library only when myLibs/ImgProcLib.dll is in the working folder.
 for dir in "$out" example/bin/Debug; do
-  mkdir -p "$dir/myLibs"
-  cp stubs/ImgProcLib/libImgProcLib.so "$dir/" && cp stubs/ImgProcLib/libImgProcLib.so "$dir/myLibs/ImgProcLib.dll"
+  for so in stubs/*/*.so; do
+    [ -e "$so" ] && cp "$so" "$dir/"
+  done
+  # ImageProcessManager imports the image library only when myLibs/ImgProcLib.dll is in the working folder.
+  mkdir -p "$dir/myLibs" && cp stubs/ImgProcLib/libImgProcLib.so "$dir/myLibs/ImgProcLib.dll"
 done
 if [ "$(uname -m)" = "x86_64" ]; then
   for so in ~/.nuget/packages/opencvsharp4.official.runtime.linux-x64/*/runtimes/linux-x64/native/*.so; do
