@@ -348,8 +348,9 @@ namespace VM.Core
         internal void InitDynamicIO()
         {
             if (!IsDynamicModu) return;
-            foreach (var io in Inputs.OfType<DynamicVmIO>().ToList()) Inputs.Remove(io);
-            foreach (var io in Outputs.OfType<DynamicVmIO>().ToList()) Outputs.Remove(io);
+            // Marked as loading, the removed IOs leave the server's lists as they are.
+            foreach (var io in Inputs.OfType<DynamicVmIO>().ToList()) { io.IsLoading = true; Inputs.Remove(io); }
+            foreach (var io in Outputs.OfType<DynamicVmIO>().ToList()) { io.IsLoading = true; Outputs.Remove(io); }
             InitIO();
         }
 
@@ -382,8 +383,11 @@ namespace VM.Core
             for (int i = 0; i < num; i++)
             {
                 var info = (ImvsSdkDefine.IMVS_MODULE_IO_INFO)Marshal.PtrToStructure(array + i * size, typeof(ImvsSdkDefine.IMVS_MODULE_IO_INFO));
-                VmIO io = IsDynamicModu ? new DynamicVmIO { IsLoading = true } : new VmIO();
-                io.Name = StringUtil.UTF8GetString(info.szParamName);
+                string name = StringUtil.UTF8GetString(info.szParamName);
+                // A dynamic IO's name is wrapped in '%' (its setter wraps any other); the rest are the module's own IOs.
+                bool isDynamic = IsDynamicModu && name.Length > 1 && name.StartsWith("%") && name.EndsWith("%");
+                VmIO io = isDynamic ? new DynamicVmIO { IsLoading = true } : new VmIO();
+                io.Name = name;
                 io.TypeName = StringUtil.UTF8GetString(info.szParamType);
                 io.Root = this;
                 ApplyExtraData(io, StringUtil.UTF8GetString(info.szExtraData));

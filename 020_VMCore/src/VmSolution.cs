@@ -226,7 +226,9 @@ namespace VM.Core
         {
             var info = ServerSDKManager.serverSDKManager.mModuleManager.SyncImportGroupModule(moduleSet.ID, path, password);
             if (info == null) return null;
-            return moduleSet.AddModuleByInfo(info.Value) as IVMGroup;
+            var group = moduleSet.AddModuleByInfo(info.Value);
+            group?.PreAddModuleTo(moduleSet);
+            return group as IVMGroup;
         }
 
         /// <summary>Imports a group file into the module set.</summary>

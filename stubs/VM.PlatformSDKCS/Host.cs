@@ -189,8 +189,8 @@ namespace VM.PlatformSDKCS
             }
         }
 
-        /// <summary>The global variables of module 13000 as an IMVS_GLOBALVALUE_LIST.</summary>
-        private static byte[] GlobalValueList(HostModule module)
+        /// <summary>The global variables of module 13000 as an IMVS_GLOBALVALUE_LIST; nCount is the number of bindings that write into each.</summary>
+        private byte[] GlobalValueList(HostModule module)
         {
             var list = new IMVS_GLOBALVALUE_LIST
             {
@@ -199,11 +199,12 @@ namespace VM.PlatformSDKCS
             foreach (var item in module.Params.Where(p => p.Key.StartsWith(GlobalVariablePrefix)))
             {
                 if (list.nCount == IMVS_GLOBALVALUE_LIST.MaxCount) break;
+                string name = item.Key.Substring(GlobalVariablePrefix.Length);
                 list.stGlobalValue[list.nCount++] = new IMVS_GLOBALVALUE
                 {
-                    chszValueName = StringUtil.UTF8GetFixLenBytes(item.Key.Substring(GlobalVariablePrefix.Length), 128),
+                    chszValueName = StringUtil.UTF8GetFixLenBytes(name, 128),
                     chszValueType = "string",
-                    nCount = 1,
+                    nCount = GlobalBindings.Count(p => StringUtil.UTF8GetString(p.strParamName) == name),
                 };
             }
             for (int i = list.nCount; i < list.stGlobalValue.Length; i++)

@@ -60,19 +60,31 @@ namespace Tests.Frontend
             return path;
         }
 
-        [Fact]
-        public void LoadedGroupRunsListsItsMarkedParametersWithTypesAndKeepsItsLoopSetting()
+        /// <summary>Runs a check on a new group file once set up; the check, not the test, names IMVSGroupCs types.</summary>
+        private static void WithGroupFile(Action<string> check)
         {
             SetUp();
             string path = WriteGroupFile();
             try
             {
-                CheckGroup(path);
+                check(path);
             }
             finally
             {
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void LoadedGroupRunsListsItsMarkedParametersWithTypesAndKeepsItsLoopSetting()
+        {
+            WithGroupFile(CheckGroup);
+        }
+
+        [Fact]
+        public void SavedGroupLoadsWithItsIO()
+        {
+            WithGroupFile(CheckSavedGroup);
         }
 
         private static DynamicVmIO Io(VmModule root, string name, string typeName, params VmIO[] fields)
@@ -90,6 +102,26 @@ namespace Tests.Frontend
         }
 
         private static string D(string name, DataType type) => name + ":" + (int)type;
+
+        private static void CheckSavedGroup(string path)
+        {
+            IMVSGroupTool group = IMVSGroupTool.LoadIndependentGroup(path);
+            Ioc.Get<IUnRedoService>().SetIsLaziLoading(true);
+            try
+            {
+                group.Inputs.Add(Io(group, "%Count%", "int"));
+                group.Outputs.Add(Io(group, "%Total%", "float"));
+            }
+            finally
+            {
+                Ioc.Get<IUnRedoService>().SetIsLaziLoading(false);
+            }
+            group.ExportGroup(path);
+
+            IMVSGroupTool loaded = IMVSGroupTool.LoadIndependentGroup(path);
+            Assert.Equal(new[] { D("Count", DataType.INT) }, Describe(loaded.GetInputParamList()));
+            Assert.Equal(new[] { D("Total", DataType.FLOAT) }, Describe(loaded.GetOutputParamList()));
+        }
 
         private static void CheckGroup(string path)
         {

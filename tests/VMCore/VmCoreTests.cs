@@ -281,6 +281,23 @@ namespace Tests.VMCore
         }
 
         [Fact]
+        public void CopiedProcedureKeepsItsDynamicIO()
+        {
+            string flow = NewName("Flow");
+            var procedure = LoadProcedure(Module(10000, flow, flow));
+            AddPointInput(procedure, "Speed");
+            Add(procedure.Outputs, Io(procedure, "Out", "int"));
+            var before = VmSolution.Instance.Modules.ToList();
+
+            WithoutUndoRecording(procedure.CopyProcedure);
+
+            var copy = VmSolution.Instance.Modules.Except(before).OfType<VmProcedure>().Single();
+            Assert.Equal(new[] { "%Speed%" }, InputNames(copy.ID));
+            Assert.NotNull(copy.Inputs.GetIO("%Speed%"));
+            Assert.NotNull(copy.Outputs.GetIO("%Out%"));
+        }
+
+        [Fact]
         public void GlobalVariableModuleIsInTheSolutionWithTheVariablesAsOutputs()
         {
             SetUp();
@@ -294,6 +311,19 @@ namespace Tests.VMCore
             Assert.Contains(globals, VmSolution.Instance.Modules);
             Assert.NotNull(globals.Outputs.GetIO(first));
             Assert.NotNull(globals.Outputs.GetIO(second));
+
+            // The server counts the bindings that write into each variable (the picker hides those).
+            string flow = NewName("Flow");
+            var procedure = LoadProcedure(Module(10000, flow, flow));
+            var output = Add(procedure.Outputs, Io(procedure, "Out", "string"));
+            WithoutUndoRecording(() => global::Apps.XmlParser.ParamTab.VmModuleExtern.BindingGlobalVariable(output, first));
+            byte[] bytes = ((IUserBytesData)globals.Params)["GlobalValueList"];
+            var handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+            var list = (IMVS_GLOBALVALUE_LIST)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(IMVS_GLOBALVALUE_LIST));
+            handle.Free();
+            var counts = list.stGlobalValue.Take(list.nCount).ToDictionary(p => StringUtil.UTF8GetString(p.chszValueName), p => p.nCount);
+            Assert.Equal(1, counts[first]);
+            Assert.Equal(0, counts[second]);
         }
 
         [Fact]

@@ -292,7 +292,11 @@ namespace Apps.XmlParser.ParamTab
             if (module is VmModule vmModule)
                 vmModule.DisplayRoot = root;
 
-            return root.GetDisplayList();
+            // Each display object gets its value stores as the page is loaded (a view's subscription rebuilds them).
+            IList<object> displayList = root.GetDisplayList();
+            foreach (var item in displayList.OfType<Object>())
+                item.InitVmIOs();
+            return displayList;
         }
 
         /// <summary>
