@@ -23,8 +23,8 @@ namespace LanvoTo.Controls
         }
 
         /// <summary>
-        /// TheGrid, captured on load. Lines are added to it beside the tree, so their points are in
-        /// the grid's coordinates.
+        /// TheGrid, captured once the control is built. Lines are added to it beside the tree, so
+        /// their points are in the grid's coordinates.
         /// </summary>
         private Grid ViewGrid;
         /// <summary>
@@ -50,6 +50,7 @@ namespace LanvoTo.Controls
                 are = new AutoResetEvent(false);
 
             InitializeComponent();
+            ViewGrid = TheGrid;
         }
 
         public object SelectedItem
@@ -74,12 +75,12 @@ namespace LanvoTo.Controls
         }
 
         /// <summary>
-        /// ViewGrid stays null until this runs, and DrawLine adds to it.
+        /// A tree filled before it was shown has its containers already: its lines are placed now.
         /// </summary>
         private void treeView_Loaded(object sender, RoutedEventArgs e)
         {
-            ViewGrid = TheGrid;
             treeView.ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
+            ItemContainerGenerator_StatusChanged(sender, e);
         }
 
         private void ItemContainerGenerator_StatusChanged(object sender, EventArgs e)
@@ -125,9 +126,6 @@ namespace LanvoTo.Controls
 
         }
 
-        /// <summary>
-        /// Must not run before treeView_Loaded has set ViewGrid.
-        /// </summary>
         private ArrowLineH DrawLine()
         {
             ArrowLineH line = new ArrowLineH();

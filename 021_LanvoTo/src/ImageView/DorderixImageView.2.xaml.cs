@@ -828,7 +828,8 @@ namespace LanvoTo.ImageView
             if (ImageDataSource != null)
             {
                     var imageData = ImageDataSource;
-                    var roiDir = ShapeDataList;
+                    // ShapeDataList holds each drawn list of shapes (DrawShapeHelper.DrawShapes); the saver takes the shapes.
+                    var roiDir = ShapeDataList?.OfType<List<object>>().SelectMany(p => p).ToList();
                     var bmpSaveDialog = new SaveFileDialog();
                     bmpSaveDialog.Filter = "JPG|*.jpg|JPEG|*.jpeg|PNG|*.png|BMP|*.bmp";
                     bmpSaveDialog.Title = AppLocalizationService.GetLang("Lang_SaveAs");
