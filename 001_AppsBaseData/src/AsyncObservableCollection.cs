@@ -25,7 +25,7 @@ namespace Apps.BaseData
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            if (SynchronizationContext.Current == _synchronizationContext)
+            if (_synchronizationContext == null || SynchronizationContext.Current == _synchronizationContext)
             {
                 RaiseCollectionChanged(e);
             }
@@ -44,7 +44,7 @@ namespace Apps.BaseData
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs e)
         {
-            if (SynchronizationContext.Current == _synchronizationContext)
+            if (_synchronizationContext == null || SynchronizationContext.Current == _synchronizationContext)
             {
                 RaisePropertyChanged(e);
             }

@@ -55,5 +55,25 @@ namespace Tests.Imaging
                 SynchronizationContext.SetSynchronizationContext(old);
             }
         }
+
+        [Fact]
+        public void ACollectionBuiltWithoutAContextRaisesItsChangesOnTheChangingThread()
+        {
+            var old = SynchronizationContext.Current;
+            var seen = new List<string>();
+            try
+            {
+                SynchronizationContext.SetSynchronizationContext(null);
+                var collection = new AsyncObservableCollection<string>();
+                collection.CollectionChanged += (s, e) => seen.Add((string)e.NewItems[0]);
+                SynchronizationContext.SetSynchronizationContext(new QueueContext());
+                collection.Add("here");
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(old);
+            }
+            Assert.Equal(new[] { "here" }, seen);
+        }
     }
 }
