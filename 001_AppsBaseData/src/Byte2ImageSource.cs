@@ -431,9 +431,9 @@ namespace Apps.BaseData
                             Color cl = this.GetCategoryColor(eleOri);
 
                             int threeElementStartIdx = 3 * j;
-                            newBuffer[threeElementStartIdx] = cl.B;
+                            newBuffer[threeElementStartIdx] = cl.R;
                             newBuffer[threeElementStartIdx + 1] = cl.G;
-                            newBuffer[threeElementStartIdx + 2] = cl.R;
+                            newBuffer[threeElementStartIdx + 2] = cl.B;
                         }
                     }
                 }
@@ -518,9 +518,9 @@ namespace Apps.BaseData
                         {
                             Color cl = this.GetCategoryColor(eleOri);
                             int threeElementStartIdx = 3 * i;
-                            newBuffer[threeElementStartIdx] = cl.B;
+                            newBuffer[threeElementStartIdx] = cl.R;
                             newBuffer[threeElementStartIdx + 1] = cl.G;
-                            newBuffer[threeElementStartIdx + 2] = cl.R;
+                            newBuffer[threeElementStartIdx + 2] = cl.B;
                         }
                     }
                     );
@@ -1000,11 +1000,12 @@ namespace Apps.BaseData
             // cached bitmap has another format (e.g. Bgra32). Only the 4-byte count is read from
             // the header.
             int offet = 16;
+            IntPtr ptr_FileMapping = IntPtr.Zero;
             try
             {
                 byte[] datahead = new byte[4];
                 uint sharelen = (uint)datahead.Length;
-                IntPtr ptr_FileMapping = MemoryHelper.OpenFileMapping(4, false, fileName);
+                ptr_FileMapping = MemoryHelper.OpenFileMapping(4, false, fileName);
                 if (ptr_FileMapping == IntPtr.Zero)
                 {
                     return null;//文件打开失败
@@ -1055,12 +1056,20 @@ namespace Apps.BaseData
                 if (ptr_FileMapping != IntPtr.Zero)
                 {
                     MemoryHelper.CloseHandle(ptr_FileMapping);
+                    ptr_FileMapping = IntPtr.Zero;
                 }
                 return buffer;
             }
             catch
             {
                 return null;
+            }
+            finally
+            {
+                if (ptr_FileMapping != IntPtr.Zero)
+                {
+                    MemoryHelper.CloseHandle(ptr_FileMapping);
+                }
             }
         }
 
