@@ -71,5 +71,23 @@ namespace Tests.XmlData
             Assert.False(ImageSaveOpenCvHelper.ImagePathCheck(Path.Combine(dir, "a.tif")));
             Assert.False(ImageSaveOpenCvHelper.ImagePathCheck(Path.Combine(dir, "no-such-folder-" + System.Guid.NewGuid().ToString("N"), "a.bmp")));
         }
+
+        [Fact]
+        public void AFailedWriteIsReportedThroughTheErrorEvent()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "no-such-folder-" + System.Guid.NewGuid().ToString("N"), "a.bmp");
+            System.Exception reported = null;
+            System.EventHandler<ErrorEventArgs> onError = (s, e) => { if (e.GetException().Message.Contains(file)) reported = e.GetException(); };
+            ImageSaveOpenCvHelper.ErrorEvent += onError;
+            try
+            {
+                Assert.False(ImageSaveOpenCvHelper.WriteByteToFile(new byte[] { 1 }, file));
+                Assert.IsType<DirectoryNotFoundException>(reported);
+            }
+            finally
+            {
+                ImageSaveOpenCvHelper.ErrorEvent -= onError;
+            }
+        }
     }
 }

@@ -408,8 +408,9 @@ namespace Apps.Data.Common
                 pFileStream = new FileStream(fileName, FileMode.Create);
                 pFileStream.Write(pReadByte, 0, pReadByte.Length);
             }
-            catch
+            catch (Exception e)
             {
+                ErrorEvent?.Invoke(null, new ErrorEventArgs(e));
                 return false;
             }
             finally
