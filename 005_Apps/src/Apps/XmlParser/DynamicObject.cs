@@ -101,8 +101,11 @@ namespace Apps.XmlParser
                 {
                     PropertyChangedEventManager.RemoveHandler(relateIO, RelateIO_PropertyChanged, "Name");
                     relateIO = value;
-                    SaveExternInfo("RelateIO", relateIO.Name);
-                    PropertyChangedEventManager.AddHandler(relateIO, RelateIO_PropertyChanged, "Name");
+                    SaveExternInfo("RelateIO", relateIO?.Name);
+                    if (relateIO != null)
+                    {
+                        PropertyChangedEventManager.AddHandler(relateIO, RelateIO_PropertyChanged, "Name");
+                    }
                 }
             }
         }
