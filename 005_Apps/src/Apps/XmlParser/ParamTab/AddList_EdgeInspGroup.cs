@@ -294,14 +294,15 @@ namespace Apps.XmlParser.ParamTab
                     string tSub = arrays[1];
                     if (tPre.Length > 1 && tSub.Length > 1)
                     {
-                        // subName is the old step's hash code, so the renamed template combination
-                        // gets the same suffix the existing input already carries.
+                        // subName is the old step's hash code, so the renamed copy of the template
+                        // combination gets the same suffix the existing input already carries.
                         string preName = tPre.Substring(1, tPre.Length - 1);
                         string subName = tSub.Substring(0, tSub.Length - 1);
                         if (dicName.Keys.Contains(preName))
                         {
                             string newName = dicName[preName];
-                            var combination = category?.ItemsA?.OfType<Combination>()?.FirstOrDefault(p=>p.Name==newName);
+                            var copyCategory = template.Clone<SubModuleInfo>()?.ModuleParamRoot?.GetParamCategoryByName("Input");
+                            var combination = copyCategory?.ItemsA?.OfType<Combination>()?.FirstOrDefault(p=>p.Name==newName);
                             if (combination != null)
                             {
                                 ChangeParamName(combination, subName);
