@@ -165,6 +165,10 @@ namespace Apps.XmlParser.ParamTab
             {
                 if (value != IoDataSource.TypeName)
                 {
+                    if (!value.Equals("IMAGE"))
+                    {
+                        RemoveImageObject(IoDataSource);
+                    }
                     IoDataSource.TypeName = value;
                     if (value.Equals("IMAGE"))
                     {
@@ -173,7 +177,6 @@ namespace Apps.XmlParser.ParamTab
                     else
                     {
                         IoDataSource.Childs = new VmIOCollection();
-                        RemoveImageObject(IoDataSource);
                     }
 
                     // Any type change drops the global-variable binding, and it is not restored.
@@ -696,15 +699,15 @@ namespace Apps.XmlParser.ParamTab
         }
 
         /// <summary>
-        /// Appends a counter to the IO name until JudgeCustomName accepts it. For example, if
-        /// "Out0" is taken by an enabled output, it tries "Out1", then "Out2".
+        /// Appends a counter to the IO name while an enabled output already has that name. For
+        /// example, if "Out0" is taken by an enabled output, it tries "Out1", then "Out2".
         /// </summary>
         public string RulerName(int i = 0)
         {
             string customName = IoDataSource.Name;
 
             customName += i.ToString();
-            if (!JudgeCustomName(customName, false))
+            if (!JudgeCustomName(customName, false) && Filters?.Find(p => p.OutputEnabled && p.CustomName == customName) != null)
             {
                 customName = RulerName(++i);
             }
