@@ -749,7 +749,7 @@ namespace Apps.XmlParser.ParamTab
                     OldValue = v;
                     // After a light change, all items are refreshed, except when the owner is
                     // ImageAcquisitionModule.
-                    if ((DeviceType == "Light") && (GetTopBaseNode() as AlgorithmTabRoot) != null && ((GetTopBaseNode() as AlgorithmTabRoot).Owner as VM.Core.VmModule).StrModuleName != "ImageAcquisitionModule")
+                    if ((DeviceType == "Light") && (GetTopBaseNode() as AlgorithmTabRoot) != null && ((GetTopBaseNode() as AlgorithmTabRoot).Owner as VM.Core.VmModule)?.StrModuleName != "ImageAcquisitionModule")
                     {
                         (GetTopBaseNode() as AlgorithmTabRoot).GetItemsValueUnit();////刷新所有idle状态的item父窗体                        
                     }
