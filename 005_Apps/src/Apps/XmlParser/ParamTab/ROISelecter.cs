@@ -2058,6 +2058,7 @@ namespace Apps.XmlParser.ParamTab
                         }
                         else
                         {
+                            selecter.RemoveListen();
                             selecter.RegisterListen();
                             selecter.IsCurROIA = true;
                         }
