@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 
 namespace Apps.XmlParser.ParamTab
 {
@@ -50,7 +51,7 @@ namespace Apps.XmlParser.ParamTab
                 double doubleValue;
                 // A single number is tried first, so a lone value is applied uniformly before the
                 // comma form is checked.
-                if (double.TryParse(inputString, out doubleValue))
+                if (double.TryParse(inputString, NumberStyles.Float, CultureInfo.CurrentCulture, out doubleValue))
                 {
                     return new System.Windows.Thickness(doubleValue);
                 }
