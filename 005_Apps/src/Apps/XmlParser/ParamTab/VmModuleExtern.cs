@@ -1434,9 +1434,8 @@ namespace Apps.XmlParser.ParamTab
                     {
                         if (category.Items == null)
                         { continue; }
-                        // The cast assumes every item is a NameValueItem; any other item type
-                        // makes the lambda throw a NullReferenceException.
-                        var ClueRgb = category.Items.FirstOrDefault(f => (f as NameValueItem).NameA.Equals(findByNodeName)) as NameValueItem;
+                        // Items that are not a NameValueItem are skipped by the lookup.
+                        var ClueRgb = category.Items.FirstOrDefault(f => f is NameValueItem nvi && nvi.NameA.Equals(findByNodeName)) as NameValueItem;
                         if (ClueRgb == null)
                         {
                             continue;
