@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO.Ports;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -15,6 +16,9 @@ namespace Apps.XmlUI
     /// </summary>
     public class BitmapImageConverter : IValueConverter
     {
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
         public object Convert(object value, Type targetType, object parameter,
         CultureInfo culture)
         {
@@ -42,8 +46,16 @@ namespace Apps.XmlUI
                 // WriteableBitmap, so it can be disposed before the result is returned.
                 System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(fileName);
                 var hBitmap = bitmap.GetHbitmap();
-                var retval = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                BitmapSource retval;
+                try
+                {
+                    retval = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                    hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
                 retval.Freeze();
                 var wbp = new WriteableBitmap(retval);
                 bitmap.Dispose();
