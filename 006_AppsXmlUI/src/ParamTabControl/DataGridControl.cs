@@ -16,6 +16,17 @@ namespace Apps.XmlUI.ParamTabControl
         public DataGridControl()
         {
             this.LoadingRow += new EventHandler<DataGridRowEventArgs>(DataGridControl_LoadingRow);
+            this.ItemContainerGenerator.ItemsChanged += (s, args) => RenumberRows();
+        }
+
+        private void RenumberRows()
+        {
+            for (int i = 0; i < Items.Count; i++)
+            {
+                DataGridRow row = ItemContainerGenerator.ContainerFromIndex(i) as DataGridRow;
+                if (row != null)
+                    row.Header = i + 1;
+            }
         }
 
         private void DataGridControl_LoadingRow(object sender, DataGridRowEventArgs e)
