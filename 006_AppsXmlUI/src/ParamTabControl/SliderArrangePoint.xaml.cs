@@ -86,10 +86,9 @@ namespace Apps.XmlUI.ParamTabControl
             switch (e.Property.Name)
             {
                 case "StartValue":// X or Y
-                    // Entries are matched by Point hash code, and the first matching index is
+                    // Entries are matched by Point equality, and the first matching index is
                     // used. A null OriPoints or no match gives -1, and nothing is written.
-                    int index = OriPoints?.Cast<object>().Select(p => p.GetHashCode()).ToList()
-                        .IndexOf(PointSource.GetHashCode()) ?? -1;
+                    int index = OriPoints?.IndexOf(PointSource) ?? -1;
                     if (index >= 0)
                     {
                         if (IsX)
