@@ -591,6 +591,7 @@ namespace DirectoryBrowser
             {
                 if (CurrentLocalItem.Type == DirectoryItemBase.ItemType.Directory)
                 {
+                    isDuplicate = true;
                     // DownloadDirsList holds full remote folder paths from a multi-selection. When
                     // it has entries, it replaces RemoteCurrentPath as the source. DownloadList
                     // plays the same role for files.
@@ -617,8 +618,7 @@ namespace DirectoryBrowser
                 if (CurrentLocalItem.Type == DirectoryItemBase.ItemType.Directory)
                 {
                     // Reset so the first clash in this batch asks again instead of reusing an
-                    // answer from an earlier run. Only this file branch resets it, so directory
-                    // downloads start from whatever state was left behind.
+                    // answer from an earlier run. The folder branch resets it the same way.
                     isDuplicate = true;
                     if (DownloadList.Count > 0)
                     {
@@ -773,11 +773,15 @@ namespace DirectoryBrowser
             List<FileStruct> FileInfos;
             ret = FTPClientSdkManager.Instance.FtpRemoteFileList(remotePath, out FileInfos, false);
 
-            // If the listing fails or returns null, both lists stay empty and the method reports 0
-            // below.
+            // If the listing fails or returns null, the device code, or -1 if there is none, is
+            // returned.
             if (ret == 0 && FileInfos != null)
             {
                 RemoteDirectoryItem.GetAllDirsAndFiles(FileInfos, ref DirsListPath, ref FilesListPath);
+            }
+            else
+            {
+                return ret != 0 ? ret : -1;
             }
             if (DirsListPath.Count > 0)
             {
