@@ -32,6 +32,12 @@ namespace DirectoryBrowser
         [DllImport("shell32.dll")]
         public static extern uint ExtractIconExW([In, MarshalAs(UnmanagedType.LPWStr)]string lpszFile, int nIconIndex, ref IntPtr phiconLarge, ref IntPtr phiconSmall, uint nIcons);
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         /// <summary>  
         /// get bitmapSource for epecail extension  
         /// </summary>  
@@ -48,8 +54,10 @@ namespace DirectoryBrowser
             // Null when the extension has no registry entry or no icon handle could be extracted.
             if (icon == null) { return null; }
             // Copies the GDI bitmap into a WPF BitmapSource that can be bound as an ImageSource.
+            IntPtr hBitmap = icon.ToBitmap().GetHbitmap();
             BitmapSource bitmapSrc = Imaging.CreateBitmapSourceFromHBitmap(
-                icon.ToBitmap().GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
             return bitmapSrc;
         }
 
@@ -95,7 +103,7 @@ namespace DirectoryBrowser
 
                 //文件默认打开方式的图标路径  
                 Microsoft.Win32.RegistryKey rkeyIcon = rKeyMUI.OpenSubKey("DefaultIcon");
-                if (rkeyIcon != null)
+                if (rkeyIcon != null && rkeyIcon.GetValue(null) != null)
                 {
                     //值("R:\softwares\software_normal_files\64-amd-intel\microsoft_office_2010 zh-cn.iso, 1")  
                     string[] Info = ((string)rkeyIcon.GetValue(null)).Split(',');
@@ -109,8 +117,8 @@ namespace DirectoryBrowser
                     uint iVal = GetSystemIcon.ExtractIconExW(Info[0].Trim('\"'), IconIndex, ref lIcon, ref sIcon, 1);
                     // A handle that is not positive means nothing was extracted, and that icon
                     // stays null.
-                    if (lIcon.ToInt32() > 0) largeIcon = System.Drawing.Icon.FromHandle(lIcon);
-                    if (sIcon.ToInt32() > 0) smallIcon = System.Drawing.Icon.FromHandle(sIcon);
+                    if (lIcon.ToInt32() > 0) { largeIcon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(lIcon).Clone(); DestroyIcon(lIcon); }
+                    if (sIcon.ToInt32() > 0) { smallIcon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(sIcon).Clone(); DestroyIcon(sIcon); }
                 }
 
             }
@@ -187,7 +195,8 @@ namespace DirectoryBrowser
         public static System.Drawing.Image ByteToImage(byte[] bs)
         {
             System.IO.MemoryStream ms = new System.IO.MemoryStream(bs);
-            System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms);
+            System.Drawing.Bitmap bmp;
+            using (System.Drawing.Bitmap src = new System.Drawing.Bitmap(ms)) bmp = new System.Drawing.Bitmap(src);
             ms.Close();
             return bmp;
         }
