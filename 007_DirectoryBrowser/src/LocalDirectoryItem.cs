@@ -185,6 +185,7 @@ namespace DirectoryBrowser
                         else
                         {
                             MessageBox.Show("文件名过长");
+                            return;
                         }
                         
                     }
@@ -197,6 +198,7 @@ namespace DirectoryBrowser
                         catch
                         {
                             MessageBox.Show("重命名失败");
+                            return;
                         }
                         
                     }
