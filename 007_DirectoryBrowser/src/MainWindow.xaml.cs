@@ -213,10 +213,9 @@ namespace DirectoryBrowser
         int limit = 1;
         void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            DataContext = this.ViewModel = new AppViewModel();
-
             if (limit <= 1)
             {
+                DataContext = this.ViewModel = new AppViewModel();
                 // 防止窗口大小变化时多次加载无用
                 WinDirectoryTree.Items.Add(ViewModel.LocalHomeDirectory);
                 limit++;
@@ -345,8 +344,14 @@ namespace DirectoryBrowser
         private void RecentPanel_MouseUp(object sender, MouseButtonEventArgs e)
         {
             ListView recentPanel = sender as ListView;
-            ViewModel.LocalCurrentPath = (recentPanel.SelectedItem as string);
-            _navigateTo(ViewModel.LocalHomeDirectory.SearchRelativePath(ViewModel.LocalCurrentPath));
+            string selectedPath = recentPanel.SelectedItem as string;
+            if (selectedPath == null) return;
+            ViewModel.LocalCurrentPath = selectedPath;
+            DirectoryItemBase recentItem = ViewModel.LocalHomeDirectory.SearchRelativePath(ViewModel.LocalCurrentPath);
+            if (recentItem != null)
+            {
+                _navigateTo(recentItem);
+            }
         }
 
         private void Explorer_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -380,9 +385,9 @@ namespace DirectoryBrowser
                             break;
                         }
                 }
+                targetParent.IsExpanded = true;
+                ViewModel.CurrentItem = targetParent;
             }
-            targetParent.IsExpanded = true;
-            ViewModel.CurrentItem = targetParent;
         }
 
         private void Explorer_SelectionChanged(object sender, SelectionChangedEventArgs e)
