@@ -87,7 +87,7 @@ namespace Frontend.Base.Utility
 
             lock (_gcacheLock)
             {
-                _gcache.Add(path + " " + valueType, sou);
+                _gcache[path + " " + valueType] = sou;
             }
 
 
@@ -214,7 +214,7 @@ namespace Frontend.Base.Utility
 
             lock (__cachesLock)
             {
-                _caches.Add(address, sou);
+                _caches[address] = sou;
             }
 
             return sou;
