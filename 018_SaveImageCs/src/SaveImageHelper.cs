@@ -333,6 +333,7 @@ namespace SaveImageCs
         public static int AddDisplayInfo(Apps.XmlParser.Object obj, VmModule source, VmModule target)
         {
             int r = -1;
+            List<Action> restore = new List<Action>();
             try
             {
                 bool bTextFlag = (obj.Type == "text");
@@ -340,8 +341,8 @@ namespace SaveImageCs
                 {
                     return r;
                 }
-                // The default template for this shape type receives the source object's style. The
-                // command therefore carries only the fields that differ from that template.
+                // The default template for this shape type receives the source object's style and is
+                // restored afterwards. The command carries only the fields that differ from that template.
                 var selectObj = DisplayRoot.GetInstance().Items.OfType<Apps.XmlParser.Object>().FirstOrDefault(p => p.Type == obj.Type);
                 if (selectObj != null)
                 {
@@ -349,6 +350,11 @@ namespace SaveImageCs
                         "okcolor","ngcolor","linewidth","StrokeThickness","IsFill","Mapping","Value",
                         "IsMultiMappingFlag",
                     };
+                    restore.AddRange(SaveFields(selectObj, includeString));
+                    foreach (var feature in selectObj.Features)
+                    {
+                        restore.AddRange(SaveFields(feature, includeString));
+                    }
                     StringBuilder sb = new StringBuilder("Add;");
                     sb.Append(source.ID).Append("-").Append(obj.Name).Append(":").Append(obj.Type).Append(";");
 
@@ -460,8 +466,27 @@ namespace SaveImageCs
             {
                 LogHelper.objLog.Error(e.Message);
             }
+            finally
+            {
+                restore.ForEach(a => a());
+            }
             return r;
 
+        }
+
+        private static List<Action> SaveFields(object o, List<string> names)
+        {
+            List<Action> actions = new List<Action>();
+            foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!names.Contains(f.Name))
+                {
+                    continue;
+                }
+                object v = f.GetValue(o);
+                actions.Add(() => f.SetValue(o, v));
+            }
+            return actions;
         }
 
         public static VmIO GetMapIo(VmProcedure pro,string map)
