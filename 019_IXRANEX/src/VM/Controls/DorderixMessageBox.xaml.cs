@@ -490,21 +490,26 @@ namespace VM.Controls
             {
                 return DialogResult.SDKModel;
             }
-            DorderixMessageBox messageBox = new DorderixMessageBox(strmsgtemp, MessageButtons.YesOrNo, MessageIcons.Question) { Title = strtitletemp };
-            // Custom labels apply only when exactly two are given; any other count keeps the
-            // default Yes/No text. The first label still returns Yes and the second returns No.
-            if (buttonsContent.Count() == 2)
+            Func<DorderixMessageBox> create = () =>
             {
-                messageBox.YesBtn.Content = buttonsContent[0];
-                messageBox.NoBtn.Content = buttonsContent[1];
-            }
+                DorderixMessageBox messageBox = new DorderixMessageBox(strmsgtemp, MessageButtons.YesOrNo, MessageIcons.Question) { Title = strtitletemp };
+                // Custom labels apply only when exactly two are given; any other count keeps the
+                // default Yes/No text. The first label still returns Yes and the second returns No.
+                if (buttonsContent.Count() == 2)
+                {
+                    messageBox.YesBtn.Content = buttonsContent[0];
+                    messageBox.NoBtn.Content = buttonsContent[1];
+                }
+                return messageBox;
+            };
             if(Application.Current==null||isShowInThread)
             {
-                return messageBox.ShowDialog();
+                return create().ShowDialog();
             }
-            messageBox.Owner = Application.Current == null ? null : Application.Current.MainWindow == null ? null : Application.Current.MainWindow.IsActive ? Application.Current.MainWindow : null;
             return Application.Current.Dispatcher.Invoke(()=>
             {
+                DorderixMessageBox messageBox = create();
+                messageBox.Owner = Application.Current == null ? null : Application.Current.MainWindow == null ? null : Application.Current.MainWindow.IsActive ? Application.Current.MainWindow : null;
                 return messageBox.ShowDialog();
             });
         }
@@ -703,7 +708,15 @@ namespace VM.Controls
                 // Start the timer before ShowDialog, because ShowDialog blocks this thread until
                 // the box closes.
                 closeTimer.Start();
-                messageBox.ShowDialog();
+                var box = messageBox;
+                if (Application.Current != null)
+                {
+                    Application.Current.Dispatcher.Invoke(() => box.ShowDialog());
+                }
+                else
+                {
+                    box.ShowDialog();
+                }
             }
         }
         /// <summary>
