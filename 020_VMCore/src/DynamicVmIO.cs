@@ -51,6 +51,9 @@ namespace VM.Core
             }
             set
             {
+                if (string.IsNullOrEmpty(value))
+                    return;
+
                 //保存时如果-Tag包含%，可能语言切换没翻译完，为了防止保存进去，限制掉
                 if (value.First() != '%' || value.Last() != '%')
                 {
