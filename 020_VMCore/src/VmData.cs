@@ -14,7 +14,7 @@ namespace VM.Core
         /// shifts every later field.
         /// </summary>
         public ObjectIODataType nIOType;         //IO类型
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 128)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string strIOName;        //IO名称
     }
 
@@ -26,9 +26,9 @@ namespace VM.Core
     public struct GroupModuInfo
     {
         public uint nModuleID;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
         public string strDisplayName;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
         public string strModuleName;
         /// <summary>
         /// Reserved block of 128 uints that only pads the native layout; it must stay 128 long even
@@ -82,7 +82,7 @@ namespace VM.Core
         /// Each string value reserves 4096 elements natively, so a StringResultInfo with many
         /// values grows by that much per entry.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4096)]
         public string strValue;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public uint[] nReserved;
