@@ -919,7 +919,9 @@ namespace VM.Core
             // The stack holds the target first and the outermost group last, so creation starts at
             // index Count-1 and walks inward. When the ID is found in no process, the stack is
             // empty and RootID is default.
-            return (rootModule as VmModuleSet).CreateLinkModule(targetModuleInfo, targetModuleInfo.astStackModuleInfo.Count - 1);
+            if (targetModuleInfo.astStackModuleInfo.Count == 0)
+                return null;
+            return (rootModule as VmModuleSet)?.CreateLinkModule(targetModuleInfo, targetModuleInfo.astStackModuleInfo.Count - 1);
 
         }
 

@@ -385,6 +385,7 @@ namespace Tests.VMCore
             Assert.Equal(flow + ".Blob2", byId.FullName);
             Assert.Same(procedure, VmSolution.Instance[flow]);
             Assert.Null(VmSolution.Instance[flow + ".Blob3"]);
+            Assert.Null(VmSolution.Instance.GetModuleByID(blob2Id + 1000));
         }
 
         [Fact]
