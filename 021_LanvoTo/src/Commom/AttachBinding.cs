@@ -63,13 +63,14 @@ namespace LanvoTo.Commom
 
         }
 
-        public static double GetBindingString(DependencyObject obj)
+        public static string GetBindingString(DependencyObject obj)
         {
-            return 0d;
+            return (string)obj.GetValue(BindingStringProperty);
         }
 
-        public static void SetBindingString(DependencyObject obj, double value)
+        public static void SetBindingString(DependencyObject obj, string value)
         {
+            obj.SetValue(BindingStringProperty, value);
         }
     }
 }
