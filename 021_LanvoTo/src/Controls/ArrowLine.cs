@@ -69,7 +69,7 @@ namespace LanvoTo.Controls
 
         protected override Point GetStartArrowEndPoint()
         {
-            return EndPoint;
+            return MidStartPoint;
         }
 
         /// <summary>
