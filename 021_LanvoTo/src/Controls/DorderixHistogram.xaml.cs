@@ -169,7 +169,8 @@ namespace LanvoTo.Controls
                 if (maxX > 0)
                 {
                     SetPozision(StartPositionX);
-                    StartPositionX = 0;
+                    if (PointLable.ActualHeight > 0)
+                        StartPositionX = 0;
                 }
             }
             else
@@ -356,6 +357,8 @@ namespace LanvoTo.Controls
         private void PointLable_SizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
         {
             SetPozision(StartPositionX);
+            if (maxX > 0)
+                StartPositionX = 0;
             PointLable.SizeChanged -= PointLable_SizeChanged;
         }
         public void DoCallBack() 
