@@ -119,6 +119,8 @@ namespace LanvoTo.Controls
         {
             // The font is scaled by the inverse of the Viewbox zoom so the label keeps its screen
             // size. With the viewbox at 512 wide, scale = 0.5 and the font halves.
+            if (viewbox.ActualWidth <= 0)
+                return;
             double scale = 1 / (viewbox.ActualWidth / view.Width);
             double newFontSize = oldSize * scale;
             PointLable.FontSize = newFontSize;
