@@ -40,18 +40,19 @@ namespace LanvoTo.Controls
         private static void OnPathsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var control = d as PathsItemControl;
-            control.DoPathsChange();
+            control.DoPathsChange(e.OldValue as IList);
         }
 
         /// <summary>
-        /// A new list is reported as all-added, with no removed items. The subscription goes
-        /// through the weak CollectionChangedEventManager, so the list does not keep this control
-        /// alive. The handler on a previous list is not removed.
+        /// A new list is reported as all-added, with the previous list's items as removed. The
+        /// subscription goes through the weak CollectionChangedEventManager, so the list does not keep
+        /// this control alive. The handler on a previous list is removed.
         /// </summary>
-        private void DoPathsChange()
+        private void DoPathsChange(IList oldPaths)
         {
+            if (obsPaths != null) CollectionChangedEventManager.RemoveHandler(obsPaths, obsPaths_CollectionChanged);
             obsPaths = Paths as INotifyCollectionChanged;
-            if (OnPathCountChange != null) OnPathCountChange.Invoke(ItemInfo, Paths, null);
+            if (OnPathCountChange != null) OnPathCountChange.Invoke(ItemInfo, Paths, oldPaths);
             if (obsPaths != null)
             {
                 CollectionChangedEventManager.AddHandler(obsPaths, obsPaths_CollectionChanged);
