@@ -232,7 +232,7 @@ namespace LanvoTo.ImageView
                 IntPtr pFileMapBuf = MemoryHelper.MapViewOfFile(IntPtrMapHandle, (uint)MemoryHelper.FileAccessRight.ReadAndWrite, 0, 0, new IntPtr(nSize));
                 if (pFileMapBuf == IntPtr.Zero)
                 {
-                    return null;
+                    return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
 
                 Marshal.Copy(pFileMapBuf, lengthBuffer, 0, lengthBuffer.Length);//读图像字节
@@ -244,16 +244,16 @@ namespace LanvoTo.ImageView
                 }
 
                 int imageDataLen = BitConverter.ToInt32(lengthBuffer, 0);
-                if (imageDataLen < 0) return null;
+                if (imageDataLen < 0) return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 if (npixelFormats == PixelFormats.Gray8)
                 {
                     // The declared length must equal width * height for Gray8, or width * height *
                     // 3 otherwise. This stops a view larger than the frame from being mapped.
-                    if (imageDataLen != nWidth * nHeight) return null;
+                    if (imageDataLen != nWidth * nHeight) return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
                 else
                 {
-                    if (imageDataLen != nWidth * nHeight * 3) return null;
+                    if (imageDataLen != nWidth * nHeight * 3) return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
                 // The second view covers header plus data, for example 640 x 480 Gray8 gives
                 // 307200 + 16 = 307216 bytes.
@@ -261,14 +261,14 @@ namespace LanvoTo.ImageView
                 pFileMapBuf = MemoryHelper.MapViewOfFile(IntPtrMapHandle, (uint)MemoryHelper.FileAccessRight.ReadAndWrite, 0, 0, new IntPtr(nSize));
                 if (pFileMapBuf == IntPtr.Zero)
                 {
-                    return null;
+                    return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
 
                 byte[] result = null;
-                if (m_wbBitmap == null) return null;
+                if (m_wbBitmap == null) return ReleaseMapping(pFileMapBuf, IntPtrMapHandle);
                 // Compared against the cached bitmap's format as well. A size or format mismatch
                 // with the cache returns null.
-                if (imageDataLen != nWidth * nHeight * (m_wbBitmap.Format.BitsPerPixel / 8)) return null;
+                if (imageDataLen != nWidth * nHeight * (m_wbBitmap.Format.BitsPerPixel / 8)) return ReleaseMapping(pFileMapBuf, IntPtrMapHandle);
                 if (isDirect)
                 {
                     m_wbBitmap.WritePixels(
@@ -430,7 +430,7 @@ namespace LanvoTo.ImageView
                         byte valueGray = image.ImageBuffer[i];
                         if (valueGray != 0)
                         {
-                            Color cc = ColorTable[valueGray];
+                            Color cc = GetCategoryColor(valueGray);
                             int t = 3 * i;
                             newBuffer[t] = cc.B;
                             newBuffer[t + 1] = cc.G;
@@ -474,6 +474,13 @@ namespace LanvoTo.ImageView
             {
                 return Color.FromArgb(255, mono, mono, mono);
             }
+        }
+
+        private static byte[] ReleaseMapping(IntPtr view, IntPtr handle)
+        {
+            if (view != IntPtr.Zero) MemoryHelper.UnmapViewOfFile(view);
+            if (handle != IntPtr.Zero) MemoryHelper.CloseHandle(handle);
+            return null;
         }
         /// <summary>
         /// Palette for label values. The static constructor fills keys 1 to 32 only.
@@ -641,7 +648,7 @@ namespace LanvoTo.ImageView
                 IntPtr pFileMapBuf = MemoryHelper.MapViewOfFile(IntPtrMapHandle, (uint)MemoryHelper.FileAccessRight.ReadAndWrite, 0, 0, new IntPtr(nSize));
                 if (pFileMapBuf == IntPtr.Zero)
                 {
-                    return null;
+                    return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
 
                 Marshal.Copy(pFileMapBuf, lengthBuffer, 0, lengthBuffer.Length);//读图像字节
@@ -653,25 +660,25 @@ namespace LanvoTo.ImageView
                 }
 
                 int imageDataLen = BitConverter.ToInt32(lengthBuffer, 0);
-                if (imageDataLen < 0) return null;
+                if (imageDataLen < 0) return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 if (npixelFormats == PixelFormats.Gray8)
                 {
-                    if (imageDataLen != nWidth * nHeight) return null;
+                    if (imageDataLen != nWidth * nHeight) return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
                 else
                 {
-                    if (imageDataLen != nWidth * nHeight * 3) return null;
+                    if (imageDataLen != nWidth * nHeight * 3) return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
                 nSize = (uint)(imageDataLen + nimageHeaderSize);
                 pFileMapBuf = MemoryHelper.MapViewOfFile(IntPtrMapHandle, (uint)MemoryHelper.FileAccessRight.ReadAndWrite, 0, 0, new IntPtr(nSize));
                 if (pFileMapBuf == IntPtr.Zero)
                 {
-                    return null;
+                    return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
 
                 byte[] result = null;
-                if (m_wbBitmap == null) return null;
-                if (imageDataLen != nWidth * nHeight * (m_wbBitmap.Format.BitsPerPixel / 8)) return null;
+                if (m_wbBitmap == null) return ReleaseMapping(pFileMapBuf, IntPtrMapHandle);
+                if (imageDataLen != nWidth * nHeight * (m_wbBitmap.Format.BitsPerPixel / 8)) return ReleaseMapping(pFileMapBuf, IntPtrMapHandle);
                 if (isDirect)
                 {
                     m_wbBitmap.WritePixels(
@@ -728,7 +735,7 @@ namespace LanvoTo.ImageView
                 IntPtr pFileMapBuf = MemoryHelper.MapViewOfFile(IntPtrMapHandle, (uint)MemoryHelper.FileAccessRight.ReadAndWrite, 0, 0, new IntPtr(nSize));
                 if (pFileMapBuf == IntPtr.Zero)
                 {
-                    return null;
+                    return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
 
                 Marshal.Copy(pFileMapBuf, lengthBuffer, 0, lengthBuffer.Length);//读图像字节
@@ -740,20 +747,20 @@ namespace LanvoTo.ImageView
                 }
 
                 int imageDataLen = BitConverter.ToInt32(lengthBuffer, 0);
-                if (imageDataLen < 0) return null;
+                if (imageDataLen < 0) return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 if (npixelFormats == PixelFormats.Gray8)
                 {
-                    if (imageDataLen != nWidth * nHeight) return null;
+                    if (imageDataLen != nWidth * nHeight) return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
                 else
                 {
-                    if (imageDataLen != nWidth * nHeight * 3) return null;
+                    if (imageDataLen != nWidth * nHeight * 3) return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
                 nSize = (uint)(imageDataLen + nimageHeaderSize);
                 pFileMapBuf = MemoryHelper.MapViewOfFile(IntPtrMapHandle, (uint)MemoryHelper.FileAccessRight.ReadAndWrite, 0, 0, new IntPtr(nSize));
                 if (pFileMapBuf == IntPtr.Zero)
                 {
-                    return null;
+                    return ReleaseMapping(IntPtr.Zero, IntPtrMapHandle);
                 }
 
                 byte[] result = null;
