@@ -194,7 +194,10 @@ namespace LanvoTo.ImageView
             InitializeComponent();
             //初始化资源图片
             var resource_stream = this.GetType().Assembly.GetManifestResourceStream("VM.PcUI.Resources.鼠标双向箭头.png");
-            image = (System.Drawing.Bitmap)System.Drawing.Bitmap.FromStream(resource_stream);
+            using (System.Drawing.Image loaded = System.Drawing.Bitmap.FromStream(resource_stream))
+            {
+                image = new System.Drawing.Bitmap(loaded);
+            }
             resource_stream.Dispose();
             //同步缩放比例
             childControlList.Add(this.startAngle);
@@ -236,9 +239,7 @@ namespace LanvoTo.ImageView
         public void DeInit()
         {
             // Also clears the static drawing state shared by all instances.
-            Owner = null;
-            substitute = null;
-            ellipseGeometry = null;
+            DoFinishSubstitute();
             if (owner != null)
             {
                 foreach (IArea item in childControlList)
