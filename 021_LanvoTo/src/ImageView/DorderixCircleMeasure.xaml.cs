@@ -389,8 +389,7 @@ namespace LanvoTo.ImageView
         {
             // Owner and substitute are static, so this also clears a drawing in progress that all
             // instances share.
-            Owner = null;
-            substitute = null;
+            DoFinishSubstitute();
             if (owner != null)
             {
                 foreach (IArea item in childControlList)
