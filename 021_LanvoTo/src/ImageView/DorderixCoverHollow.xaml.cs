@@ -251,15 +251,15 @@ namespace LanvoTo.ImageView
                 this.ReleaseMouseCapture();
                 this.changeRect();
                 // The bound list is rebuilt from view pixels back to image pixels: outer corners
-                // first, then inner, eight points in total. Unlike the inverse in InitROI, no
+                // first, then inner, eight points in total. As in the inverse in InitROI, the
                 // half-pixel shift is subtracted here.
                 PolygonPoints.Clear();
                 foreach (var item in polygon.Points)
                 {
                     PolygonPoint polygonPoint = new PolygonPoint
                     {
-                        X = (float)((left + item.X) / owner.Radio),
-                        Y = (float)((top + item.Y) / owner.Radio)
+                        X = (float)((left + item.X) / owner.Radio - 0.5),
+                        Y = (float)((top + item.Y) / owner.Radio - 0.5)
                     };
                     PolygonPoints.Add(polygonPoint);
                 }
@@ -267,8 +267,8 @@ namespace LanvoTo.ImageView
                 {
                     PolygonPoint polygonPoint = new PolygonPoint
                     {
-                        X = (float)((left + item.X) / owner.Radio),
-                        Y = (float)((top + item.Y) / owner.Radio)
+                        X = (float)((left + item.X) / owner.Radio - 0.5),
+                        Y = (float)((top + item.Y) / owner.Radio - 0.5)
                     };
                     PolygonPoints.Add(polygonPoint);
                 }
@@ -367,6 +367,8 @@ namespace LanvoTo.ImageView
         private RotateTransform hu2 = new RotateTransform();
         private double outInDistancePxArray = 5;
         private double minSideDistancePx = 1;
+        private readonly double outInDistancePxBase = 5;
+        private readonly double minSideDistancePxBase = 1;
         /// <summary>
         /// This maps each side index to the two corner pairs it joins: the side itself and the
         /// opposite side. It covers side indices 0..3 only.
@@ -454,11 +456,10 @@ namespace LanvoTo.ImageView
                                 }
                                 else
                                 {
-                                  // The candidate corner set is built from the inner polygon's
-                                  // points even though an outer corner is being dragged. The check
-                                  // below therefore compares the candidate inner shape rather than
-                                  // the outer one.
-                                  Points[i]= scaleTransform.Transform(new Point(polygonInside.Points[i].X, polygonInside.Points[i].Y));
+                                  // The candidate corner set is built from the outer polygon's
+                                  // points, since an outer corner is being dragged. The check
+                                  // below therefore compares the candidate outer shape.
+                                  Points[i]= scaleTransform.Transform(new Point(polygon.Points[i].X, polygon.Points[i].Y));
                                 }
                             }
                             // An outer-corner drag is refused when the candidate shape's top side
@@ -864,11 +865,14 @@ namespace LanvoTo.ImageView
             // image space, and the later mouse-up reads them back without rotation.
             this.tlt.Angle = 0; //把角度偏移回原位  
 
+            min_x = double.MaxValue;
+            max_x = 0;
+            min_y = double.MaxValue;
+            max_y = 0;
             foreach (PolygonPoint item in list)
             {
                 // Points are shifted by half a pixel to pixel centres, then scaled to view pixels.
-                // min_x and min_y are never reset here, so the bounds only ever widen across calls
-                // on the same instance.
+                // The bounds are reset above, so each call starts from this list alone.
                 if (min_x > (item.x + 0.5) * owner.Radio) min_x = (item.x + 0.5) * owner.Radio;
                 if (max_x < (item.x + 0.5) * owner.Radio) max_x = (item.x + 0.5) * owner.Radio;
                 if (min_y > (item.y + 0.5) * owner.Radio) min_y = (item.y + 0.5) * owner.Radio;
@@ -940,9 +944,8 @@ namespace LanvoTo.ImageView
         }
 
         /// <summary>
-        /// The points and handles are cleared before they are rebuilt. rectangleAreas,
-        /// squareAreasInside and polygonAll are not cleared here, so the Add calls in
-        /// PointsDataDraw append to whatever they still hold.
+        /// The points, handles, side bars and combined polygon are cleared before they are
+        /// rebuilt, so the Add calls in PointsDataDraw start from empty lists.
         /// </summary>
         private void PointsDataDrawT(System.Collections.IList list)
         {
@@ -958,6 +961,18 @@ namespace LanvoTo.ImageView
             {
                 WorkView.Children.Remove(item);
             }
+            squareAreasInside.Clear();
+            foreach (RectangleArea item in rectangleAreas)
+            {
+                WorkView.Children.Remove(item);
+            }
+            rectangleAreas.Clear();
+            foreach (RectangleArea item in rectangleAreaInside)
+            {
+                WorkView.Children.Remove(item);
+            }
+            rectangleAreaInside.Clear();
+            polygonAll.Points.Clear();
             PointsDataDraw(list);
         }
 
@@ -965,6 +980,10 @@ namespace LanvoTo.ImageView
         {
             if (owner == null)
                 return;
+            min_x = double.MaxValue;
+            max_x = 0;
+            min_y = double.MaxValue;
+            max_y = 0;
             foreach (PolygonPoint item in list)
             {
                 if (min_x > (item.x + 0.5) * owner.Radio) min_x = (item.x + 0.5) * owner.Radio;
@@ -1097,11 +1116,10 @@ namespace LanvoTo.ImageView
                     rectangleAreaInside.Add(rectangleArea);
                 }
             }
-            // The gap thresholds start in image pixels and are multiplied by the zoom ratio once
-            // here to become view pixels. This method therefore must not run twice on the same
-            // instance, or the thresholds are scaled again.
-            outInDistancePxArray *= owner.Radio;
-            minSideDistancePx *= owner.Radio;
+            // The gap thresholds are given in image pixels and are converted here from their base
+            // values to view pixels, so running this method again does not scale them twice.
+            outInDistancePxArray = outInDistancePxBase * owner.Radio;
+            minSideDistancePx = minSideDistancePxBase * owner.Radio;
             // The layout runs a second time from the bound PolygonPoints. This refreshes the
             // handles, the side bars and the rates after they are created.
             PointsDataDrawE(PolygonPoints, true);
@@ -1429,6 +1447,11 @@ namespace LanvoTo.ImageView
             // are ignored.
             if (e is MouseButtonEventArgs)
             {
+                if (!IsMoved)
+                {
+                    DoFinishSubstitute();
+                    return;
+                }
                 DorderixCoverHollowRoiParameter Param = new DorderixCoverHollowRoiParameter();
                 foreach (var item in substitute.Points)
                 {
