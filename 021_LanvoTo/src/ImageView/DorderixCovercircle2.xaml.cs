@@ -84,7 +84,10 @@ namespace LanvoTo.ImageView
             InitializeComponent();
 
             var stream = this.GetType().Assembly.GetManifestResourceStream(@"VM.PcUI.Resources.鼠标双向箭头.png");
-            image = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(stream);
+            using (var loaded = System.Drawing.Image.FromStream(stream))
+            {
+                image = new System.Drawing.Bitmap(loaded);
+            }
             stream.Dispose();
 
 
