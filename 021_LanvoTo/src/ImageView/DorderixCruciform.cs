@@ -371,7 +371,7 @@ namespace LanvoTo.ImageView
                     pp.y = (float)((p.Y / Owner.Radio) - 0.5);
                     params1.PolygonPoints.Add(pp);
                 }
-                Owner.RoiList.Add(params1);
+                if (IsMoved) Owner.RoiList.Add(params1);
                 DoFinishSubstitute();
             }
         }
@@ -458,6 +458,8 @@ namespace LanvoTo.ImageView
 
         private double outInDistancePxArray = 5;//支持的内外矩形点之间最距离
         private double minSideDistancePx = 1;//中央矩形四边之间的最小距离
+        private readonly double outInDistancePxBase = 5;
+        private readonly double minSideDistancePxBase = 1;
 
 
         private double min_x = double.MaxValue;
@@ -506,10 +508,14 @@ namespace LanvoTo.ImageView
         private void PointsDataDrawE(IList list, bool IsChangeStructure)
         {
             tlt.Angle = 0;
+            min_x = double.MaxValue;
+            max_x = 0;
+            min_y = double.MaxValue;
+            max_y = 0;
             foreach (PolygonPoint p1 in list)
             {
-                // min_x, max_x, min_y and max_y are instance fields that are only widened here and
-                // never reset, so they hold the extent across every call on this instance.
+                // min_x, max_x, min_y and max_y are reset above and widened here, so they hold
+                // the extent of the current list.
                 if (min_x > (p1.x + 0.5) * owner.Radio)
                     min_x = (p1.x + 0.5) * owner.Radio;
                 if (max_x < (p1.x + 0.5) * owner.Radio)
@@ -612,6 +618,18 @@ namespace LanvoTo.ImageView
             {
                 WorkView.Children.Remove(item);
             }
+            squareAreasInside.Clear();
+            foreach (var item in rectangleAreas)
+            {
+                WorkView.Children.Remove(item);
+            }
+            rectangleAreas.Clear();
+            foreach (var item in rectangleAreaInside)
+            {
+                WorkView.Children.Remove(item);
+            }
+            rectangleAreaInside.Clear();
+            polygonAll.Points.Clear();
             PointsDataDraw(list);
         }
 
@@ -622,6 +640,10 @@ namespace LanvoTo.ImageView
         private void PointsDataDraw(IList list)
         {
             if (owner == null) return;
+            min_x = double.MaxValue;
+            max_x = 0;
+            min_y = double.MaxValue;
+            max_y = 0;
             foreach (PolygonPoint p1 in list)
             {
                 if (min_x > (p1.x + 0.5) * owner.Radio)
@@ -764,8 +786,8 @@ namespace LanvoTo.ImageView
                 }
             }
             // Both limits are scaled to view pixels by Radio here.
-            outInDistancePxArray = outInDistancePxArray * owner.Radio;
-            minSideDistancePx = minSideDistancePx * owner.Radio;
+            outInDistancePxArray = outInDistancePxBase * owner.Radio;
+            minSideDistancePx = minSideDistancePxBase * owner.Radio;
             PointsDataDrawE(PolygonPoints, true);
         }
         #endregion 增补
