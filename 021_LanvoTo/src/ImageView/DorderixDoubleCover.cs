@@ -187,9 +187,12 @@ namespace LanvoTo.ImageView
 
         void OnBoxSizeChange(object Param)
         {
-            // This sends DataContext instead of the box's Param. Unlike DoCallBack it has no null
-            // check, so OnTheSizeChange must be assigned before either box resizes.
-            this.OnTheSizeChange(DataContext);
+            // This sends DataContext instead of the box's Param. Like DoCallBack it does nothing
+            // when no listener is set.
+            if (this.OnTheSizeChange != null)
+            {
+                this.OnTheSizeChange(DataContext);
+            }
         }
 
         /// <summary>
