@@ -531,8 +531,7 @@ typeof(DorderixLine), new PropertyMetadata(new Point(-1, -1), new PropertyChange
         {
             // Clears the static drawing state shared by all instances, not just this line's own
             // state.
-            Owner = null;
-            substitute = null;
+            DoFinishSubstitute();
             if (owner != null)
             {
                 foreach (IArea tmp in childControlList)
