@@ -356,7 +356,10 @@ namespace LanvoTo.ImageView
             if (image == null)
             {
                 var stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("VM.PcUI.Resources.鼠标双向箭头.png");
-                image = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(stream);
+                using (var source = System.Drawing.Image.FromStream(stream))
+                {
+                    image = new System.Drawing.Bitmap(source);
+                }
                 stream.Dispose();
             }
             return image;
@@ -1132,8 +1135,7 @@ namespace LanvoTo.ImageView
         /// </summary>
         public void Dispose()
         {
-            Owner = null;
-            substitute = null;
+            DoFinishSubstitute();
 
             if (owner != null)
             {
