@@ -139,6 +139,7 @@ namespace LanvoTo.ImageView
                     DrawRoi(e.NewItems!);
                     break;
                 case NotifyCollectionChangedAction.Remove:
+                case NotifyCollectionChangedAction.Replace:
                     // Only items found in roiList are removed. Each one is taken off the canvas,
                     // disposed, dropped from the map and reported to the view.
                     foreach (Object ro in e.OldItems!)
@@ -151,6 +152,8 @@ namespace LanvoTo.ImageView
                             ParentView.ChangeRoiDeCount(ro);
                         }
                     }
+                    if (e.Action == NotifyCollectionChangedAction.Replace)
+                        DrawRoi(e.NewItems!);
                     break;
             }
         }
