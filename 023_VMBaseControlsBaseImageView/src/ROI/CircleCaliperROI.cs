@@ -608,6 +608,8 @@ namespace VMBaseControls.Base.ImageView.ROI
             // CaliperNum must be nonzero. With zero, increment becomes infinity and the loop does
             // not run.
             double increment = 360d / CaliperNum;
+            double handleIndex = Math.Ceiling(CaliperNum * 3u / 4d - StartAngle / increment);
+            handleIndex = ((handleIndex - 1) % CaliperNum + CaliperNum) % CaliperNum + 1;
             for (int i = 1; i <= CaliperNum; i++)
             {
                 // Boxes sit at the middle of each angular slot, so the first is offset by half an
@@ -644,9 +646,9 @@ namespace VMBaseControls.Base.ImageView.ROI
                 // rectangle so it carries the drag handles and a single RotateTransform. Every
                 // other box becomes a plain visual. For example, with CaliperNum 30 and StartAngle
                 // 0, increment is 12 and the index is ceil(22.5) = 23. Its centre angle is 12*22 +
-                // 6 = 270, which puts it straight above the centre. If no i matches, no box gets
-                // the handles and RectCenterPoint is left unchanged.
-                if (i == Math.Ceiling(CaliperNum * 3u / 4d - StartAngle / increment))     //第一个卡尺用矩形，目的是只用一个rotate
+                // 6 = 270, which puts it straight above the centre. The index is wrapped into
+                // 1..CaliperNum, so some box always matches.
+                if (i == handleIndex)     //第一个卡尺用矩形，目的是只用一个rotate
                 {
                     CaliperRotateAngle = rotateAng;
                     caliperRect.SetValue(Canvas.TopProperty, (object)top);
