@@ -144,13 +144,13 @@ namespace VMBaseControls.Base.ImageView.ROI
 
         private void Container_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // SelectedIndex becomes the index of the first point whose hash matches the clicked
-            // item's. Equal points share a hash, so a duplicate always selects the first copy, and
+            // SelectedIndex becomes the index of the first point equal to the clicked item.
+            // Equal points compare alike, so a duplicate always selects the first copy, and
             // no match gives -1.
-            var hashCode = (sender as FrameworkElement).DataContext.GetHashCode();
+            var item = (sender as FrameworkElement).DataContext;
             SelectedIndex = ItemsSource.OfType<Point>()
-                .Select(p => p.GetHashCode()).ToList()
-                .IndexOf(hashCode);
+                .Select(p => (object)p).ToList()
+                .IndexOf(item);
         }
 
         protected override void OnIsMouseCapturedChanged(DependencyPropertyChangedEventArgs e)
