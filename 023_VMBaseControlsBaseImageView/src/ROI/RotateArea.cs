@@ -32,7 +32,10 @@ namespace VMBaseControls.Base.ImageView.ROI
             if (image == null)
             {
                 Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("VMBaseControls.Resources.旋转光标.png");
-                image = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(stream);
+                using (System.Drawing.Image loaded = System.Drawing.Image.FromStream(stream))
+                {
+                    image = new System.Drawing.Bitmap(loaded);
+                }
                 stream.Dispose();
             }
             return image;
