@@ -9,11 +9,18 @@ namespace VMBaseControls.Base.ImageView.ROI
     public partial class SectorROISubstitute : ROISubstitute
     {
         public static readonly DependencyProperty CenterPointProperty =
-            DependencyProperty.Register("CenterPoint", typeof(Point), typeof(SectorROISubstitute), new PropertyMetadata(default(Point)));
+            DependencyProperty.Register("CenterPoint", typeof(Point), typeof(SectorROISubstitute), new PropertyMetadata(default(Point), OnCenterPointChanged));
         public Point CenterPoint
         {
             get { return (Point)GetValue(CenterPointProperty); }
             set { SetValue(CenterPointProperty, value); }
+        }
+
+        private static void OnCenterPointChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var item = d as SectorROISubstitute;
+            item.OnPropertyChanged("RightPoint");
+            item.OnPropertyChanged("BottomPoint");
         }
 
         public static readonly DependencyProperty RadiusProperty =
