@@ -432,9 +432,9 @@ namespace LanvoTo.ImageView
                         {
                             Color cc = GetCategoryColor(valueGray);
                             int t = 3 * i;
-                            newBuffer[t] = cc.B;
+                            newBuffer[t] = cc.R;
                             newBuffer[t + 1] = cc.G;
-                            newBuffer[t + 2] = cc.R;
+                            newBuffer[t + 2] = cc.B;
                         }
                     });
                 }
