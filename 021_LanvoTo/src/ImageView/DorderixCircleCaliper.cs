@@ -181,9 +181,7 @@ namespace LanvoTo.ImageView
         public void DeInit()
         {
             //撤销的替代物
-            Owner = null;
-            substitute = null;
-            ellipseGeometry = null;
+            DoFinishSubstitute();
             //Cursor的释放
             if (moveRec1.Cursor != null)
             {

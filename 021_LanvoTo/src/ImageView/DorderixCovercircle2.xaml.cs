@@ -130,9 +130,7 @@ namespace LanvoTo.ImageView
         }
         public void DeInit()
         {
-            Owner = null;
-            substitute = null;
-            ellipseGeometry = null;
+            DoFinishSubstitute();
 
             // These cursors are built from rotated bitmaps on hover and are released here.
             if (moveRec1.Cursor != null)
