@@ -320,11 +320,9 @@ namespace VMBaseControls.Base.ImageView.ROI
                 case NotifyCollectionChangedAction.Replace:
                     for (int i = 0; i < e.NewItems.Count; i++)
                     {
-                        // The old value is found in Points by hash code; with equal points only
+                        // The old value is found in Points by equality; with equal points only
                         // the first match is updated. Add, Remove and Move leave Points unchanged.
-                        var oldHashCode = e.OldItems[i].GetHashCode();
-                        var list = Points.Select(p => p.GetHashCode());
-                        var index = list.ToList().IndexOf(oldHashCode);
+                        var index = Points.IndexOf((Point)e.OldItems[i]);
                         if (index >= 0)
                         {
                             Points[index] = (Point)e.NewItems[i];
