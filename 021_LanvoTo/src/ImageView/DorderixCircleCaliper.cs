@@ -121,7 +121,10 @@ namespace LanvoTo.ImageView
 
             //获取项目编译中 添加的 图片资源
             Stream myStream = this.GetType().Assembly.GetManifestResourceStream("VM.PcUI.Resources.鼠标双向箭头.png");
-            image = (Bitmap)Bitmap.FromStream(myStream);
+            using (System.Drawing.Image loaded = Bitmap.FromStream(myStream))
+            {
+                image = new Bitmap(loaded);
+            }
             myStream.Dispose();//释放资源
 
 

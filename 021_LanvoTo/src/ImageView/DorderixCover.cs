@@ -460,7 +460,10 @@ namespace LanvoTo.ImageView
             if (DorderixCover.image == null)
             {
                 Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("VM.PcUI.Resources.鼠标双向箭头.png");
-                DorderixCover.image = (Bitmap)System.Drawing.Image.FromStream(stream);
+                using (System.Drawing.Image loaded = System.Drawing.Image.FromStream(stream))
+                {
+                    DorderixCover.image = new Bitmap(loaded);
+                }
                 stream.Dispose();
             }
             return DorderixCover.image;

@@ -1211,7 +1211,10 @@ namespace LanvoTo.ImageView
             if (image == null)
             {
                 System.IO.Stream image_file = Assembly.GetExecutingAssembly().GetManifestResourceStream("VM.PcUI.Resources.鼠标双向箭头.png");
-                image = (Bitmap)System.Drawing.Image.FromStream(image_file);
+                using (System.Drawing.Image loaded = System.Drawing.Image.FromStream(image_file))
+                {
+                    image = new Bitmap(loaded);
+                }
                 image_file.Dispose();
             }
             return image;

@@ -1687,7 +1687,10 @@ namespace LanvoTo.ImageView
             if (image == null)
             {
                 var st_infooem = Assembly.GetExecutingAssembly().GetManifestResourceStream("VM.PcUI.Resources.鼠标双向箭头.png");
-                image = (Bitmap)Image.FromStream(st_infooem);
+                using (Image loaded = Image.FromStream(st_infooem))
+                {
+                    image = new Bitmap(loaded);
+                }
                 st_infooem.Dispose();
             }
             return image;

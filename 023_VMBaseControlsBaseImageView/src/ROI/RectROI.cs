@@ -202,7 +202,11 @@ namespace VMBaseControls.Base.ImageView.ROI
                 if (_AngleCursor == null)
                 {
                     Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(@"VMBaseControls.Resources.鼠标旋转箭头.png");
-                    System.Drawing.Bitmap image = (System.Drawing.Bitmap)System.Drawing.Bitmap.FromStream(stream);
+                    System.Drawing.Bitmap image;
+                    using (System.Drawing.Image loaded = System.Drawing.Image.FromStream(stream))
+                    {
+                        image = new System.Drawing.Bitmap(loaded);
+                    }
                     stream.Dispose();
                     _AngleCursor = BitmapCursor.CreateBmpCursor(image);
                 }
@@ -292,7 +296,10 @@ namespace VMBaseControls.Base.ImageView.ROI
             if (image == null)
             {
                 Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(@"VMBaseControls.Resources.鼠标双向箭头.png");
-                image = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(stream);
+                using (System.Drawing.Image loaded = System.Drawing.Image.FromStream(stream))
+                {
+                    image = new System.Drawing.Bitmap(loaded);
+                }
                 stream.Dispose();
             }
             return image;
