@@ -204,28 +204,28 @@ namespace LanvoTo.ImageView
             {
                 position.Y = DorderixCover.Owner.SourceImage.ActualHeight;
             }
-            double x = 0.0;
-            double y = 0.0;
+            double cornerX = 0.0;
+            double cornerY = 0.0;
             // The smaller coordinate becomes the corner and the width is an absolute value. This
             // lets the user drag in any direction from the press point.
             if (position.X < DorderixCover.MouseDownPoint.X)
             {
-                x = position.X;
+                cornerX = position.X;
             }
             else
             {
-                x = DorderixCover.MouseDownPoint.X;
+                cornerX = DorderixCover.MouseDownPoint.X;
             }
             if (position.Y < DorderixCover.MouseDownPoint.Y)
             {
-                y = position.Y;
+                cornerY = position.Y;
             }
             else
             {
-                y = DorderixCover.MouseDownPoint.Y;
+                cornerY = DorderixCover.MouseDownPoint.Y;
             }
-            DorderixCover.rec.X = x;
-            DorderixCover.rec.Y = y;
+            DorderixCover.rec.X = cornerX;
+            DorderixCover.rec.Y = cornerY;
             DorderixCover.rec.Width = Math.Abs((double)(position.X - DorderixCover.MouseDownPoint.X));
             DorderixCover.rec.Height = Math.Abs((double)(position.Y - DorderixCover.MouseDownPoint.Y));
             DorderixCover.recGeometry.Rect = DorderixCover.rec;
@@ -441,17 +441,17 @@ namespace LanvoTo.ImageView
             // This is the inverse of the origin formula in OnDrawROISubstitute_MouseUp, shifted
             // left by one handle band so the inner area starts at the origin. Example: X = 50,
             // Radio = 2 and recWidth = 5 give Canvas.Left = (50.5*2) - 5 = 96.
-            double num = ((this.TOriginPoint.X + 0.5) * this.owner.Radio) - this.recWidth;
+            double canvasPos = ((this.TOriginPoint.X + 0.5) * this.owner.Radio) - this.recWidth;
             // An infinite result is skipped, so Canvas.Left keeps its last value instead of taking
             // an unusable one.
-            if (!double.IsInfinity(num))
+            if (!double.IsInfinity(canvasPos))
             {
-                base.SetValue(System.Windows.Controls.Canvas.LeftProperty, num);
+                base.SetValue(System.Windows.Controls.Canvas.LeftProperty, canvasPos);
             }
-            num = ((this.TOriginPoint.Y + 0.5) * this.owner.Radio) - this.recWidth;
-            if (!double.IsInfinity(num))
+            canvasPos = ((this.TOriginPoint.Y + 0.5) * this.owner.Radio) - this.recWidth;
+            if (!double.IsInfinity(canvasPos))
             {
-                base.SetValue(System.Windows.Controls.Canvas.TopProperty, num);
+                base.SetValue(System.Windows.Controls.Canvas.TopProperty, canvasPos);
             }
         }
 
@@ -619,68 +619,68 @@ namespace LanvoTo.ImageView
 
         public static void OnScaleChangeSubstitute(object sender, object Tag)
         {
-            double num = 1.0;
+            double viewFactor = 1.0;
             if (Tag is double)
             {
-                num = (double)Tag;
+                viewFactor = (double)Tag;
             }
-            DorderixCover.substitute.StrokeThickness = 1.0 / ((((ScaleTransform)sender).ScaleX) * num);
+            DorderixCover.substitute.StrokeThickness = 1.0 / ((((ScaleTransform)sender).ScaleX) * viewFactor);
         }
 
         /// <summary>
-        /// num2 is one screen pixel expressed in control units. Borders, text and arrows are scaled
+        /// onePixel is one screen pixel expressed in control units. Borders, text and arrows are scaled
         /// by it so they look the same at any zoom.
         /// </summary>
         public void OnScaleChange(object sender, object Tag)
         {
-            double num = 1.0;
+            double viewFactor = 1.0;
             if (Tag is double)
             {
-                num = (double)Tag;
+                viewFactor = (double)Tag;
             }
-            double num2 = 1.0 / ((((ScaleTransform)sender).ScaleX) * num);
-            this.subText.FontSize = this.textSize * num2;
-            this.subText.Margin = new System.Windows.Thickness(this.textThick.Left * num2, this.textThick.Top * num2, 0.0, 0.0);
-            this.bottomText.FontSize = this.textSize * num2;
-            this.bd.BorderThickness = new System.Windows.Thickness(num2);
-            this.bd.Margin = new System.Windows.Thickness(-num2);
+            double onePixel = 1.0 / ((((ScaleTransform)sender).ScaleX) * viewFactor);
+            this.subText.FontSize = this.textSize * onePixel;
+            this.subText.Margin = new System.Windows.Thickness(this.textThick.Left * onePixel, this.textThick.Top * onePixel, 0.0, 0.0);
+            this.bottomText.FontSize = this.textSize * onePixel;
+            this.bd.BorderThickness = new System.Windows.Thickness(onePixel);
+            this.bd.Margin = new System.Windows.Thickness(-onePixel);
             // The corner handles overlap the inner area by half a band. This keeps them centred on
             // the border line.
-            double num3 = this.recWidth / (((((ScaleTransform)sender).ScaleX) * num));
-            double num4 = num3 / 2.0;
-            this.top_left.view.Margin = new System.Windows.Thickness(0.0, 0.0, -num4, -num4);
-            this.top_right.view.Margin = new System.Windows.Thickness(-num4, 0.0, 0.0, -num4);
-            this.bottom_left.view.Margin = new System.Windows.Thickness(0.0, -num4, -num4, 0.0);
-            this.bottom_right.view.Margin = new System.Windows.Thickness(-num4, -num4, 0.0, 0.0);
-            this.TarrowView0.StrokeThickness = num2 * 2.0;
-            this.arrowView0.Height = this.arrowWidth / (((((ScaleTransform)sender).ScaleX) * num));
+            double bandSize = this.recWidth / (((((ScaleTransform)sender).ScaleX) * viewFactor));
+            double halfBand = bandSize / 2.0;
+            this.top_left.view.Margin = new System.Windows.Thickness(0.0, 0.0, -halfBand, -halfBand);
+            this.top_right.view.Margin = new System.Windows.Thickness(-halfBand, 0.0, 0.0, -halfBand);
+            this.bottom_left.view.Margin = new System.Windows.Thickness(0.0, -halfBand, -halfBand, 0.0);
+            this.bottom_right.view.Margin = new System.Windows.Thickness(-halfBand, -halfBand, 0.0, 0.0);
+            this.TarrowView0.StrokeThickness = onePixel * 2.0;
+            this.arrowView0.Height = this.arrowWidth / (((((ScaleTransform)sender).ScaleX) * viewFactor));
             this.arrowView0.Width = this.arrowView0.Height * 2.0;
-            this.TarrowView2.StrokeThickness = num2 * 2.0;
-            this.arrowView2.Width = this.arrowWidth / (((((ScaleTransform)sender).ScaleX) * num));
+            this.TarrowView2.StrokeThickness = onePixel * 2.0;
+            this.arrowView2.Width = this.arrowWidth / (((((ScaleTransform)sender).ScaleX) * viewFactor));
             this.arrowView2.Height = this.arrowView2.Width * 2.0;
-            this.TarrowView3.StrokeThickness = num2 * 2.0;
-            this.arrowView3.Width = this.arrowWidth / (((((ScaleTransform)sender).ScaleX) * num));
+            this.TarrowView3.StrokeThickness = onePixel * 2.0;
+            this.arrowView3.Width = this.arrowWidth / (((((ScaleTransform)sender).ScaleX) * viewFactor));
             this.arrowView3.Height = this.arrowView3.Width * 2.0;
-            this.TarrowView1.StrokeThickness = num2 * 2.0;
-            this.arrowView1.Height = this.arrowWidth / (((((ScaleTransform)sender).ScaleX) * num));
+            this.TarrowView1.StrokeThickness = onePixel * 2.0;
+            this.arrowView1.Height = this.arrowWidth / (((((ScaleTransform)sender).ScaleX) * viewFactor));
             this.arrowView1.Width = this.arrowView1.Height * 2.0;
             // For the edge handles the view factor is raised to at least 1, so they never grow
             // past recWidth when ViewScale is below 1. The corner handles and arrows above use the
             // unclamped value.
-            if (num < 1.0)
+            if (viewFactor < 1.0)
             {
-                num = 1.0;
+                viewFactor = 1.0;
             }
-            num3 = this.recWidth / (((((ScaleTransform)sender).ScaleX) * num));
-            num4 = num3 / 2.0;
-            this.left.view.Width = num3;
-            this.left.view.Margin = new System.Windows.Thickness(0.0, num4, -num4, num4);
-            this.top.view.Height = num3;
-            this.top.view.Margin = new System.Windows.Thickness(num4, 0.0, num4, -num4);
-            this.right.view.Width = num3;
-            this.right.view.Margin = new System.Windows.Thickness(-num4, num4, 0.0, num4);
-            this.bottom.view.Height = num3;
-            this.bottom.view.Margin = new System.Windows.Thickness(num4, -num4, num4, 0.0);
+            bandSize = this.recWidth / (((((ScaleTransform)sender).ScaleX) * viewFactor));
+            halfBand = bandSize / 2.0;
+            this.left.view.Width = bandSize;
+            this.left.view.Margin = new System.Windows.Thickness(0.0, halfBand, -halfBand, halfBand);
+            this.top.view.Height = bandSize;
+            this.top.view.Margin = new System.Windows.Thickness(halfBand, 0.0, halfBand, -halfBand);
+            this.right.view.Width = bandSize;
+            this.right.view.Margin = new System.Windows.Thickness(-halfBand, halfBand, 0.0, halfBand);
+            this.bottom.view.Height = bandSize;
+            this.bottom.view.Margin = new System.Windows.Thickness(halfBand, -halfBand, halfBand, 0.0);
         }
 
         /// <summary>
@@ -744,14 +744,14 @@ namespace LanvoTo.ImageView
         {
             if (this.parent == null)
             {
-                DependencyObject obj2 = VisualTreeHelper.GetParent(this);
+                DependencyObject ancestor = VisualTreeHelper.GetParent(this);
                 // This walks up to the first Canvas that is not a DorderixDoubleCover. Such an
                 // ancestor must exist.
-                while (!((obj2 is System.Windows.Controls.Canvas) && !(obj2 is DorderixDoubleCover)))
+                while (!((ancestor is System.Windows.Controls.Canvas) && !(ancestor is DorderixDoubleCover)))
                 {
-                    obj2 = VisualTreeHelper.GetParent(obj2);
+                    ancestor = VisualTreeHelper.GetParent(ancestor);
                 }
-                this.parent = obj2 as System.Windows.Controls.Canvas;
+                this.parent = ancestor as System.Windows.Controls.Canvas;
                 this.parent.MouseMove += new MouseEventHandler(this.zparent_MouseMove);
             }
         }
@@ -781,12 +781,12 @@ namespace LanvoTo.ImageView
                     if ((this.top.Tag == null) || ((double)this.top.Tag != this.tlt.Angle))
                     {
                         this.top.Tag = this.tlt.Angle;
-                        Bitmap bitmap2 = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) + 90);
+                        Bitmap rotateImage = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) + 90);
                         if (this.top.Cursor != null)
                         {
                             this.top.Cursor.Dispose();
                         }
-                        this.top.Cursor = BitmapCursor.CreateBmpCursor(bitmap2);
+                        this.top.Cursor = BitmapCursor.CreateBmpCursor(rotateImage);
                     }
                     break;
 
@@ -794,12 +794,12 @@ namespace LanvoTo.ImageView
                     if ((this.top_right.Tag == null) || ((double)this.top_right.Tag != this.tlt.Angle))
                     {
                         this.top_right.Tag = this.tlt.Angle;
-                        Bitmap bitmap3 = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) - 0x2d);
+                        Bitmap rotateImage = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) - 0x2d);
                         if (this.top_right.Cursor != null)
                         {
                             this.top_right.Cursor.Dispose();
                         }
-                        this.top_right.Cursor = BitmapCursor.CreateBmpCursor(bitmap3);
+                        this.top_right.Cursor = BitmapCursor.CreateBmpCursor(rotateImage);
                     }
                     break;
 
@@ -807,12 +807,12 @@ namespace LanvoTo.ImageView
                     if ((this.left.Tag == null) || ((double)this.left.Tag != this.tlt.Angle))
                     {
                         this.left.Tag = this.tlt.Angle;
-                        Bitmap bitmap4 = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), (int)this.Angle);
+                        Bitmap rotateImage = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), (int)this.Angle);
                         if (this.left.Cursor != null)
                         {
                             this.left.Cursor.Dispose();
                         }
-                        this.left.Cursor = BitmapCursor.CreateBmpCursor(bitmap4);
+                        this.left.Cursor = BitmapCursor.CreateBmpCursor(rotateImage);
                     }
                     break;
 
@@ -820,12 +820,12 @@ namespace LanvoTo.ImageView
                     if ((this.right.Tag == null) || ((double)this.right.Tag != this.tlt.Angle))
                     {
                         this.right.Tag = this.tlt.Angle;
-                        Bitmap bitmap5 = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), (int)this.Angle);
+                        Bitmap rotateImage = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), (int)this.Angle);
                         if (this.right.Cursor != null)
                         {
                             this.right.Cursor.Dispose();
                         }
-                        this.right.Cursor = BitmapCursor.CreateBmpCursor(bitmap5);
+                        this.right.Cursor = BitmapCursor.CreateBmpCursor(rotateImage);
                     }
                     break;
 
@@ -833,12 +833,12 @@ namespace LanvoTo.ImageView
                     if ((this.bottom_left.Tag == null) || ((double)this.bottom_left.Tag != this.tlt.Angle))
                     {
                         this.bottom_left.Tag = this.tlt.Angle;
-                        Bitmap bitmap6 = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) - 0x2d);
+                        Bitmap rotateImage = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) - 0x2d);
                         if (this.bottom_left.Cursor != null)
                         {
                             this.bottom_left.Cursor.Dispose();
                         }
-                        this.bottom_left.Cursor = BitmapCursor.CreateBmpCursor(bitmap6);
+                        this.bottom_left.Cursor = BitmapCursor.CreateBmpCursor(rotateImage);
                     }
                     break;
 
@@ -846,12 +846,12 @@ namespace LanvoTo.ImageView
                     if ((this.bottom.Tag == null) || ((double)this.bottom.Tag != this.tlt.Angle))
                     {
                         this.bottom.Tag = this.tlt.Angle;
-                        Bitmap bitmap7 = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) + 90);
+                        Bitmap rotateImage = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) + 90);
                         if (this.bottom.Cursor != null)
                         {
                             this.bottom.Cursor.Dispose();
                         }
-                        this.bottom.Cursor = BitmapCursor.CreateBmpCursor(bitmap7);
+                        this.bottom.Cursor = BitmapCursor.CreateBmpCursor(rotateImage);
                     }
                     break;
 
@@ -859,12 +859,12 @@ namespace LanvoTo.ImageView
                     if ((this.bottom_right.Tag == null) || ((double)this.bottom_right.Tag != this.tlt.Angle))
                     {
                         this.bottom_right.Tag = this.tlt.Angle;
-                        Bitmap bitmap8 = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) + 0x2d);
+                        Bitmap rotateImage = LanvoTo.ImageView.DorderixCover.GetRotateImage(LanvoTo.ImageView.DorderixCover.GetBiArrowImage(), ((int)this.Angle) + 0x2d);
                         if (this.bottom_right.Cursor != null)
                         {
                             this.bottom_right.Cursor.Dispose();
                         }
-                        this.bottom_right.Cursor = BitmapCursor.CreateBmpCursor(bitmap8);
+                        this.bottom_right.Cursor = BitmapCursor.CreateBmpCursor(rotateImage);
                     }
                     break;
             }
@@ -872,28 +872,28 @@ namespace LanvoTo.ImageView
 
         private void zparent_MouseMove(object sender, MouseEventArgs e)
         {
-            double num = 0.0;
-            double num2 = 0.0;
-            double num3 = 0.0;
-            double num4 = 0.0;
+            double offsetX = 0.0;
+            double offsetY = 0.0;
+            double newWidth = 0.0;
+            double newHeight = 0.0;
             double angle = 0.0;
-            double num6 = 0.0;
-            double x = 0.0;
+            double newLeft = 0.0;
+            double newTop = 0.0;
             if (this.isDragging)
             {
                 System.Windows.Point position = e.GetPosition(this.parent);
-                System.Windows.Point point = new System.Windows.Point((double)base.GetValue(System.Windows.Controls.Canvas.LeftProperty), (double)base.GetValue(System.Windows.Controls.Canvas.TopProperty));
-                double num8 = System.Math.Sin(((this.tlt.Angle) * 3.1415926535897931) / 180.0);
-                double num9 = System.Math.Cos(((this.tlt.Angle) * 3.1415926535897931) / 180.0);
+                System.Windows.Point canvasOrigin = new System.Windows.Point((double)base.GetValue(System.Windows.Controls.Canvas.LeftProperty), (double)base.GetValue(System.Windows.Controls.Canvas.TopProperty));
+                double sinAngle = System.Math.Sin(((this.tlt.Angle) * System.Math.PI) / 180.0);
+                double cosAngle = System.Math.Cos(((this.tlt.Angle) * System.Math.PI) / 180.0);
                 this.hu.Angle = this.tlt.Angle;
-                this.hu.CenterX = point.X + (this.Width / 2.0);
-                this.hu.CenterY = point.Y + (this.Height / 2.0);
+                this.hu.CenterX = canvasOrigin.X + (this.Width / 2.0);
+                this.hu.CenterY = canvasOrigin.Y + (this.Height / 2.0);
                 // The pointer is mapped back into the unrotated frame, rotating about the
                 // control's canvas centre, so each edge calculation below can work on plain X or
                 // Y.
                 position = this.hu.Inverse.Transform(position);
-                num3 = this.Width;
-                num4 = this.Height;
+                newWidth = this.Width;
+                newHeight = this.Height;
                 angle = this.tlt.Angle;
                 // hu2 rotates about the origin. It turns a displacement measured in the unrotated
                 // frame back into canvas axes.
@@ -904,79 +904,79 @@ namespace LanvoTo.ImageView
                 this.theTemp2 = 0.0;
                 // curType is the Name of the element passed to Doth. Only the names handled below
                 // change the geometry, and any other name leaves the size unchanged.
-                string str = this.curType;
-                if ((str != null) && ((((str == "userControl") || (str == "box1")) || ((str == "box2") || (str == "box3"))) || (str == "box4")))
+                string handleType = this.curType;
+                if ((handleType != null) && ((((handleType == "userControl") || (handleType == "box1")) || ((handleType == "box2") || (handleType == "box3"))) || (handleType == "box4")))
                 {
-                    num = (position.X - point.X) - this.CurPoint.X;
-                    num2 = (position.Y - point.Y) - this.CurPoint.Y;
-                    this.CPoint = this.hu2.Transform(new System.Windows.Point(num, num2));
+                    offsetX = (position.X - canvasOrigin.X) - this.CurPoint.X;
+                    offsetY = (position.Y - canvasOrigin.Y) - this.CurPoint.Y;
+                    this.CPoint = this.hu2.Transform(new System.Windows.Point(offsetX, offsetY));
                     this.theTemp1 += this.CPoint.X;
                     this.theTemp2 += this.CPoint.Y;
                 }
-                if ((str != null) && (str == "move"))
+                if ((handleType != null) && (handleType == "move"))
                 {
                     // The grab offset was measured inside the move area. Half the size difference
                     // between the move area and the control re-bases it to the control's own
                     // corner.
-                    num = ((position.X - point.X) - this.curControl.CurPoint.X) + ((this.move.Width - this.Width) / 2.0);
-                    num2 = ((position.Y - point.Y) - this.curControl.CurPoint.Y) + ((this.move.Height - this.Height) / 2.0);
-                    this.CPoint = this.hu2.Transform(new System.Windows.Point(num, num2));
-                    System.Windows.Point point3 = new System.Windows.Point(0.0, 0.0);
-                    // Only half of CPoint is applied to the position, so point3 is the centre the
+                    offsetX = ((position.X - canvasOrigin.X) - this.curControl.CurPoint.X) + ((this.move.Width - this.Width) / 2.0);
+                    offsetY = ((position.Y - canvasOrigin.Y) - this.curControl.CurPoint.Y) + ((this.move.Height - this.Height) / 2.0);
+                    this.CPoint = this.hu2.Transform(new System.Windows.Point(offsetX, offsetY));
+                    System.Windows.Point newCenter = new System.Windows.Point(0.0, 0.0);
+                    // Only half of CPoint is applied to the position, so newCenter is the centre the
                     // control would move to.
-                    point3.X = point.X + (this.CPoint.X / 2.0) + (this.Width / 2.0);
-                    point3.Y = point.Y + (this.CPoint.Y / 2.0) + (this.Height / 2.0);
-                    double num10 = 0.0;
+                    newCenter.X = canvasOrigin.X + (this.CPoint.X / 2.0) + (this.Width / 2.0);
+                    newCenter.Y = canvasOrigin.Y + (this.CPoint.Y / 2.0) + (this.Height / 2.0);
+                    double overshoot = 0.0;
                     // Each overshoot is added to CPoint twice because only half of CPoint is
                     // applied. This keeps the centre inside the parent canvas.
-                    if (point3.X < 0.0)
+                    if (newCenter.X < 0.0)
                     {
-                        num10 = 0.0 - point3.X;
-                        this.CPoint.X = this.CPoint.X + (num10 * 2.0);
+                        overshoot = 0.0 - newCenter.X;
+                        this.CPoint.X = this.CPoint.X + (overshoot * 2.0);
                     }
-                    if (point3.X > this.parent.ActualWidth)
+                    if (newCenter.X > this.parent.ActualWidth)
                     {
-                        num10 = this.parent.ActualWidth - point3.X;
-                        this.CPoint.X = this.CPoint.X + (num10 * 2.0);
+                        overshoot = this.parent.ActualWidth - newCenter.X;
+                        this.CPoint.X = this.CPoint.X + (overshoot * 2.0);
                     }
-                    if (point3.Y < 0.0)
+                    if (newCenter.Y < 0.0)
                     {
-                        num10 = 0.0 - point3.Y;
-                        this.CPoint.Y = this.CPoint.Y + (num10 * 2.0);
+                        overshoot = 0.0 - newCenter.Y;
+                        this.CPoint.Y = this.CPoint.Y + (overshoot * 2.0);
                     }
-                    if (point3.Y > this.parent.ActualHeight)
+                    if (newCenter.Y > this.parent.ActualHeight)
                     {
-                        num10 = this.parent.ActualHeight - point3.Y;
-                        this.CPoint.Y = this.CPoint.Y + (num10 * 2.0);
+                        overshoot = this.parent.ActualHeight - newCenter.Y;
+                        this.CPoint.Y = this.CPoint.Y + (overshoot * 2.0);
                     }
-                    this.hu.CenterX = (point.X + (this.CPoint.X / 2.0)) + (this.Width / 2.0);
-                    this.hu.CenterY = (point.Y + (this.CPoint.Y / 2.0)) + (this.Height / 2.0);
-                    num6 = point.X + (this.CPoint.X / 2.0);
-                    x = point.Y + (this.CPoint.Y / 2.0);
+                    this.hu.CenterX = (canvasOrigin.X + (this.CPoint.X / 2.0)) + (this.Width / 2.0);
+                    this.hu.CenterY = (canvasOrigin.Y + (this.CPoint.Y / 2.0)) + (this.Height / 2.0);
+                    newLeft = canvasOrigin.X + (this.CPoint.X / 2.0);
+                    newTop = canvasOrigin.Y + (this.CPoint.Y / 2.0);
                     double defHMax = 0.0;
                     double defWMax = 0.0;
                     // Each inner corner of the region, rotated into canvas space, is tested
                     // against the parent bounds. Overshoots are collected as the largest height
                     // and width excess.
-                    System.Windows.Point newframePoint = new System.Windows.Point(num6 + this.recWidth, x + this.recWidth);
+                    System.Windows.Point newframePoint = new System.Windows.Point(newLeft + this.recWidth, newTop + this.recWidth);
                     newframePoint = this.hu.Transform(newframePoint);
                     if (!this.JudgeBorderByPoint(newframePoint))
                     {
                         this.JudgeBorderM(newframePoint, ref defHMax, ref defWMax);
                     }
-                    newframePoint = new System.Windows.Point((num6 + this.Width) - this.recWidth, x + this.recWidth);
+                    newframePoint = new System.Windows.Point((newLeft + this.Width) - this.recWidth, newTop + this.recWidth);
                     newframePoint = this.hu.Transform(newframePoint);
                     if (!this.JudgeBorderByPoint(newframePoint))
                     {
                         this.JudgeBorderM(newframePoint, ref defHMax, ref defWMax);
                     }
-                    newframePoint = new System.Windows.Point(num6 + this.recWidth, (x + this.Height) - this.recWidth);
+                    newframePoint = new System.Windows.Point(newLeft + this.recWidth, (newTop + this.Height) - this.recWidth);
                     newframePoint = this.hu.Transform(newframePoint);
                     if (!this.JudgeBorderByPoint(newframePoint))
                     {
                         this.JudgeBorderM(newframePoint, ref defHMax, ref defWMax);
                     }
-                    newframePoint = new System.Windows.Point((num6 + this.Width) - this.recWidth, (x + this.Height) - this.recWidth);
+                    newframePoint = new System.Windows.Point((newLeft + this.Width) - this.recWidth, (newTop + this.Height) - this.recWidth);
                     newframePoint = this.hu.Transform(newframePoint);
                     if (!this.JudgeBorderByPoint(newframePoint))
                     {
@@ -984,59 +984,59 @@ namespace LanvoTo.ImageView
                     }
                     // The region shrinks by twice the largest overshoot, but never below the two
                     // handle bands (2*recWidth). At that floor the inner area is zero.
-                    num4 = ((this.Height - (defHMax * 2.0)) < (this.recWidth * 2.0)) ? (this.recWidth * 2.0) : (this.Height - (defHMax * 2.0));
-                    num3 = ((this.Width - (defWMax * 2.0)) < (this.recWidth * 2.0)) ? (this.recWidth * 2.0) : (this.Width - (defWMax * 2.0));
+                    newHeight = ((this.Height - (defHMax * 2.0)) < (this.recWidth * 2.0)) ? (this.recWidth * 2.0) : (this.Height - (defHMax * 2.0));
+                    newWidth = ((this.Width - (defWMax * 2.0)) < (this.recWidth * 2.0)) ? (this.recWidth * 2.0) : (this.Width - (defWMax * 2.0));
                     this.theTemp1 += this.CPoint.X;
                     this.theTemp2 += this.CPoint.Y;
                 }
-                if ((str != null) && (str == "top_left"))
+                if ((handleType != null) && (handleType == "top_left"))
                 {
-                    this.InitTop(position, point, ref num2, ref num4, 0.5);
-                    this.InitLeft(position, point, ref num, ref num3, 0.5);
+                    this.InitTop(position, canvasOrigin, ref offsetY, ref newHeight, 0.5);
+                    this.InitLeft(position, canvasOrigin, ref offsetX, ref newWidth, 0.5);
                 }
-                if ((str != null) && (str == "top"))
+                if ((handleType != null) && (handleType == "top"))
                 {
-                    this.InitTop(position, point, ref num2, ref num4, 1.0);
+                    this.InitTop(position, canvasOrigin, ref offsetY, ref newHeight, 1.0);
                 }
-                if ((str != null) && (str == "top_right"))
+                if ((handleType != null) && (handleType == "top_right"))
                 {
-                    this.InitTop(position, point, ref num2, ref num4, 0.5);
-                    this.InitRight(position, point, ref num, ref num3, 0.5);
+                    this.InitTop(position, canvasOrigin, ref offsetY, ref newHeight, 0.5);
+                    this.InitRight(position, canvasOrigin, ref offsetX, ref newWidth, 0.5);
                 }
-                if ((str != null) && (str == "left"))
+                if ((handleType != null) && (handleType == "left"))
                 {
-                    this.InitLeft(position, point, ref num, ref num3, 1.0);
+                    this.InitLeft(position, canvasOrigin, ref offsetX, ref newWidth, 1.0);
                 }
-                if ((str != null) && (str == "right"))
+                if ((handleType != null) && (handleType == "right"))
                 {
-                    this.InitRight(position, point, ref num, ref num3, 1.0);
+                    this.InitRight(position, canvasOrigin, ref offsetX, ref newWidth, 1.0);
                 }
-                if ((str != null) && (str == "bottom_left"))
+                if ((handleType != null) && (handleType == "bottom_left"))
                 {
-                    this.InitBottom(position, point, ref num2, ref num4, 0.5);
-                    this.InitLeft(position, point, ref num, ref num3, 0.5);
+                    this.InitBottom(position, canvasOrigin, ref offsetY, ref newHeight, 0.5);
+                    this.InitLeft(position, canvasOrigin, ref offsetX, ref newWidth, 0.5);
                 }
-                if ((str != null) && (str == "bottom"))
+                if ((handleType != null) && (handleType == "bottom"))
                 {
-                    this.InitBottom(position, point, ref num2, ref num4, 1.0);
+                    this.InitBottom(position, canvasOrigin, ref offsetY, ref newHeight, 1.0);
                 }
-                if ((str != null) && (str == "bottom_right"))
+                if ((handleType != null) && (handleType == "bottom_right"))
                 {
-                    this.InitBottom(position, point, ref num2, ref num4, 0.5);
-                    this.InitRight(position, point, ref num, ref num3, 0.5);
+                    this.InitBottom(position, canvasOrigin, ref offsetY, ref newHeight, 0.5);
+                    this.InitRight(position, canvasOrigin, ref offsetX, ref newWidth, 0.5);
                 }
-                if ((str != null) && (str == "angle"))
+                if ((handleType != null) && (handleType == "angle"))
                 {
-                    this.CPoint = new System.Windows.Point(point.X + (this.Width / 2.0), point.Y + (this.Height / 2.0));
+                    this.CPoint = new System.Windows.Point(canvasOrigin.X + (this.Width / 2.0), canvasOrigin.Y + (this.Height / 2.0));
                     // The grab offset plus half of the spin handle's size gives the handle centre.
                     // That centre is rotated back into canvas space before the angle is measured.
-                    System.Windows.Point point5 = new System.Windows.Point((position.X - this.curControl.CurPoint.X) + (this.angleWidth / 2.0), (position.Y - this.curControl.CurPoint.Y) + (this.angleHeight / 2.0));
-                    point5 = this.hu.Transform(point5);
-                    double d = System.Math.Atan2(point5.Y - this.CPoint.Y, point5.X - this.CPoint.X);
+                    System.Windows.Point handleCenter = new System.Windows.Point((position.X - this.curControl.CurPoint.X) + (this.angleWidth / 2.0), (position.Y - this.curControl.CurPoint.Y) + (this.angleHeight / 2.0));
+                    handleCenter = this.hu.Transform(handleCenter);
+                    double radians = System.Math.Atan2(handleCenter.Y - this.CPoint.Y, handleCenter.X - this.CPoint.X);
                     // The +90 makes the angle zero when the handle is straight above the centre,
                     // because the spin handle sits on the top edge. The result is wrapped into the
                     // range -180 to 180.
-                    angle = ((d * 180.0) / 3.1415926535897931) + 90.0;
+                    angle = ((radians * 180.0) / System.Math.PI) + 90.0;
                     if (angle > 180.0)
                     {
                         angle -= 360.0;
@@ -1053,38 +1053,38 @@ namespace LanvoTo.ImageView
                 // stays fixed while the rotation centre stays at the middle. Example: dragging the
                 // left edge in by 20 at angle 0 gives theTemp1 = 20 and a width 20 smaller, so
                 // Left moves by (20 + 20)/2 = 20.
-                num6 = point.X + ((this.Width + this.theTemp1) - num3) / 2.0;
-                x = point.Y + ((this.Height + this.theTemp2) - num4) / 2.0;
-                if (num3 != this.Width)
+                newLeft = canvasOrigin.X + ((this.Width + this.theTemp1) - newWidth) / 2.0;
+                newTop = canvasOrigin.Y + ((this.Height + this.theTemp2) - newHeight) / 2.0;
+                if (newWidth != this.Width)
                 {
                     // This reverses OnChangeWidth: the handle bands are removed, then the value is
                     // divided by Radio. Example: 210 - 10 = 200, and 200/2 gives a TWidth of 100.
-                    this.TWidth = (num3 - (this.recWidth * 2.0)) / this.owner.Radio;
+                    this.TWidth = (newWidth - (this.recWidth * 2.0)) / this.owner.Radio;
                 }
-                if (num4 != this.Height)
+                if (newHeight != this.Height)
                 {
-                    this.THeight = (num4 - (this.recWidth * 2.0)) / this.owner.Radio;
+                    this.THeight = (newHeight - (this.recWidth * 2.0)) / this.owner.Radio;
                 }
                 if (angle != this.tlt.Angle)
                 {
                     this.TAngle = angle;
                 }
-                if ((num6 != ((double)base.GetValue(System.Windows.Controls.Canvas.LeftProperty))) || (x != ((double)base.GetValue(System.Windows.Controls.Canvas.TopProperty))))
+                if ((newLeft != ((double)base.GetValue(System.Windows.Controls.Canvas.LeftProperty))) || (newTop != ((double)base.GetValue(System.Windows.Controls.Canvas.TopProperty))))
                 {
                     // This converts the new canvas corner back to image coordinates. It is the
                     // exact inverse of OnChangOriginPoint, so setting TOriginPoint lands the
-                    // control on (num6, x).
-                    this.TOriginPoint = new System.Windows.Point(((num6 + this.recWidth) / this.owner.Radio) - 0.5, ((x + this.recWidth) / this.owner.Radio) - 0.5);
+                    // control on (newLeft, newTop).
+                    this.TOriginPoint = new System.Windows.Point(((newLeft + this.recWidth) / this.owner.Radio) - 0.5, ((newTop + this.recWidth) / this.owner.Radio) - 0.5);
                 }
                 this.tlt.CenterX = this.Width / 2.0;
                 this.tlt.CenterY = this.Height / 2.0;
                 // Only the changes made by this move are sent, so the selection service can apply
                 // the same rotation and shift to the other selected covers.
-                double num21 = this.TAngle - tAngle;
-                double num22 = this.TOriginPoint.X - tOriginPoint.X;
-                double num23 = this.TOriginPoint.Y - tOriginPoint.Y;
-                this.owner.SelectionService.ChangeSelectedCoverRoiAngle(num21, this.DataContext);
-                this.owner.SelectionService.ChangeSelectedCoverRoiPosition(num22, num23, this.DataContext);
+                double angleDelta = this.TAngle - tAngle;
+                double originDeltaX = this.TOriginPoint.X - tOriginPoint.X;
+                double originDeltaY = this.TOriginPoint.Y - tOriginPoint.Y;
+                this.owner.SelectionService.ChangeSelectedCoverRoiAngle(angleDelta, this.DataContext);
+                this.owner.SelectionService.ChangeSelectedCoverRoiPosition(originDeltaX, originDeltaY, this.DataContext);
             }
         }
 
@@ -1162,60 +1162,60 @@ namespace LanvoTo.ImageView
         /// </summary>
         private void JudgeBorderM(System.Windows.Point newframePoint, ref double defHMax, ref double defWMax)
         {
-            double num = System.Math.Sin(((this.tlt.Angle) * 3.1415926535897931) / 180.0);
-            double num2 = System.Math.Cos(((this.tlt.Angle) * 3.1415926535897931) / 180.0);
-            double num3 = 0.0;
-            double num4 = 0.0;
+            double sinAngle = System.Math.Sin(((this.tlt.Angle) * System.Math.PI) / 180.0);
+            double cosAngle = System.Math.Cos(((this.tlt.Angle) * System.Math.PI) / 180.0);
+            double heightExcess = 0.0;
+            double widthExcess = 0.0;
             if (newframePoint.X < 0.0)
             {
-                num3 = System.Math.Abs((double)(newframePoint.X * num));
-                if (num3 > defHMax)
+                heightExcess = System.Math.Abs((double)(newframePoint.X * sinAngle));
+                if (heightExcess > defHMax)
                 {
-                    defHMax = num3;
+                    defHMax = heightExcess;
                 }
-                num4 = System.Math.Abs((double)(newframePoint.X * num2));
-                if (num4 > defWMax)
+                widthExcess = System.Math.Abs((double)(newframePoint.X * cosAngle));
+                if (widthExcess > defWMax)
                 {
-                    defWMax = num4;
+                    defWMax = widthExcess;
                 }
             }
             if (newframePoint.X > this.parent.ActualWidth)
             {
-                num3 = System.Math.Abs((double)((this.parent.ActualWidth - newframePoint.X) * num));
-                if (num3 > defHMax)
+                heightExcess = System.Math.Abs((double)((this.parent.ActualWidth - newframePoint.X) * sinAngle));
+                if (heightExcess > defHMax)
                 {
-                    defHMax = num3;
+                    defHMax = heightExcess;
                 }
-                num4 = System.Math.Abs((double)((this.parent.ActualWidth - newframePoint.X) * num2));
-                if (num4 > defWMax)
+                widthExcess = System.Math.Abs((double)((this.parent.ActualWidth - newframePoint.X) * cosAngle));
+                if (widthExcess > defWMax)
                 {
-                    defWMax = num4;
+                    defWMax = widthExcess;
                 }
             }
             if (newframePoint.Y < 0.0)
             {
-                num3 = System.Math.Abs((double)(newframePoint.Y * num2));
-                if (num3 > defHMax)
+                heightExcess = System.Math.Abs((double)(newframePoint.Y * cosAngle));
+                if (heightExcess > defHMax)
                 {
-                    defHMax = num3;
+                    defHMax = heightExcess;
                 }
-                num4 = System.Math.Abs((double)(newframePoint.Y * num));
-                if (num4 > defWMax)
+                widthExcess = System.Math.Abs((double)(newframePoint.Y * sinAngle));
+                if (widthExcess > defWMax)
                 {
-                    defWMax = num4;
+                    defWMax = widthExcess;
                 }
             }
             if (newframePoint.Y > this.parent.ActualHeight)
             {
-                num3 = System.Math.Abs((double)((this.parent.ActualHeight - newframePoint.Y) * num2));
-                if (num3 > defHMax)
+                heightExcess = System.Math.Abs((double)((this.parent.ActualHeight - newframePoint.Y) * cosAngle));
+                if (heightExcess > defHMax)
                 {
-                    defHMax = num3;
+                    defHMax = heightExcess;
                 }
-                num4 = System.Math.Abs((double)((this.parent.ActualHeight - newframePoint.Y) * num));
-                if (num4 > defWMax)
+                widthExcess = System.Math.Abs((double)((this.parent.ActualHeight - newframePoint.Y) * sinAngle));
+                if (widthExcess > defWMax)
                 {
-                    defWMax = num4;
+                    defWMax = widthExcess;
                 }
             }
         }
@@ -1226,60 +1226,60 @@ namespace LanvoTo.ImageView
         /// </summary>
         private void JudgeBorderAngle(System.Windows.Point newframePoint, ref double defHMax, ref double defWMax)
         {
-            double num = System.Math.Sin(((this.tlt.Angle) * 3.1415926535897931) / 180.0);
-            double num2 = System.Math.Cos(((this.tlt.Angle) * 3.1415926535897931) / 180.0);
-            double num3 = 0.0;
-            double num4 = 0.0;
+            double sinAngle = System.Math.Sin(((this.tlt.Angle) * System.Math.PI) / 180.0);
+            double cosAngle = System.Math.Cos(((this.tlt.Angle) * System.Math.PI) / 180.0);
+            double heightExcess = 0.0;
+            double widthExcess = 0.0;
             if (newframePoint.X < 0.0)
             {
-                num3 = System.Math.Abs((double)((-newframePoint.X * (this.oldHeight - (this.recWidth * 2.0))) / (2.0 * (-newframePoint.X + this.CPoint.X))));
-                if (num3 > defHMax)
+                heightExcess = System.Math.Abs((double)((-newframePoint.X * (this.oldHeight - (this.recWidth * 2.0))) / (2.0 * (-newframePoint.X + this.CPoint.X))));
+                if (heightExcess > defHMax)
                 {
-                    defHMax = num3;
+                    defHMax = heightExcess;
                 }
-                num4 = System.Math.Abs((double)((-newframePoint.X * (this.oldWeight - (this.recWidth * 2.0))) / (2.0 * (-newframePoint.X + this.CPoint.X))));
-                if (num4 > defWMax)
+                widthExcess = System.Math.Abs((double)((-newframePoint.X * (this.oldWeight - (this.recWidth * 2.0))) / (2.0 * (-newframePoint.X + this.CPoint.X))));
+                if (widthExcess > defWMax)
                 {
-                    defWMax = num4;
+                    defWMax = widthExcess;
                 }
             }
             if (newframePoint.X > this.parent.ActualWidth)
             {
-                num3 = System.Math.Abs((double)(((newframePoint.X - this.parent.ActualWidth) * (this.oldHeight - (this.recWidth * 2.0))) / (2.0 * ((newframePoint.X - this.parent.ActualWidth) + (this.parent.ActualWidth - this.CPoint.X)))));
-                if (num3 > defHMax)
+                heightExcess = System.Math.Abs((double)(((newframePoint.X - this.parent.ActualWidth) * (this.oldHeight - (this.recWidth * 2.0))) / (2.0 * ((newframePoint.X - this.parent.ActualWidth) + (this.parent.ActualWidth - this.CPoint.X)))));
+                if (heightExcess > defHMax)
                 {
-                    defHMax = num3;
+                    defHMax = heightExcess;
                 }
-                num4 = System.Math.Abs((double)(((newframePoint.X - this.parent.ActualWidth) * (this.oldWeight - (this.recWidth * 2.0))) / (2.0 * ((newframePoint.X - this.parent.ActualWidth) + (this.parent.ActualWidth - this.CPoint.X)))));
-                if (num4 > defWMax)
+                widthExcess = System.Math.Abs((double)(((newframePoint.X - this.parent.ActualWidth) * (this.oldWeight - (this.recWidth * 2.0))) / (2.0 * ((newframePoint.X - this.parent.ActualWidth) + (this.parent.ActualWidth - this.CPoint.X)))));
+                if (widthExcess > defWMax)
                 {
-                    defWMax = num4;
+                    defWMax = widthExcess;
                 }
             }
             if (newframePoint.Y < 0.0)
             {
-                num3 = System.Math.Abs((double)((-newframePoint.Y * (this.oldHeight - (this.recWidth * 2.0))) / (2.0 * (-newframePoint.Y + this.CPoint.Y))));
-                if (num3 > defHMax)
+                heightExcess = System.Math.Abs((double)((-newframePoint.Y * (this.oldHeight - (this.recWidth * 2.0))) / (2.0 * (-newframePoint.Y + this.CPoint.Y))));
+                if (heightExcess > defHMax)
                 {
-                    defHMax = num3;
+                    defHMax = heightExcess;
                 }
-                num4 = System.Math.Abs((double)((-newframePoint.Y * (this.oldWeight - (this.recWidth * 2.0))) / (2.0 * (-newframePoint.Y + this.CPoint.Y))));
-                if (num4 > defWMax)
+                widthExcess = System.Math.Abs((double)((-newframePoint.Y * (this.oldWeight - (this.recWidth * 2.0))) / (2.0 * (-newframePoint.Y + this.CPoint.Y))));
+                if (widthExcess > defWMax)
                 {
-                    defWMax = num4;
+                    defWMax = widthExcess;
                 }
             }
             if (newframePoint.Y > this.parent.ActualHeight)
             {
-                num3 = System.Math.Abs((double)(((newframePoint.Y - this.parent.ActualHeight) * (this.oldHeight - (this.recWidth * 2.0))) / (2.0 * ((newframePoint.Y - this.parent.ActualHeight) + (this.parent.ActualHeight - this.CPoint.Y)))));
-                if (num3 > defHMax)
+                heightExcess = System.Math.Abs((double)(((newframePoint.Y - this.parent.ActualHeight) * (this.oldHeight - (this.recWidth * 2.0))) / (2.0 * ((newframePoint.Y - this.parent.ActualHeight) + (this.parent.ActualHeight - this.CPoint.Y)))));
+                if (heightExcess > defHMax)
                 {
-                    defHMax = num3;
+                    defHMax = heightExcess;
                 }
-                num4 = System.Math.Abs((double)(((newframePoint.Y - this.parent.ActualHeight) * (this.oldWeight - (this.recWidth * 2.0))) / (2.0 * ((newframePoint.Y - this.parent.ActualHeight) + (this.parent.ActualHeight - this.CPoint.Y)))));
-                if (num4 > defWMax)
+                widthExcess = System.Math.Abs((double)(((newframePoint.Y - this.parent.ActualHeight) * (this.oldWeight - (this.recWidth * 2.0))) / (2.0 * ((newframePoint.Y - this.parent.ActualHeight) + (this.parent.ActualHeight - this.CPoint.Y)))));
+                if (widthExcess > defWMax)
                 {
-                    defWMax = num4;
+                    defWMax = widthExcess;
                 }
             }
         }
@@ -1290,92 +1290,92 @@ namespace LanvoTo.ImageView
         /// </summary>
         private void JudgeBorder(System.Windows.Point newframePoint, ref double defMax, ref double defMin, string dir)
         {
-            double num = System.Math.Sin(((this.tlt.Angle) * 3.1415926535897931) / 180.0);
-            double num2 = System.Math.Cos(((this.tlt.Angle) * 3.1415926535897931) / 180.0);
-            int num3 = 1;
-            int num4 = 1;
-            double num5 = 1.0;
-            double num6 = 1.0;
-            string str = dir;
-            switch (str)
+            double sinAngle = System.Math.Sin(((this.tlt.Angle) * System.Math.PI) / 180.0);
+            double cosAngle = System.Math.Cos(((this.tlt.Angle) * System.Math.PI) / 180.0);
+            int signX = 1;
+            int signY = 1;
+            double divisorX = 1.0;
+            double divisorY = 1.0;
+            string direction = dir;
+            switch (direction)
             {
                 case "Right":
                 case "Left":
-                    num3 = -1;
-                    num4 = -1;
-                    num5 = num2;
-                    num6 = num;
+                    signX = -1;
+                    signY = -1;
+                    divisorX = cosAngle;
+                    divisorY = sinAngle;
                     break;
 
                 case "Bottom":
                 case "Top":
-                    num3 = 1;
-                    num4 = -1;
-                    num5 = num;
-                    num6 = num2;
+                    signX = 1;
+                    signY = -1;
+                    divisorX = sinAngle;
+                    divisorY = cosAngle;
                     break;
             }
             newframePoint = this.hu.Transform(newframePoint);
             if (!(((newframePoint.X >= 0.0) && (newframePoint.X < this.parent.ActualWidth)) && ((newframePoint.Y >= 0.0) && (newframePoint.Y < this.parent.ActualHeight))))
             {
-                double num7 = 0.0;
+                double projected = 0.0;
                 if (newframePoint.X < 0.0)
                 {
-                    num7 = (num3 * newframePoint.X) / num5;
-                    if (System.Math.Abs(num5) > 0.0001)
+                    projected = (signX * newframePoint.X) / divisorX;
+                    if (System.Math.Abs(divisorX) > 0.0001)
                     {
-                        if (num7 > defMax)
+                        if (projected > defMax)
                         {
-                            defMax = num7;
+                            defMax = projected;
                         }
-                        if (num7 < defMin)
+                        if (projected < defMin)
                         {
-                            defMin = num7;
+                            defMin = projected;
                         }
                     }
                 }
                 if (newframePoint.X >= this.parent.ActualWidth)
                 {
-                    num7 = (num3 * (newframePoint.X - this.parent.ActualWidth)) / num5;
-                    if (System.Math.Abs(num5) > 0.0001)
+                    projected = (signX * (newframePoint.X - this.parent.ActualWidth)) / divisorX;
+                    if (System.Math.Abs(divisorX) > 0.0001)
                     {
-                        if (num7 > defMax)
+                        if (projected > defMax)
                         {
-                            defMax = num7;
+                            defMax = projected;
                         }
-                        if (num7 < defMin)
+                        if (projected < defMin)
                         {
-                            defMin = num7;
+                            defMin = projected;
                         }
                     }
                 }
                 if (newframePoint.Y < 0.0)
                 {
-                    num7 = (num4 * newframePoint.Y) / num6;
-                    if (System.Math.Abs(num6) > 0.0001)
+                    projected = (signY * newframePoint.Y) / divisorY;
+                    if (System.Math.Abs(divisorY) > 0.0001)
                     {
-                        if (num7 > defMax)
+                        if (projected > defMax)
                         {
-                            defMax = num7;
+                            defMax = projected;
                         }
-                        if (num7 < defMin)
+                        if (projected < defMin)
                         {
-                            defMin = num7;
+                            defMin = projected;
                         }
                     }
                 }
                 if (newframePoint.Y >= this.parent.ActualHeight)
                 {
-                    num7 = (num4 * (newframePoint.Y - this.parent.ActualHeight)) / num6;
-                    if (System.Math.Abs(num6) > 0.0001)
+                    projected = (signY * (newframePoint.Y - this.parent.ActualHeight)) / divisorY;
+                    if (System.Math.Abs(divisorY) > 0.0001)
                     {
-                        if (num7 > defMax)
+                        if (projected > defMax)
                         {
-                            defMax = num7;
+                            defMax = projected;
                         }
-                        if (num7 < defMin)
+                        if (projected < defMin)
                         {
-                            defMin = num7;
+                            defMin = projected;
                         }
                     }
                 }
@@ -1435,21 +1435,21 @@ namespace LanvoTo.ImageView
                 // One standard wheel notch has a Delta of 120 and turns the region by 0.5 degree.
                 // Example: a Delta of 240 gives 1.0 degree, and a Delta of 60 rounds away from
                 // zero to one notch.
-                double num = System.Math.Round((double)(((double)e.Delta) / 120.0), MidpointRounding.AwayFromZero) * 0.5;
-                double num2 = this.TAngle + num;
+                double angleStep = System.Math.Round((double)(((double)e.Delta) / 120.0), MidpointRounding.AwayFromZero) * 0.5;
+                double newAngle = this.TAngle + angleStep;
                 // The angle wraps around instead of being clamped. Example: 179.5 + 1 = 180.5
                 // becomes -179.5.
-                if (num2 < -180.0)
+                if (newAngle < -180.0)
                 {
-                    this.TAngle = 360.0 + num2;
+                    this.TAngle = 360.0 + newAngle;
                 }
-                else if (num2 > 180.0)
+                else if (newAngle > 180.0)
                 {
-                    this.TAngle = num2 - 360.0;
+                    this.TAngle = newAngle - 360.0;
                 }
                 else
                 {
-                    this.TAngle = num2;
+                    this.TAngle = newAngle;
                 }
                 // Marking the event handled stops the view from also zooming while a drag is in
                 // progress.
