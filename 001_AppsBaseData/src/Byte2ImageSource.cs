@@ -1053,11 +1053,6 @@ namespace Apps.BaseData
                 {
                     MemoryHelper.UnmapViewOfFile(ptr_mmf_val);
                 }
-                if (ptr_FileMapping != IntPtr.Zero)
-                {
-                    MemoryHelper.CloseHandle(ptr_FileMapping);
-                    ptr_FileMapping = IntPtr.Zero;
-                }
                 return buffer;
             }
             catch
