@@ -344,9 +344,9 @@ namespace Apps.XmlParser
             }
         }
         /// <summary>
-        /// Builds the render payload and queues it for the refresher. The queued count is recorded
-        /// under the same lock as the append, so it never gets ahead of the item. When the queue is
-        /// full, the payload is dropped and no count is recorded. The collection state is reset
+        /// Builds the render payload and queues it for the refresher. The capacity check, the append
+        /// and the queued count share one lock, so two producers cannot both take the last slot.
+        /// When the queue is full, the payload is dropped and no count is recorded. The collection state is reset
         /// either way, so the next feature value starts a new round.
         /// </summary>
         internal void NotifyValueChanged(int maxlenth)
@@ -362,9 +362,9 @@ namespace Apps.XmlParser
             j.IsLowQuality = this.IsLowQuality;
             var k = new Tuple<Object, VMControls.Interface.RenderDataEventArgs>(i, j);
 
-            if (dataNumForReceiveStore < maxStoreLen)
+            lock (refreshParamthread)
             {
-                lock (refreshParamthread)
+                if (dataNumForReceiveStore < maxStoreLen)
                 {
                     forReceiveStore[dataNumForReceiveStore] = k;
                     dataNumForReceiveStore++;
