@@ -606,14 +606,12 @@ namespace LanvoTo.ImageView
                         ((DorderixROIBase)frameworkElement).SetBinding(DorderixROIBase.SignProperty, "Sign");
                         ((DorderixROIBase)frameworkElement).SetBinding(DorderixROIBase.TIsVisibleProperty, "TIsVisible");
                     }
-                    // The shape is added to the view before the roiList check below, on every
-                    // call.
-                    AddROIChild(frameworkElement);
-                    // Registration, counting and the one-shot and scale steps run only the first
-                    // time a parameter object is seen. roiList is keyed by the parameter object
-                    // itself.
+                    // Adding to the view, registration, counting and the one-shot and scale steps
+                    // run only the first time a parameter object is seen. roiList is keyed by the
+                    // parameter object itself.
                     if (!this.roiList.ContainsKey(obj))
                     {
+                        AddROIChild(frameworkElement);
                         this.roiList.Add(obj, frameworkElement);
                         // One-shot draw mode: after the first new ROI is registered, the flag is
                         // cleared and raw-ROI preparation is undone, so later items do not repeat

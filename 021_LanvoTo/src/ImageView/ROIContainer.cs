@@ -402,12 +402,12 @@ namespace LanvoTo.ImageView
                         (fmrk as DorderixROIBase)!.SetBinding(DorderixROIBase.SignProperty, "Sign");
                         (fmrk as DorderixROIBase)!.SetBinding(DorderixROIBase.TIsVisibleProperty, "TIsVisible");
                     }
-                    AddROIChild(fmrk);
-                    // roiList is keyed by the parameter object and holds its visual. The count
-                    // update, the callback and the rescale run only when a parameter is tracked
-                    // for the first time.
+                    // roiList is keyed by the parameter object and holds its visual. Adding the
+                    // visual, the count update, the callback and the rescale run only when a
+                    // parameter is tracked for the first time.
                     if (!roiList.ContainsKey(r))
                     {
+                        AddROIChild(fmrk);
                         roiList.Add(r, fmrk!);
                         // In draw-one mode, the first newly tracked region ends drawing. This
                         // restores hit testing and the context menu through UnPrepareRawRoi.
