@@ -1544,7 +1544,7 @@ namespace LanvoTo.ImageView
                     return centerFontSize;
                 }
             }
-            return endFontSize;
+            return this.FontSize;
         }
 
         double space = 0.1;

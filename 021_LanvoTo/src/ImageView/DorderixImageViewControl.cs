@@ -185,7 +185,7 @@ namespace LanvoTo.ImageView
                 }
             }
 
-            return endFontSize;
+            return FontSize;
         }
 
         // 创建文字
