@@ -165,7 +165,14 @@ namespace LanvoTo.ImageView
         public static void DoFinishSubstitute()
         {
             DorderixCover.Owner.IsDrawRoi = false;
-            DorderixCover.Owner.RemoveROIChild(DorderixCover.substitute);
+            if (DorderixCover.OwnerCanvas is ROIContainer)
+            {
+                (DorderixCover.OwnerCanvas as ROIContainer).RemoveROIChild(DorderixCover.substitute);
+            }
+            else
+            {
+                DorderixCover.Owner.RemoveROIChild(DorderixCover.substitute);
+            }
             DorderixCover.Owner.SourceImage.ReleaseMouseCapture();
             DorderixCover.Owner.OnScaleChange = (DorderixImageView.ScaleChanged)Delegate.Remove(DorderixCover.Owner.OnScaleChange, new DorderixImageView.ScaleChanged(DorderixCover.OnScaleChangeSubstitute));
             DorderixCover.Owner.OnDrawRoi_MouseUpChange = (DorderixImageView.DrawRoi_MouseUpChange)Delegate.Remove(DorderixCover.Owner.OnDrawRoi_MouseUpChange, new DorderixImageView.DrawRoi_MouseUpChange(DorderixCover.OnDrawROISubstitute_MouseUp));
