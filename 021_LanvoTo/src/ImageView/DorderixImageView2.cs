@@ -890,7 +890,7 @@ namespace LanvoTo.ImageView
             // Arm length of 3 screen units expressed in design units, e.g. 1.5 at ScaleX 1 and
             // viewScal 2.
             pointWidth = PointWidthBase / (sfr.ScaleX * viewScal);
-            geometryGroup.Children.Clear();
+            GeometryGroup pointGroup = new GeometryGroup();
             foreach (Point pt in ptList)
             {
                 GeometryGroup geometryGroup1 = new GeometryGroup();
@@ -903,12 +903,13 @@ namespace LanvoTo.ImageView
                 geometryGroup1.Children.Add(lineGeometry1);
                 geometryGroup1.Children.Add(lineGeometry2);
                 geometryGroup.Children.Add(geometryGroup1);
+                pointGroup.Children.Add(geometryGroup1);
             }
             Path path = new Path();
             path.Stroke = Brushes.LawnGreen;
             path.StrokeThickness = 1 / (sfr.ScaleX * viewScal);
             path.IsHitTestVisible = false;
-            path.Data = geometryGroup;
+            path.Data = pointGroup;
             mView.Children.Add(path);
             shapeList.Add(path);
             pointPath.Add(path);

@@ -412,9 +412,9 @@ namespace LanvoTo.ImageView
             // example, a base of 3 with ScaleX 2 and viewScal 1.5 gives a half-width of 1.
             pointWidth = PointWidthBase / (sfr.ScaleX * viewScal);
 
-            // Every Path made here shares geometryGroup, and it is cleared on each call. Paths
-            // from earlier calls therefore show the latest points too.
-            geometryGroup.Children.Clear();
+            // Each call draws its own group. The crosses also go into geometryGroup, which
+            // ResizeByScale walks to resize them.
+            GeometryGroup pointGroup = new GeometryGroup();
 
             foreach (Point pt in ptList)
             {
@@ -430,12 +430,13 @@ namespace LanvoTo.ImageView
                 geometryGroup1.Children.Add(line1);
                 geometryGroup1.Children.Add(line2);
                 geometryGroup.Children.Add(geometryGroup1);
+                pointGroup.Children.Add(geometryGroup1);
             }
             Path p = new Path();
             p.Stroke = Brushes.LawnGreen;
             p.StrokeThickness = 1 / (sfr.ScaleX * viewScal);
             p.IsHitTestVisible = false;
-            p.Data = geometryGroup;
+            p.Data = pointGroup;
 
             mView.Children.Add(p);
             shapeList.Add(p);
