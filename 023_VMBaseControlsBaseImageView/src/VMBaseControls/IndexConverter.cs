@@ -20,8 +20,8 @@ namespace VMBaseControls
         {
             int offset = 0;
 
-            // A parameter that is not a whole number leaves the offset at 0.
-            int.TryParse(parameter.ToString(), out offset);
+            // A missing parameter, or one that is not a whole number, leaves the offset at 0.
+            int.TryParse(parameter?.ToString(), out offset);
 
             ListViewItem item = (ListViewItem)value;
 
