@@ -78,7 +78,8 @@ namespace Apps.XmlUI.ParamTabControl
 
         /// <summary>
         /// A StartValue change is written back into OriPoints at the entry matching PointSource.
-        /// The whole point is replaced, keeping PointSource's other coordinate.
+        /// The whole point is replaced, keeping PointSource's other coordinate, and PointSource
+        /// becomes the new point.
         /// </summary>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
@@ -99,15 +100,15 @@ namespace Apps.XmlUI.ParamTabControl
                             if (OriPoints[index].X != StartValue)
                             {
                                 // The other coordinate comes from PointSource, not from the list
-                                // entry. PointSource itself is not changed here.
-                                OriPoints[index] = new Point(StartValue, PointSource.Y);
+                                // entry. PointSource follows the new entry, so a later edit finds it.
+                                OriPoints[index] = PointSource = new Point(StartValue, PointSource.Y);
                             }
                         }
                         else
                         {
                             if (OriPoints[index].Y != StartValue)
                             {
-                                OriPoints[index] = new Point(PointSource.X, StartValue);
+                                OriPoints[index] = PointSource = new Point(PointSource.X, StartValue);
                             }
                         }
                     }
