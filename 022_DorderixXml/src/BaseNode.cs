@@ -639,6 +639,11 @@ namespace Dorderix.Xml
                         field.SetValue(this, value_Str.Replace("&nbsp;", " "));
                     }
                 }
+                else if (value_Str != null && value_Str.Length > 0 && field.FieldType.IsEnum)
+                {
+                    // Enums are written by name (ToString), so they are read back by name.
+                    field.SetValue(this, Enum.Parse(field.FieldType, value_Str));
+                }
                 else if (value_Str != null && (value_Str.Length > 0 || tc == TypeCode.Object))
                 {
                     switch (tc)
@@ -648,8 +653,9 @@ namespace Dorderix.Xml
                         case TypeCode.DateTime:
                             try
                             {
-                                // Dates must be exactly fourteen digits, for example
-                                // "20240131235959". Any other form stores DateTime.MinValue
+                                // Dates are read as fourteen digits, for example
+                                // "20240131235959", or in the form that Save and Clone write
+                                // (DateTime.ToString()). Any other form stores DateTime.MinValue
                                 // instead of throwing.
                                 string format = "yyyyMMddHHmmss";
                                 IFormatProvider provider = System.Globalization.CultureInfo.CurrentCulture;
@@ -657,7 +663,8 @@ namespace Dorderix.Xml
                             }
                             catch
                             {
-                                field.SetValue(this, DateTime.MinValue);
+                                DateTime written;
+                                field.SetValue(this, DateTime.TryParse(value_Str, out written) ? written : DateTime.MinValue);
                             }
                             break;
                         case TypeCode.Int32:
