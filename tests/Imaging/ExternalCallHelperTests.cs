@@ -86,6 +86,24 @@ namespace Tests.Imaging
             AssertSame(Make(8), freed);
         }
 
+        private class Holder
+        {
+            public int[] Values = { 1, 2 };
+            public System.Collections.Generic.List<string> Names = new System.Collections.Generic.List<string> { "a" };
+        }
+
+        [Fact]
+        public void DeepCopyCopiesArraysAndLists()
+        {
+            var original = new Holder();
+            Holder copy = ExternalCallHelper.DeepCopyByReflection(original);
+            original.Values[0] = 9;
+            original.Names.Add("b");
+
+            Assert.Equal(new[] { 1, 2 }, copy.Values);
+            Assert.Equal(new[] { "a" }, copy.Names);
+        }
+
         [Fact]
         public void EmptyAndUnsupportedInputs()
         {

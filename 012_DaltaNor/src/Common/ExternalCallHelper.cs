@@ -165,9 +165,8 @@ namespace DaltaNor.Common
            // Allocated with AllocCoTaskMem, so it must be freed with Marshal.FreeCoTaskMem, not
            // FreeBytesIntPtr.
            ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(structure));
-           // fDeleteOld is true, so the fresh, uninitialized block is treated as an existing
-           // structure and its old contents are destroyed.
-           Marshal.StructureToPtr(structure, ptr, true);
+           // The block is fresh, so there is no earlier structure in it to destroy.
+           Marshal.StructureToPtr(structure, ptr, false);
        }
 
        /// <summary>
@@ -178,7 +177,7 @@ namespace DaltaNor.Common
        public static IntPtr StructureToPtr(object structure)
        {
            IntPtr ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(structure));
-           Marshal.StructureToPtr(structure, ptr, true);
+           Marshal.StructureToPtr(structure, ptr, false);
            return ptr;
        }
 
@@ -432,10 +431,22 @@ namespace DaltaNor.Common
            {
                return obj;
            }
+           // An array has no parameterless constructor: it is cloned and its items copied.
+           if (obj is Array array)
+           {
+               Array arrayCopy = (Array)array.Clone();
+               for (int i = 0; array.Rank == 1 && i < array.Length; i++)
+               {
+                   arrayCopy.SetValue(DeepCopyByReflection(array.GetValue(i)), i);
+               }
+               return (T)(object)arrayCopy;
+           }
            //1. 获取对象类型
            object retval = Activator.CreateInstance(obj.GetType());
            //2. 获取成员变量，并建立“键-值”对
-           BindingFlags flag = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
+           // Only instance fields are copied: static fields belong to the type, and constants
+           // (such as List<T>'s default capacity) cannot be set.
+           BindingFlags flag = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
            FieldInfo[] fields = obj.GetType().GetFields(flag);
            foreach (FieldInfo field in fields)
            {
