@@ -61,11 +61,15 @@ namespace VM.AppData
                     {
                         SerializationHelper.Serialization(appData, AppSavedDataFilePath);
                     }
-                    // When the GIF or the RevertSource folder is missing, this throws. The empty
-                    // catch below then skips the later backups and the deserialize, which leaves
-                    // the default instance in place.
+                    // When the GIF is missing, this throws. The empty catch below then skips the
+                    // later backups; the file just written holds the defaults already in place.
                     File.Copy(AppDataGifPath, AppSavedDataGifPath, true);
                 }
+
+                // The stored data is read before the backups below, so a missing GIF or
+                // RevertSource folder does not leave the defaults in its place. This replaces any
+                // instance created by Instance(). A file that cannot be read leaves the defaults.
+                _appData = SerializationHelper.DeSerialization<AppData>(AppDataFilePath);
 
                 // This backs up a data file that already existed before any backup was made.
                 if (File.Exists(AppDataFilePath) && !File.Exists(AppSavedDataFilePath))
@@ -85,11 +89,6 @@ namespace VM.AppData
                     // ensures no backup exists yet.
                     File.Copy(AppDataExePath, AppDataBackupExePath);
                 }
-
-                // This replaces any instance created by Instance(). A failure here also leaves the
-                // defaults, with no error reported.
-                _appData = SerializationHelper.DeSerialization<AppData>(AppDataFilePath);
-
             }
             catch
             {

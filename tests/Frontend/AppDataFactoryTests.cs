@@ -43,6 +43,13 @@ namespace Tests.Frontend
             Assert.True(loaded.IsHideLogo);
             // The revert copy keeps the first-run defaults.
             Assert.False(SerializationHelper.DeSerialization<AppData>(AppDataFactory.AppSavedDataFilePath).IsHideLogo);
+
+            // Without the welcome GIF and the revert copy, only the backups fail: the stored data still loads.
+            File.Delete(AppDataFactory.AppSavedDataFilePath);
+            File.Delete(AppDataFactory.AppDataGifPath);
+            loaded.CustomName = "Unsaved";
+            AppDataFactory.LoadAppData();
+            Assert.Equal("Line3", AppDataFactory.Instance(false).AppName);
         }
 
         [Fact]
