@@ -344,10 +344,10 @@ namespace Apps.XmlParser
             }
         }
         /// <summary>
-        /// Builds the render payload and queues it for the refresher. The capacity check, the append
-        /// and the queued count share one lock, so two producers cannot both take the last slot.
-        /// When the queue is full, the payload is dropped and no count is recorded. The collection state is reset
-        /// either way, so the next feature value starts a new round.
+        /// Builds the render payload and queues it for the refresher. The capacity check, the
+        /// append and the queued count share one lock, so two producers cannot both take the last
+        /// slot. When the queue is full, the payload is dropped and no count is recorded. The
+        /// collection state is reset either way, so the next feature value starts a new round.
         /// </summary>
         internal void NotifyValueChanged(int maxlenth)
         {
