@@ -90,18 +90,21 @@ namespace Tests.Imaging
         {
             public int[] Values = { 1, 2 };
             public System.Collections.Generic.List<string> Names = new System.Collections.Generic.List<string> { "a" };
+            public Holder Self;
         }
 
         [Fact]
-        public void DeepCopyCopiesArraysAndLists()
+        public void DeepCopyCopiesArraysListsAndBackReferences()
         {
             var original = new Holder();
+            original.Self = original;
             Holder copy = ExternalCallHelper.DeepCopyByReflection(original);
             original.Values[0] = 9;
             original.Names.Add("b");
 
             Assert.Equal(new[] { 1, 2 }, copy.Values);
             Assert.Equal(new[] { "a" }, copy.Names);
+            Assert.Same(copy, copy.Self);
         }
 
         [Fact]

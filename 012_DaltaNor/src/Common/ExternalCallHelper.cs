@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -423,7 +424,7 @@ namespace DaltaNor.Common
 
 
        //根据反射的深拷贝
-       public static T DeepCopyByReflection<T>(T obj)
+       public static T DeepCopyByReflection<T>(T obj, ConditionalWeakTable<object, object> copies = null)
        {
            // Strings and value types are returned as they are; strings cannot change, and value
            // types are already copied on assignment.
@@ -431,18 +432,26 @@ namespace DaltaNor.Common
            {
                return obj;
            }
+           // Each object is copied once: a back reference gets the copy already made.
+           copies = copies ?? new ConditionalWeakTable<object, object>();
+           if (copies.TryGetValue(obj, out object made))
+           {
+               return (T)made;
+           }
            // An array has no parameterless constructor: it is cloned and its items copied.
            if (obj is Array array)
            {
                Array arrayCopy = (Array)array.Clone();
+               copies.Add(obj, arrayCopy);
                for (int i = 0; array.Rank == 1 && i < array.Length; i++)
                {
-                   arrayCopy.SetValue(DeepCopyByReflection(array.GetValue(i)), i);
+                   arrayCopy.SetValue(DeepCopyByReflection(array.GetValue(i), copies), i);
                }
                return (T)(object)arrayCopy;
            }
            //1. 获取对象类型
            object retval = Activator.CreateInstance(obj.GetType());
+           copies.Add(obj, retval);
            //2. 获取成员变量，并建立“键-值”对
            // Only instance fields are copied: static fields belong to the type, and constants
            // (such as List<T>'s default capacity) cannot be set.
@@ -453,9 +462,7 @@ namespace DaltaNor.Common
 
                try
                {
-                   // The copy recurses with no memory of visited objects, so a reference cycle
-                   // never ends and overflows the stack.
-                   field.SetValue(retval, DeepCopyByReflection(field.GetValue(obj)));
+                   field.SetValue(retval, DeepCopyByReflection(field.GetValue(obj), copies));
                }
                catch (Exception ex)
                {
