@@ -204,7 +204,8 @@ namespace Dorderix.Xml
             Object obj;
             if (field.FieldType == typeof(byte[]))
             {
-                obj = Convert.FromBase64String(value_Str);
+                // A clone copies the old array; value_Str would only be its type name.
+                obj = IsClone ? (field.GetValue(oldObj) as byte[])?.Clone() : Convert.FromBase64String(value_Str);
                 field.SetValue(this, obj);
             }
             else if (field.FieldType.IsGenericType
