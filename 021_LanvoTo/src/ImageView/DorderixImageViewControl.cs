@@ -535,7 +535,7 @@ namespace LanvoTo.ImageView
             Point endPoint = getEllipsePointByAngle(width / 2, height / 2, fEndAngle, width / 2, height / 2);
             // SVG-style flags: large-arc is set when the span passes 180°, and a sweep of 1 draws
             // clockwise from start to end.
-            int isLarge = Math.Abs(fEndAngle - fStartAngle) > 180 ? 1 : 0;
+            int isLarge = ((fEndAngle - fStartAngle) % 360 + 360) % 360 > 180 ? 1 : 0;
 
             //根据数学公式计算弧线
             //https://learn.microsoft.com/zh-cn/dotnet/desktop/wpf/graphics-multimedia/drawing-an-arc?view=netframeworkdesktop-4.8
