@@ -755,6 +755,7 @@ namespace LanvoTo.ImageView
         public void UnPrepareRawRoi()
         {
             mROIView.IsHitTestVisible = true;
+            mView.IsHitTestVisible = true;
             PrepareRoiType = RoiUIType.Default;
             ContextMenuVisible = true;
         }
