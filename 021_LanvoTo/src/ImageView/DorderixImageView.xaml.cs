@@ -675,8 +675,9 @@ namespace LanvoTo.ImageView
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
                 // Reset carries no OldItems, so the whole point set is dropped instead of deleting
-                // points one at a time.
+                // points one at a time, and the layer is committed again.
                 this.ClearLargePointSet();
+                this.CreatPointK();
             }
             else
             {

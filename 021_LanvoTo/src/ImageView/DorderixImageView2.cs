@@ -467,15 +467,16 @@ namespace LanvoTo.ImageView
         }
 
         /// <summary>
-        /// Reset clears the whole point set, including ExternPoint_Buffer. Other actions apply
-        /// OldItems and NewItems, so Replace and Move become a delete plus an add. Removal matches
-        /// points by exact x and y.
+        /// Reset clears the whole point set, including ExternPoint_Buffer, and commits the layer
+        /// again. Other actions apply OldItems and NewItems, so Replace and Move become a delete
+        /// plus an add. Removal matches points by exact x and y.
         /// </summary>
         void PointsData_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
                 ClearLargePointSet();
+                CreatPointK();
             }
             else
             {
