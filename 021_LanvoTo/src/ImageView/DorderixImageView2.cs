@@ -1840,9 +1840,9 @@ namespace LanvoTo.ImageView
             // height/2). The box itself is placed at the centre minus the radii.
             Point startPoint = getEllipsePointByAngle(width / 2, height / 2, fStartAngle, width / 2, height / 2);
             Point endPoint = getEllipsePointByAngle(width / 2, height / 2, fEndAngle, width / 2, height / 2);
-            // Arcs whose clockwise span passes 180 degrees need the large-arc flag. The sweep flag is fixed
-            // at 1 (clockwise on screen), so the arc always runs clockwise from fStartAngle to
-            // fEndAngle.
+            // Arcs whose clockwise span passes 180 degrees need the large-arc flag. The sweep flag
+            // is fixed at 1 (clockwise on screen), so the arc always runs clockwise from
+            // fStartAngle to fEndAngle.
             int largeArcFlag = ((fEndAngle - fStartAngle) % 360 + 360) % 360 > 180 ? 1 : 0;
 
             string strGergeType = string.Format("M {0},{1} A {2},{3} 0 {4} 1 {5},{6}", startPoint.X, startPoint.Y, width / 2, height / 2, largeArcFlag, endPoint.X, endPoint.Y);
